@@ -581,7 +581,7 @@ public class MDActorAI : Photon.MonoBehaviour
 						{
 							// A normal attack needs both the attack cooldown since the last skill
 							// and the stand-to-attack delay since the unit stood.
-							if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.nanoTrigger
+							if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger
 								&& (MDGameManager.timeGame >= _attachActor.actorProperty.attackRate + _attackTime 
 								&& MDGameManager.timeGame >= standToAttackTime + _standTime))
 							{
@@ -717,7 +717,7 @@ public class MDActorAI : Photon.MonoBehaviour
 		}
 		
 		//有無敵狀態, 加一般的Buff
-		if(isInvincibleBuff && buff.buffType == MDBuff.BUFF_TYPE.HP && buff.addValue < 0.0f)
+		if(isInvincibleBuff && buff.buffType == MDBuff.BUFF_TYPE.Healthy && buff.addValue < 0.0f)
 		{
 			return;
 		}

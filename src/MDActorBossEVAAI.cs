@@ -293,7 +293,7 @@ public class MDActorBossEVAAI : MDActorBuildAI
                     {
                         foreach(MDSkill skill in _attachActor.skills)
                         {
-                            if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.SKILL &&  MDGameManager.timeGame >= _attachActor.actorProperty.attackRate + _attackTime && MDGameManager.timeGame >= standToAttackTime + _standTime)
+                            if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger &&  MDGameManager.timeGame >= _attachActor.actorProperty.attackRate + _attackTime && MDGameManager.timeGame >= standToAttackTime + _standTime)
                             {
                                 bool onAir = GetTargetActor().onAir;                              
                                 if ((skill.attackType == MDSkill.ATTACK_TYPE.Air && onAir == true) || (skill.attackType == MDSkill.ATTACK_TYPE.Land && onAir == false) || skill.attackType == MDSkill.ATTACK_TYPE.All)

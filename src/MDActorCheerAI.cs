@@ -72,7 +72,7 @@ public class MDActorCheerAI : MDActorAI
                 {
                     foreach (MDSkill skill in _attachActor.skills)
                     {
-                        if (skill.skillTriggerType == SKILL_TRIGGER_TYPE.ON_AUTOMATIC)
+                        if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger)
                         {
                             StartSkill(skill);
                             _attackTime = MDGameManager.timeGame;

@@ -334,7 +334,7 @@ public class MDActorInfoManager : MonoBehaviour {
 							TUNE_TYPE tune = (TUNE_TYPE)System.Enum.Parse(typeof(TUNE_TYPE), value);
 							// NONE means no tune was attached, so attaching is skipped. Tunes are
 							// handed to the tune manager rather than stored on the info here.
-							if (tune != TUNE_TYPE.NONE)
+							if (tune != TUNE_TYPE.None)
 							{
 								tuneManager.AttachTune(tune, type);
 							}
@@ -398,7 +398,7 @@ public class MDActorInfoManager : MonoBehaviour {
 		}
 	}
 
-	public MDActor CreateActor(ACTOR_TYPE type, Vector3 position, Vector3 direction, FACTION faction, bool godModeSpawn)
+	public MDActor CreateActor(ACTOR_TYPE type, Vector3 position, Vector3 direction, FACTION faction, bool godModeSpawn = false)
 	{
 		MDActor actor = null;
 		// The most recently pooled actor is reused before a new one is instantiated. The pool only

@@ -12,7 +12,7 @@ public class MDActorState : MonoBehaviour
     public Vector3 _position = Vector3.zero;
     public float _moveSpeed = 0;
     protected ACTOR_STATE _state = ACTOR_STATE.STAND;
-    protected ACTOR_STATE_EX _stateEX = ACTOR_STATE_EX.Normal;
+    protected ACTOR_STATE_EX _stateEX = ACTOR_STATE_EX.NONE;
     public float _stateTime = 0;
     public float armor = 0;
     public float armorHeroAttack = 0;

@@ -22,3 +22,7 @@ public partial class MDAwardManager : MonoBehaviour
         bool finished;
     }
 }
+
+public enum AWARD_ID
+{
+}

@@ -112,7 +112,7 @@ public class MDFXManager : MonoBehaviour
         CreateFX(info.type, info.position, info.direction, info.value, info.layer);
     }
 
-	public void ActiveFX(MDFX.FX_TYPE type, Vector3 position, int direction, string value, int layer )
+	public void ActiveFX(MDFX.FX_TYPE type, Vector3 position, int direction, string value = "", int layer = 0 )
     {
         ActiveFxInfo info = new ActiveFxInfo();
         info.type = type;

@@ -1501,7 +1501,7 @@ public class MDLevel : MonoBehaviour
         {
             MDActorUIItemSlot con = scene.SlotList[i];
 
-            if ((con.itemType != MDActorUIItemSlot.ItemType.None) && (min > con.buildCostMoney))
+            if ((con.itemType != ITEM_TYPE.None) && (min > con.buildCostMoney))
             {
                 min = con.buildCostMoney;
             }

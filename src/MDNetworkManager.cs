@@ -392,7 +392,7 @@ public class MDNetworkManager : Photon.MonoBehaviour
 		
 		if(newActor){
 			newActor.SetGrade(grade);
-			if(tuneType != TUNE_TYPE.NORMAL){
+			if(tuneType != TUNE_TYPE.None){
 				newActor.actorProperty.SetTune(tuneType);
 			}
 		}

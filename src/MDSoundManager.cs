@@ -116,7 +116,7 @@ public class MDSoundManager : MonoBehaviour
 		}
 	}
 
-	public	void	PlaySound(string name, bool loop, bool forcePlay = false, bool fading = false)
+	public	void	PlaySound(string name, bool loop = false, bool forcePlay = false, bool fading = false)
 	{
 		// Matches by clip name and plays only the first entry found; an unknown name does nothing.
 		for (int i = 0; i < soundInfos.Length; i ++)

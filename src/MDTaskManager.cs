@@ -107,7 +107,7 @@ public class MDTaskManager : MonoBehaviour {
 		
 	}
 
-	public void ShowTaskTip(TASK_ID id, Transform actor){
+	public void ShowTaskTip(TASK_ID id, Transform actor = null){
 	}
 	public void SettaskStarted(TASK_ID id, bool b){
 		Task task=(Task)_taskMap[id];

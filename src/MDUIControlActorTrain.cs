@@ -646,7 +646,7 @@ public class MDUIControlActorTrain : MDUIControl {
 			MDTuneManager tuneManager = MDHelper.GetTuneManager();
 
 			// A slot of type NONE acts as the detach button for the previewed unit.
-			if (info.type == TUNE_TYPE.NONE)
+			if (info.type == TUNE_TYPE.None)
 			{
 				tuneManager.DetachTune(_PreviewActor.actorProperty.actorType);
 				UpdateActorTuneInfo();
@@ -680,7 +680,7 @@ public class MDUIControlActorTrain : MDUIControl {
 		MDTuneManager tuneManager = MDHelper.GetTuneManager();
 		MDActorInfoManager.ActorInfo info = MDHelper.GetActorInfoManager().GetActorInfo(_previewActorType);
 
-		if (info != null && info.tuneType != TUNE_TYPE.NONE)
+		if (info != null && info.tuneType != TUNE_TYPE.None)
 		{
 			MDTuneManager.tagTuneInfo tuneInfo = tuneManager.GetTuneInfo(info.tuneType);
 

@@ -91,7 +91,7 @@ public class MDUIControlMenu : MDUIControl
   
   public void OnClickGameCenter()
   {
-    GameCenterManager cm = MDHelper.GetGameCenterManager();
+    MDGameCenter cm = MDHelper.GetGameCenterManager();
     cm.ShowAchivements();
     
     MDMTAHelper.MTATrackCustomEvent(MDMTAHelper.KEY_BUTTON_CLICK_GAMECENTER);
@@ -99,7 +99,7 @@ public class MDUIControlMenu : MDUIControl
   
   public void OnClickLeaderboard()
   {
-    GameCenterManager cm = MDHelper.GetGameCenterManager();
+    MDGameCenter cm = MDHelper.GetGameCenterManager();
     cm.ShowLeaderboard();
     
     MDMTAHelper.MTATrackCustomEvent(MDMTAHelper.KEY_BUTTON_CLICK_LEADERBOARD);

@@ -555,7 +555,7 @@ public class MDUIControlScene : MDUIControl
     /// A duration of 0 makes the tip permanent: it is saved as the restore text and given a
     /// duration of -1. An empty string hides the tip and clears the restore text.
     /// </summary>
-    public void ShowTipContent(string str, float duration)
+    public void ShowTipContent(string str, float duration = -1)
     {
         tipContentComfirm.gameObject.SetActive(false);
         tipObject.SetActive(false);

@@ -1,4 +1,3 @@
-using Actor_AI;
 using UnityEngine;
 /// <summary>
 /// Bonus-level overlay: shows money and remaining time, and a first-time tip on both buttons until
