@@ -29,19 +29,26 @@ public static class Program
             Console.WriteLine("> " + line.Trim());
             try
             {
-                if (!Run(w)) break;
+                Run(w);
             }
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message);
             }
             Console.WriteLine(Scenes.State());
+            if (Engine.quitRequested)      // the game called Application.Quit
+            {
+                // SaveAll names the progress file; list what it wrote.
+                Console.WriteLine("quit; saved: " + string.Join(", ", Directory.GetFiles(Engine.persistentDataPath, "*.dat")));
+                break;
+            }
         }
         return 0;
     }
 
-    // One command; false ends the program.
-    static bool Run(string[] w)
+    static float Num(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+
+    static void Run(string[] w)
     {
         switch (w[0])
         {
@@ -53,7 +60,7 @@ public static class Program
                 Engine.Step();
                 break;
             case "mouse":
-                Engine.SetMouseButton(0, w[1] == "down", new Vector3(float.Parse(w[2]), float.Parse(w[3]), 0f));
+                Engine.SetMouseButton(0, w[1] == "down", new Vector3(Num(w[2]), Num(w[3]), 0f));
                 Engine.Step();
                 break;
             case "click":
@@ -64,13 +71,10 @@ public static class Program
                 break;
             case "quit":
                 if (!Scenes.Quit()) Console.WriteLine("the game did not quit");
-                Console.WriteLine(Scenes.State());
-                Console.WriteLine("saved: " + File.Exists(Path.Combine(Engine.persistentDataPath, "MetalDefenceData.dat")));
-                return false;
+                break;
             default:
                 Console.WriteLine(Help);
                 break;
         }
-        return true;
     }
 }

@@ -44,7 +44,11 @@ public static class Scenes
     /// <summary>Resets the engine, registers, and loads the loader scene; frames then load the game scene.</summary>
     public static string Start(string dataPath = null, params Action[] content)
     {
-        Engine.Reset();
+        Engine.Reset();                                // a new run of the program: no library keeps state
+        PreviewLabs.PlayerPrefs.DeleteAll();
+        PhotonServerSettings.Reset();
+        com.selnolia.metaldefense.garrario.GarrarioHelper.Reset();
+        Umeng.Analytics.calls.Clear();
         Content.Clear();
         Content.AddRange(content);
         dataPath = Register(dataPath);
@@ -90,7 +94,7 @@ public static class Scenes
         Add("UI Root/UI Camera", typeof(Camera));
         Add("UI Root/HUD", typeof(HUDRoot));
         foreach (FieldInfo f in Serialized(typeof(MDUIManager)))
-            if (IsGame(f.FieldType) && !f.Name.StartsWith("_"))
+            if (IsGame(f.FieldType))
                 Add("UI Root/" + f.Name, f.FieldType).SetActive(false);
         ui.background = Add("UI Root/background");
         ui.tipContentObject = Add("UI Root/tipContentObject", typeof(MDAutoControl));
@@ -284,12 +288,16 @@ public static class Scenes
 
     /// <summary>The least content that the start, the level screen and a loaded save dereference: four chapters
     /// (MDLevelManager.CheckLoadUnlock reads [2] and [3]), the first open with one level, and the Tank_Plus actor
-    /// (MDUIControlUnlockTipWnd.ShowUnlockItem reads it).</summary>
+    /// (MDUIControlUnlockTipWnd.ShowUnlockItem reads it), and four prizes on the daily dial that the level screen
+    /// opens (MDUIControlDial.RollTreasure takes entry 3 first).</summary>
     public static void MinimalContent()
     {
         AddLevel(AddChapter("Chapter1"), "level1", 0);
         for (int i = 2; i <= 4; i++) AddChapter("Chapter" + i, true, 10 * i);
         AddActor(ACTOR_TYPE.Tank_Plus, ITEM_TYPE.Machine);
+        Prefab("Window_" + W.Dial).GetComponent<MDUIControlDial>().treasureInfos = new[] { 0, 1, 2, 3 }.Select(i =>
+            new MDUIControlDial.TreasureInfo { type = (MDUIControlDial.TREASURE_TYPE)i, count = 10 * (i + 1), wight = 1f,
+                euler = 90f * i, name = "", descFormat = "{0}", curve = new AnimationCurve() }).ToArray();
     }
 
     public static T[] Append<T>(T[] array, params T[] items) => (array ?? new T[0]).Concat(items).ToArray();
@@ -416,9 +424,10 @@ public static class Scenes
         return go;
     }
 
+    // public fields a scene can set; a leading underscore marks the code's own state (MDUIManager._uiControlTrain)
     static IEnumerable<FieldInfo> Serialized(Type t) =>
-        t.GetFields(BindingFlags.Public | BindingFlags.Instance)
-            .Where(f => !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType));
+        t.GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsInitOnly && !f.IsNotSerialized
+            && !f.Name.StartsWith("_") && !typeof(Delegate).IsAssignableFrom(f.FieldType));
 
     static bool IsGame(Type t) => t.Assembly == GameAssembly && typeof(Component).IsAssignableFrom(t);
 

@@ -15,7 +15,7 @@ public class HUDText : MonoBehaviour
 
 public class HUDRoot : MonoBehaviour
 {
-    public static GameObject go;
+    public static new GameObject go;   // hides the engine stand-in's internal Component.go
     void Awake() { go = gameObject; }
 }
 

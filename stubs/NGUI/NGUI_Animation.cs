@@ -14,9 +14,9 @@ public class ActiveAnimation : IgnoreTimeScale
     public OnFinished onFinished;
     public GameObject eventReceiver;      // gets callWhenFinished(this) when the clip ends
     public string callWhenFinished;
-    AnimationState mState;
-    float mSpeed = 1f;
-    bool mPlaying;
+    [NonSerialized] AnimationState mState;
+    [NonSerialized] float mSpeed = 1f;
+    [NonSerialized] bool mPlaying;
 
     public bool isPlaying { get { return mPlaying; } }
 

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class IgnoreTimeScale : MonoBehaviour
 {
-    float mRt, mLast;
-    bool mStarted;
+    [NonSerialized] float mRt, mLast;
+    [NonSerialized] bool mStarted;
     // Time.realtimeSinceStartup when the time was last taken.
     protected float realTime { get { return mRt; } }
     protected virtual void OnEnable() { mStarted = true; mRt = mLast = Time.realtimeSinceStartup; }
@@ -31,8 +31,8 @@ public abstract class UITweener : IgnoreTimeScale
     public GameObject eventReceiver;      // gets callWhenFinished(this) when a Once tween ends
     public string callWhenFinished;
     public OnFinished onFinished;
-    float mFactor, mDir = 1f, mStart;
-    bool mStarted;
+    [NonSerialized] float mFactor, mDir = 1f, mStart;
+    [NonSerialized] bool mStarted;
 
     public float tweenFactor { get { return mFactor; } }
     public AnimationOrTween.Direction direction { get { return mDir < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; } }
@@ -130,9 +130,9 @@ public class TweenScale : UITweener
 public class TweenTransform : UITweener
 {
     public Transform from, to;
-    bool mHave;
-    Vector3 mPos, mScale;
-    Quaternion mRot;
+    [NonSerialized] bool mHave;
+    [NonSerialized] Vector3 mPos, mScale;
+    [NonSerialized] Quaternion mRot;
     protected override void Apply(float f)
     {
         if (to == null) return;

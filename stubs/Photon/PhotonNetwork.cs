@@ -41,6 +41,7 @@ public static class PhotonNetwork
 	static List<Action> pending = new List<Action>();
 	static int session;                       // bumped by Disconnect/Reset so replies still on their way are dropped
 	static PhotonHandler handler;
+	static bool roomOpInFlight;               // a create/join request awaits the server's answer
 
 	public static bool connected { get { return offline || state == ConnectionState.Connected; } }
 	public static ConnectionState connectionState { get { return offline ? ConnectionState.Connected : state; } }
@@ -86,7 +87,7 @@ public static class PhotonNetwork
 	{
 		if (offline) { offline = false; currentRoom = null; local.id = -1; Broadcast("OnDisconnectedFromPhoton"); return; }
 		if (state == ConnectionState.Disconnected) return;
-		session++; pending.Clear();
+		session++; pending.Clear(); roomOpInFlight = false;
 		state = ConnectionState.Disconnected; currentRoom = null; local.id = -1;
 		Broadcast("OnDisconnectedFromPhoton");
 	}
@@ -95,6 +96,7 @@ public static class PhotonNetwork
 	static bool ReadyForRoomOp(string op)
 	{
 		if (currentRoom != null) { Debug.LogError(op + " failed: already in room " + currentRoom.name + "."); return false; }
+		if (roomOpInFlight) { Debug.LogError(op + " failed: another room operation is still in progress."); return false; }
 		if (!offline && state != ConnectionState.Connected) { Debug.LogError(op + " failed: client is not on the master server or not yet ready."); return false; }
 		return true;
 	}
@@ -104,22 +106,24 @@ public static class PhotonNetwork
 		if (!ReadyForRoomOp("CreateRoom")) return;
 		if (string.IsNullOrEmpty(roomName)) roomName = Guid.NewGuid().ToString();
 		var r = new Room(roomName, maxPlayers, customRoomProperties, local);
-		if (offline) Enter(r, true); else Post(() => Enter(r, true));
+		if (offline) Enter(r, true); else ToServer(() => Enter(r, true));
 	}
 
 	public static void JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
 	{
 		if (!ReadyForRoomOp("JoinRandomRoom")) return;
 		if (offline) Enter(new Room("offline room", expectedMaxPlayers, null, local), false);
-		else Post(() => Broadcast("OnPhotonRandomJoinFailed"));      // the server has no room to offer
+		else ToServer(() => Broadcast("OnPhotonRandomJoinFailed"));      // the server has no room to offer
 	}
 
 	public static void JoinRoom(string roomName)
 	{
 		if (!ReadyForRoomOp("JoinRoom")) return;
 		if (offline) Enter(new Room(roomName, 0, null, local), false);
-		else Post(() => Broadcast("OnPhotonJoinRoomFailed"));        // no such room on the server
+		else ToServer(() => Broadcast("OnPhotonJoinRoomFailed"));        // no such room on the server
 	}
+
+	static void ToServer(Action reply) { roomOpInFlight = true; Post(() => { roomOpInFlight = false; reply(); }); }
 
 	static void Enter(Room r, bool created)
 	{
@@ -212,7 +216,7 @@ public static class PhotonNetwork
 
 	internal static void ResetAll()
 	{
-		session++; pending.Clear(); offline = false; state = ConnectionState.Disconnected; currentRoom = null;
+		session++; pending.Clear(); roomOpInFlight = false; offline = false; state = ConnectionState.Disconnected; currentRoom = null;
 		local = new PhotonPlayer(-1, ""); protocol = ConnectionProtocol.Udp; PingCloudRegions.overriddenRegion = null;
 		if (handler != null) UnityEngine.Object.Destroy(handler.gameObject);
 		handler = null; PhotonView.ResetIds();

@@ -5,10 +5,11 @@ using UnityEngine;
 namespace SmoothMoves
 {
 	// A clip: name, length (seconds), loop, and the triggers it fires when the play head passes their time.
+	[System.Serializable]
 	public class AnimationClipSM
 	{
-		public class UserTrigger { public float time; public string tag; public string boneName; }
-		public class ColliderTrigger
+		[System.Serializable] public class UserTrigger { public float time; public string tag; public string boneName; }
+		[System.Serializable] public class ColliderTrigger
 		{
 			public float time; public ColliderTriggerEvent.TRIGGER_TYPE triggerType; public string boneName;
 			public Collider otherCollider; public Vector3 otherColliderClosestPointToBone;
@@ -60,8 +61,26 @@ namespace SmoothMoves
 			public Dictionary<string, AnimationStateSM> states = new Dictionary<string, AnimationStateSM>();
 			public UserTriggerDelegate user; public ColliderTriggerDelegate collider;
 		}
-		Runtime _rt;
-		Runtime RT { get { if (_rt == null || _rt.owner != this) _rt = new Runtime { owner = this }; return _rt; } }
+		[System.NonSerialized] Runtime _rt;
+		Runtime RT
+		{
+			get
+			{
+				if (_rt != null && _rt.owner == this) return _rt;
+				_rt = new Runtime { owner = this };
+				// give this object's Animation its own state for each clip (a copied Animation may share them)
+				if (clips.Count > 0) foreach (AnimationClipSM c in clips) AddUnityClip(c);
+				return _rt;
+			}
+		}
+		void Awake() { Runtime r = RT; }
+
+		void AddUnityClip(AnimationClipSM c)
+		{
+			Animation a = GetComponent<Animation>();
+			if (a == null) a = gameObject.AddComponent<Animation>();
+			a.AddClip(new AnimationClip(c.name, c.length), c.name);
+		}
 
 		/// <summary>Adds (or replaces) a clip and the Unity AnimationClip of that name on the object's Animation
 		/// (added if missing), so animation.GetClip(name) finds it. Returns the clip to add triggers to.</summary>
@@ -71,9 +90,7 @@ namespace SmoothMoves
 			RT.states.Remove(name);
 			AnimationClipSM clip = new AnimationClipSM { name = name, length = length, loop = loop };
 			clips.Add(clip);
-			Animation a = GetComponent<Animation>();
-			if (a == null) a = gameObject.AddComponent<Animation>();
-			a.AddClip(new AnimationClip(name, length), name);
+			AddUnityClip(clip);
 			return clip;
 		}
 

@@ -69,7 +69,7 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (Type t = type; t != null && !Msg.IsEngineBase(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized) list.Add(f);
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false)) list.Add(f);
             return fieldCache[type] = list.ToArray();
         }
 
@@ -120,7 +120,7 @@ namespace UnityEngine
 
         // a project or plug-in type marked [Serializable] that the serializer stores by value
         internal static bool IsSerializable(Type t) =>
-            (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Object).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum
+            t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum
             && !t.IsAbstract && !t.IsInterface && !t.IsGenericTypeDefinition && t.Assembly != typeof(object).Assembly
             && !(t.Namespace ?? "").StartsWith("System");
 

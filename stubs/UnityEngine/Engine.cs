@@ -33,7 +33,7 @@ namespace UnityEngine
             foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); comps.Clear(); pendingStart.Clear(); timedDestroys.Clear(); destroyQueue.Clear(); queued.Clear();
             asyncOps.Clear(); scenes.Clear(); resources.Clear();
-            Coroutines.Clear(); Time.Reset(); Input.Reset(); PlayerPrefs.ClearCache();
+            Coroutines.Clear(); Time.Reset(); Input.Reset(); PlayerPrefs.ClearCache(); BState.Reset();
             Screen.sleepTimeout = -2; Application.targetFrameRate = -1;
             quitRequested = false; deferDepth = 0; inStep = false;
         }
@@ -98,6 +98,7 @@ namespace UnityEngine
                 Input.BeginFrame();
                 RunStarts();
                 CallAll("FixedUpdate");
+                Physics.UpdateTriggers();     // OnTriggerEnter (helper B's physics)
                 CallAll("Update");
                 Coroutines.Tick();
                 CallAll("LateUpdate");
