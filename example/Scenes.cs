@@ -14,7 +14,7 @@ using W = MDUIManager.WINDOW_TYPE;
 /// callback, which runs inside the game scene's build, after the scene's objects exist and before references are
 /// filled and anything wakes.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public const string Loader = "Loader", Game = "Game";
     public static readonly Assembly GameAssembly = typeof(MDGameManager).Assembly;

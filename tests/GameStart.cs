@@ -1,0 +1,29 @@
+using System;
+using UnityEngine;
+
+/// <summary>Shared steps of the tests: the start to the menu and on to the level screen, through Scenes.</summary>
+public static class GameStart
+{
+    /// <summary>Starts the program with the least content plus the test's own, and runs to the menu.</summary>
+    public static MDGameManager ToMenu(string dataPath = null, params Action[] content)
+    {
+        Action[] all = new Action[content.Length + 1];
+        all[0] = Scenes.MinimalContent;
+        content.CopyTo(all, 1);
+        Scenes.Start(dataPath, all);
+        if (!Scenes.RunUntil(() => Scenes.GameManager != null && Scenes.GameManager.GameState == MDGameManager.GAME_STATE.menu))
+            throw new InvalidOperationException("the game did not reach the menu: " + Scenes.State());
+        return Scenes.GameManager;
+    }
+
+    /// <summary>As ToMenu, then a mouse press as the player would, to the level screen.</summary>
+    public static MDGameManager ToLevelScreen(string dataPath = null, params Action[] content)
+    {
+        MDGameManager gm = ToMenu(dataPath, content);
+        Engine.SetMouseButton(0, true, new Vector3(100, 100, 0));
+        Engine.Step();
+        Engine.SetMouseButton(0, false, new Vector3(100, 100, 0));
+        Engine.Step();
+        return gm;
+    }
+}
