@@ -112,7 +112,7 @@ public class MDTaskManager : MonoBehaviour {
 	public void SettaskStarted(TASK_ID id, bool b){
 		Task task=(Task)_taskMap[id];
 		if(task!=null){
-			task.started=true;
+			task.started=b;
 		}
 	}
 
@@ -176,6 +176,7 @@ public class MDTaskManager : MonoBehaviour {
 	}
 
 	public void Deserialize(XmlDocument xml,XmlNode node){
+		Init();
 		for(int i=0;i<node.ChildNodes.Count;i++){
 			XmlNode child=node.ChildNodes[i];
 			if(child.Name=="Task"){
