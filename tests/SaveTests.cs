@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -77,6 +76,7 @@ public class SaveTests
         gm.activityManager.ResetShowGiftTime();
 
         Assert.True(Scenes.Quit());
+        Assert.DoesNotContain("Hero_Profile", File.ReadAllText(Assert.Single(Directory.GetFiles(data, "*.dat"))));  // encrypted
         UnityEngine.PlayerPrefs.SetInt("grade", 1);    // only the save still says 7
         gm = GameStart.ToMenu(data, Progress);
 
