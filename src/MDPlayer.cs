@@ -306,7 +306,7 @@ public class MDPlayer : MonoBehaviour {
 			}
 			else
 			{
-				int cost = actorProperty.EvaluateUpgradeCost(info.level + 1);
+				int cost = actorProperty.EvaluateUpgradeCost(info.level);
 				if(cost <= money)
 				{					
 					Money -= cost;
