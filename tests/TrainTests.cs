@@ -9,7 +9,9 @@ public class TrainTests : IDisposable
 {
     public TrainTests() => Train.Errors.Clear();
     public void Dispose() => Assert.Empty(Train.Errors);     // no handler on the way threw
+
     const string SoldierButton = "UI Root/uiControlBase/Anchor-LeftBottom/Navigate/RadioRoot/Button - Soldier";
+    const string MachineButton = "UI Root/uiControlBase/Anchor-LeftBottom/Navigate/RadioRoot/Button - Machine";
     const string SkillButton = "UI Root/uiControlBase/Anchor-LeftBottom/Navigate/RadioRoot/Button - Skill";
 
     static MDUIControlMessageBox Message => MDHelper.GetUIManager().uiControlMessageBox;
@@ -210,26 +212,30 @@ public class TrainTests : IDisposable
     }
 
     [Fact]
-    public void TankButtonSwitchesBetweenTankAndTankPlusAndTheChoiceIsSaved()
+    public void MachineListTankOpensTheTankInUseWhoseButtonSwitchesTankAndTankPlusAndTheChoiceIsSaved()
     {
         Action content = () =>
         {
             Soldiers();
             Train.Actor(ACTOR_TYPE.Tank, ITEM_TYPE.Machine);
             Train.Actor(ACTOR_TYPE.Tank_Plus, ITEM_TYPE.Machine);
+            Train.ListButton("MachineList", "Tank", ITEM_TYPE.Machine).actorType = ACTOR_TYPE.Tank;
+            Scenes.Button(MachineButton, "OnMachineList", Scenes.Get<MDUIControlBase>().gameObject);
         };
         GameStart.ToLevelScreen(null, content);
         string data = Engine.persistentDataPath;
         MDActorInfoManager actors = MDHelper.GetActorInfoManager();
-        MDHelper.GetUIManager().ShowActorTrain(ACTOR_TYPE.Tank);
+        Assert.True(Scenes.Click(MachineButton));
+        Assert.True(Scenes.Click("UI Root/uiControlActorList/MachineList/Tank"));
         MDUIControlActorTrain window = Train.Window<MDUIControlActorTrain>();
         Assert.False(window.btnTank.activeSelf);             // Tank_Plus still locked
 
         Assert.True(actors.BuyTankPlus());                   // what the shop's TankPlus product does
-        MDHelper.GetUIManager().ShowActorTrain(actors.GetTankType());
+        Assert.True(Scenes.Click(MachineButton));
+        Assert.True(Scenes.Click("UI Root/uiControlActorList/MachineList/Tank"));
         UILabel label = window.btnTank.transform.Find("Animation/Label").GetComponent<UILabel>();
         Assert.True(window.btnTank.activeSelf);
-        Assert.Equal(MDHelper.LoadString("Use Tank"), label.text);
+        Assert.Equal(MDHelper.LoadString("Use Tank"), label.text);     // Tank_Plus shown
 
         Train.Press(window, "btnTank");
         Assert.False(actors.useTankPlus);
