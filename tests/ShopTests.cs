@@ -129,6 +129,36 @@ public class ShopTests
         return level;
     }
 
+    /// <summary>The lotto window: seven prizes (the first draw takes the 6th or 7th, both 30 diamonds) on three cards.</summary>
+    static void Lotto()
+    {
+        GameObject window = Scenes.Prefab("Window_" + W.Lotto);
+        var lotto = window.GetComponent<MDUIControlLotto>();
+        lotto.lottoItemInfos = Enumerable.Range(0, 7).Select(i => new MDUIControlLotto.LottoItemInfo {
+            type = i < 5 ? MDUIControlLotto.LOTTO_ITEM_TYPE.Coin : MDUIControlLotto.LOTTO_ITEM_TYPE.Diamond,
+            count = i < 5 ? 1000 * (i + 1) : 30, weight = 10 }).ToArray();
+        MDUILottoItem Card(string path)
+        {
+            var go = new GameObject(path.Split('/').Last());
+            Transform parent = window.transform;
+            foreach (string part in path.Split('/').Reverse().Skip(1).Reverse())
+                parent = parent.Find(part) ?? new GameObject(part) { transform = { parent = parent } }.transform;
+            go.transform.parent = parent;
+            var back = new GameObject("UISlicedSprite");
+            back.transform.parent = go.transform;
+            back.AddComponent<UISlicedSprite>();
+            back.AddComponent<TweenRotation>().enabled = false;
+            go.AddComponent<TweenPosition>().enabled = false;
+            var card = go.AddComponent<MDUILottoItem>();
+            Scenes.Placeholders(card);
+            return card;
+        }
+        lotto.lottoItemObjects = new[] { Card("Card1"), Card("Card2"), Card("Card3") };
+        lotto.lottoLightItem = Card("Light/LightItem");
+        lotto.lottoLight = Card("Light/Glow").gameObject.AddComponent<TweenAlpha>();
+        lotto.lottoLight.enabled = false;
+    }
+
     static IEnumerable<T> All<T>() where T : Component => Engine.AllGameObjects().Select(g => g.GetComponent<T>()).Where(c => c != null);
 
     static void Press(Component ui, string handler, GameObject sender = null)
@@ -196,6 +226,23 @@ public class ShopTests
         Assert.Equal(ACTOR_TYPE.Hero_Robot, MDHelper.GetHero().heroActor.actorProperty.actorType);
         Assert.True(Scenes.RunUntil(() => Window<MDUIControlSmallShop>(W.SmallBulletShop)?.gameObject.activeSelf == true, 60));
         Assert.True(Scenes.GameManager.IsPause());
+    }
+
+    [Fact]
+    public void ALevelWonWithLottoPointsAtTheirMaximumOpensTheLottoWhoseCardGivesItsPrize()
+    {
+        GameStart.ToLevelScreen(null, Products, Level, Lotto);
+        MDLevel level = MDHelper.GetLevelManager().arrLevelBig[0].levels[0];
+        level.starConditions = Enumerable.Range(1, 3).Select(i => new MDLevel.tagStarCondition { starCount = i }).ToArray();
+        Play();
+        int diamonds = Player.Diamonds;
+        MDUIControlLotto lotto = null;
+        Assert.True(Scenes.RunUntil(() => (lotto = Window<MDUIControlLotto>(W.Lotto)) != null && lotto.gameObject.activeSelf, 1200), Scenes.State());
+        Press(lotto, "OnLotto", lotto.lottoItemObjects[1].gameObject);
+        Press(lotto, "OnClose");
+        Assert.Equal(diamonds + 30, Player.Diamonds);
+        Assert.False(lotto.gameObject.activeSelf);
+        Assert.False(Player.CanShowLotto());
     }
 
     [Fact]
