@@ -43,7 +43,10 @@ public class ShopTests
         Scenes.Get<MDTuneManager>().lstTuneInfo = new[] { new MDTuneManager.tagTuneInfo {
             tuneType = TUNE_TYPE.Power1, tuneName = "Power1", maxCount = 2, diamondPrice = 50 } };
         Scenes.Get<MDStrategyManager>().stragegyList = Enum.GetValues(typeof(MDStrategy.Strategy_Type)).Cast<MDStrategy.Strategy_Type>()
-            .Select(t => new MDStrategyManager.StrategyInfo { strategyType = t, strategyName = t.ToString() }).ToList();
+            .Select(t => new MDStrategyManager.StrategyInfo { strategyType = t, strategyName = t.ToString(), description = "", spriteName = "" }).ToList();
+        MDUILifeControl life = Scenes.Add("UI Root/uiControlBase/lifeControl", typeof(MDUILifeControl)).GetComponent<MDUILifeControl>();
+        life.lifeSprite = Scenes.Add("UI Root/uiControlBase/lifeControl/lifeSprite", typeof(UISprite), typeof(TweenScale)).GetComponent<UISprite>();
+        life.lifeTimeLabel = Scenes.Add("UI Root/uiControlBase/lifeControl/Time/lifeTimeLabel", typeof(UILabel)).GetComponent<UILabel>();
     }
 
     /// <summary>The top-bar shop window: a diamond product and a rune product, each a product button.</summary>
@@ -105,6 +108,13 @@ public class ShopTests
         scene.StrategyObjects = new[] { fire.GetComponent<MDUIStrategyBtn>() };
         foreach (string p in new[] { "player", "debugPlayer" }) Scenes.Get<MDPlayer>(p).maxItemCount = 4;
         scene.labelScore = Scenes.Add("UI Root/uiControlScene/Score/labelScore", typeof(UILabel)).GetComponent<UILabel>();
+        Scenes.Add("UI Root/uiControlScene/bossAlarm", typeof(MDUIAlarm), typeof(TweenPosition));
+        Scenes.Add("UI Root/uiControlScene/tipContent", typeof(MDUITipContent), typeof(MDAutoControl));
+        Scenes.Add("UI Root/uiControlScene/readyControl", typeof(MDUIReadyControl)).GetComponent<MDUIReadyControl>().tweenGo =
+            Scenes.Add("UI Root/uiControlScene/readyControl/Go", typeof(TweenColor), typeof(UISlicedSprite)).GetComponent<TweenColor>();
+        GameObject aim = Scenes.Add("GameScene/HeroProp/aimLine", typeof(MeshRenderer));
+        aim.GetComponent<MeshRenderer>().material = new Material();
+        Scenes.Get<MDHeroProp>().aimLine = aim;
         Scenes.Get<MDStrategyItemManager>().strategyItemInfos = Enum.GetValues(typeof(MDStrategyItemManager.StrategyItemType))
             .Cast<MDStrategyItemManager.StrategyItemType>().Select(t => new MDStrategyItemManager.tagStrategyItemInfo {
                 type = t, grade = 1, value1Base = 10, value2Base = 100, DiamondBase = 10 }).ToArray();
@@ -115,10 +125,6 @@ public class ShopTests
     {
         MDGameManager gm = Scenes.GameManager;
         MDLevel level = MDHelper.GetLevelManager().arrLevelBig[0].levels[0];
-        foreach (MDUIAlarm alarm in All<MDUIAlarm>()) alarm.gameObject.AddComponent<TweenPosition>().enabled = false;
-        MDHelper.GetUIManager().uiControlScene.tipContent.gameObject.AddComponent<MDAutoControl>();
-        foreach (MDHeroProp prop in All<MDHeroProp>()) prop.aimLine.AddComponent<MeshRenderer>().material = new Material();
-        foreach (MDUIReadyControl ready in All<MDUIReadyControl>()) ready.tweenGo.gameObject.AddComponent<UISlicedSprite>();
         MDUIControlLevelInfo info = MDHelper.GetUIManager().uiControlLevel.uiControlLevelInfo;
         Player.SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Knift, true);
         info.SetLevel(level);
@@ -159,7 +165,24 @@ public class ShopTests
         lotto.lottoLight.enabled = false;
     }
 
-    static IEnumerable<T> All<T>() where T : Component => Engine.AllGameObjects().Select(g => g.GetComponent<T>()).Where(c => c != null);
+    /// <summary>The treasure window: one prize, 30 diamonds, and the chest parts its opening animates.</summary>
+    static void Treasure()
+    {
+        var t = Scenes.Prefab("Window_" + W.Treasure).GetComponent<MDUIControlTreasure>();
+        t.treasureInfos = new[] { new MDUIControlTreasure.TreasureInfo { type = MDUIControlTreasure.TREASURE_TYPE.Diamonds, wight = 1f,
+            name = "", descFormat = "{0}", curve = new AnimationCurve(new Keyframe(0f, 3f), new Keyframe(1f, 3f)) } };
+        GameObject Part(string name)
+        {
+            var go = new GameObject(name);
+            go.transform.parent = t.transform;
+            go.AddComponent<TweenAlpha>().enabled = go.AddComponent<TweenPosition>().enabled =
+                go.AddComponent<TweenScale>().enabled = go.AddComponent<TweenRotation>().enabled = false;
+            return go;
+        }
+        t.treasureClose = Part("treasureClose");
+        t.treasureLight = Part("treasureLight");
+        t.treasureSprite = Part("treasureSprite").AddComponent<UISprite>();
+    }
 
     static void Press(Component ui, string handler, GameObject sender = null)
     {
@@ -246,6 +269,221 @@ public class ShopTests
     }
 
     [Fact]
+    public void GiftFromTheTopBarIsBoughtThroughTheBillingAndGivesItsPackOnlyWhenPaid()
+    {
+        GameStart.ToLevelScreen(null, Products);
+        int diamonds = Player.Diamonds, money = Player.Money;
+        Press(MDHelper.GetUIManager().uiControlBase, "OnClickGift");
+        var gift = Window<MDUIControlGift>(W.Gift2);
+        Assert.True(gift.gameObject.activeSelf);
+        Press(gift, "OnBuy");
+        Assert.Equal(Soul("item_Gift2"), GarrarioHelper.lastBoughtId);
+        Assert.Equal(diamonds, Player.Diamonds);
+        Assert.False(PreviewLabs.PlayerPrefs.GetBool("guide_buy_gift"));
+
+        GarrarioHelper.AnswerPaid(Soul("item_Gift2"));
+        Assert.Equal(diamonds + 600, Player.Diamonds);
+        Assert.Equal(money + 150000, Player.Money);
+        Assert.Equal(10, Player.lifeMax);
+        Assert.Equal(10, Player.Lifes);
+        Assert.True(PreviewLabs.PlayerPrefs.GetBool("guide_buy_gift"));
+        Assert.False(gift.gameObject.activeSelf);
+        Assert.Equal(MDHelper.LoadString("Gift_Buy_Content"), Message);
+    }
+
+    [Fact]
+    public void LifeShopFromTheLifeBarSellsLivesForDiamondsAndRecoversThroughTheBilling()
+    {
+        GameStart.ToLevelScreen(null, Products);
+        Player.lifeMax = 5;
+        Player.Lifes = 2;
+        Player.Diamonds = 410;
+        Press(MDHelper.GetUIManager().uiControlBase.lifeControl, "OnClickAdd");
+        var shop = Window<MDUIControlLifeShop>(W.LifeShop);
+        Assert.True(shop.gameObject.activeSelf);
+        Assert.True(shop.buyObject.activeSelf);                 // Android: the store's recover button
+
+        Press(shop, "OnExchangeRecover");
+        Assert.Equal(Soul("item_Life_Restore"), GarrarioHelper.lastBoughtId);
+        Assert.Equal(2, Player.Lifes);
+        GarrarioHelper.AnswerPaid(Soul("item_Life_Restore"));
+        Assert.Equal(5, Player.Lifes);
+        Assert.False(shop.gameObject.activeSelf);
+
+        Assert.Equal(MDHelper.LoadString("Recover_Life_Succ"), Message);
+    }
+
+    [Fact]
+    public void LivesRefillOnTheirTimerUpToLifeMaxAndTheDiamondExchangeKeepsItsLimits()
+    {
+        GameStart.ToLevelScreen(null, Products);
+        Player.lifeMax = 3;
+        Player.lifesDuration = 1f;
+        Player.Lifes = 2;
+        Assert.True(Player.UseLife());
+        Assert.True(Player.UseLife());
+        Assert.Equal(0, Player.Lifes);
+        System.Threading.Thread.Sleep(3100);                    // the timer counts real seconds
+        Scenes.RunUntil(() => false, 120);
+        Assert.Equal(3, Player.Lifes);
+        Assert.Equal(1f, Player.GetLifePercent());              // full: the timer stops
+
+        Engine.platform = RuntimePlatform.WindowsPlayer;        // the exchange buttons show off Android
+        Press(MDHelper.GetUIManager().uiControlBase.lifeControl, "OnClickAdd");
+        var shop = Window<MDUIControlLifeShop>(W.LifeShop);
+        Assert.True(shop.exchangeObject.activeSelf);
+        Press(shop, "OnExchange1");                             // full
+        Assert.Equal(MDHelper.LoadString("Exchange_Life_Failed_Full"), Message);
+        Press(shop, "OnExchangeRecover");
+        Assert.Equal(MDHelper.LoadString("Recover_Life_Succ2"), Message);
+        Player.Lifes = 1;
+        Player.Diamonds = 4;
+        Press(shop, "OnExchange1");                             // short of diamonds: offers the shop
+        Assert.Equal(1, Player.Lifes);
+        Assert.True(MDHelper.GetUIManager().uiControlComfirmBox.gameObject.activeSelf);
+        Player.Diamonds = 405;
+        Press(shop, "OnExchange1");
+        Assert.Equal(2, Player.Lifes);
+        Assert.Equal(400, Player.Diamonds);
+        Press(shop, "OnExchangeInfinity");
+        Assert.Equal(-1, Player.Lifes);
+        Assert.Equal(0, Player.Diamonds);
+        Assert.Equal(MDHelper.LoadString("Exchange_Life_Succ"), Message);
+        Assert.True(Player.UseLife());
+        Assert.Equal(-1, Player.Lifes);
+        Assert.False(Player.BuyLife(1));
+    }
+
+    [Fact]
+    public void SkillShopSellsThreeChargesThroughTheBillingAndClosingResumes()
+    {
+        GameStart.ToLevelScreen(null, Products);
+        Scenes.GameManager.Pause();
+        MDHelper.GetUIManager().ShowStrategyShop(true, MDStrategy.Strategy_Type.Ice);
+        var skills = Window<MDUIControlBuyStrategy>(W.StrategyShop);
+        Assert.True(skills.gameObject.activeSelf);
+        Press(skills, "OnBuy");
+        Assert.Equal(Soul("item_Skill_Ice"), GarrarioHelper.lastBoughtId);
+        Assert.False(skills.gameObject.activeSelf);
+        Assert.False(Scenes.GameManager.IsPause());
+        MDStrategyManager.StrategyInfo ice = MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Ice);
+        Assert.Equal(0, ice.currentCount);
+        GarrarioHelper.AnswerPaid(Soul("item_Skill_Ice"));
+        Assert.Equal(3, ice.currentCount);
+    }
+
+    [Fact]
+    public void DailyDialOpensOnceADayFromTheLevelScreenGrantsItsPrizeAndTheDayIsSaved()
+    {
+        GameStart.ToLevelScreen();
+        string data = Engine.persistentDataPath;
+        var dial = Window<MDUIControlDial>(W.Dial);
+        Assert.True(dial.gameObject.activeSelf);
+        int diamonds = Player.Diamonds;
+        Press(dial, "OnStart");
+        Assert.True(Scenes.RunUntil(() => !dial.gameObject.activeSelf, 3000));
+        Assert.Equal(diamonds + dial.treasureInfos[3].count, Player.Diamonds);    // the first roll: entry 3
+        Assert.False(MDHelper.GetActivityManager().CanDoDailyAward());
+        Assert.True(Scenes.Quit());
+
+        GameStart.ToLevelScreen(data);
+        Assert.Equal(MDGameManager.GAME_STATE.level, Scenes.GameManager.GameState);
+        Assert.True(Window<MDUIControlDial>(W.Dial) == null || !Window<MDUIControlDial>(W.Dial).gameObject.activeSelf);
+        Assert.Equal(diamonds + 40, Player.Diamonds);
+    }
+
+    [Fact]
+    public void TreasureFromTheTopBarOpensItsChestAndGivesThePrizeOnClose()
+    {
+        GameStart.ToLevelScreen(null, Treasure);
+        int diamonds = Player.Diamonds;
+        Press(MDHelper.GetUIManager().uiControlBase, "OnClickTreasure");
+        var treasure = Window<MDUIControlTreasure>(W.Treasure);
+        Assert.True(treasure.gameObject.activeSelf);
+        Assert.False(MDHelper.GetActivityManager().CanDoDailyAward());
+        Assert.True(Scenes.RunUntil(() => treasure.returnButton.activeSelf, 300));
+        Press(treasure, "OnClose");
+        Assert.Equal(diamonds + 30, Player.Diamonds);
+        Assert.False(treasure.gameObject.activeSelf);
+    }
+
+    // ---------------------------------------------------------------- rules
+
+    [Fact]
+    public void RuneIsRefusedPastItsMaxCountOrWithoutTheDiamondsWithTheCodesMessage()
+    {
+        GameStart.ToLevelScreen(null, Products, ShopWindow);
+        Press(MDHelper.GetUIManager().uiControlBase, "OnDiamond");
+        var shop = Window<MDUIControlShop>(W.Shop);
+        MDTuneManager.tagTuneInfo rune = MDHelper.GetTuneManager().GetTuneInfo(TUNE_TYPE.Power1);
+        Player.Diamonds = 40;
+        Press(shop, "OnClickBuyProduct", shop.products[1].gameObject);
+        Assert.Equal(0, rune.gotCount);
+        Assert.Equal(MDHelper.LoadString("Upgrade_Need_Diamond_Tip"), Message);
+
+        rune.gotCount = rune.maxCount;
+        Player.Diamonds = 500;
+        Press(shop, "OnClickBuyProduct", shop.products[1].gameObject);
+        Assert.Equal(rune.maxCount, rune.gotCount);
+        Assert.Equal(500, Player.Diamonds);
+        Assert.Equal(MDHelper.LoadString(rune.tuneName) + MDHelper.LoadString("Buy_Rune_Overlap"), Message);
+        Assert.Null(GarrarioHelper.lastBoughtId);               // a rune never goes to the billing
+    }
+
+    [Fact]
+    public void LottoDrawsByWeightAfterTheFirstAndCollectAllGrantsEveryPrizeOnlyWhenPaid()
+    {
+        GameStart.ToLevelScreen(null, Products, Lotto);
+        PreviewLabs.PlayerPrefs.SetBool("Lotto_First_Rand", true);
+        MDUIControlLotto lotto = MDHelper.GetUIManager().uiControlLotto;
+        foreach (var prize in lotto.lottoItemInfos) prize.weight = prize.count == 3000 ? 10 : 0;
+        int closed = 0;
+        lotto.LottoEvent += b => closed++;
+        lotto.Show(true);
+        Engine.Step();
+        int money = Player.Money, diamonds = Player.Diamonds;
+        Press(lotto, "OnLotto", lotto.lottoItemObjects[0].gameObject);
+        Press(lotto, "OnClose");
+        Assert.Equal(money + 3000, Player.Money);
+        Assert.Equal(1, closed);
+
+        lotto.Show(true);
+        Press(lotto, "OnCollect");
+        Assert.Equal(Soul("item_Lotto"), GarrarioHelper.lastBoughtId);
+        Assert.Equal(money + 3000, Player.Money);
+        Assert.True(lotto.gameObject.activeSelf);
+        GarrarioHelper.AnswerPaid(Soul("item_Lotto"));
+        Assert.Equal(money + 3000 + 15000, Player.Money);
+        Assert.Equal(diamonds + 60, Player.Diamonds);
+        Assert.False(lotto.gameObject.activeSelf);
+        Assert.Equal(2, closed);
+    }
+
+    [Fact]
+    public void DialGivesSkillChargesUpToNineAndFallsBackToItsFirstPrizeForASkillAtTheCap()
+    {
+        GameStart.ToLevelScreen(null, Products, () => PreviewLabs.PlayerPrefs.SetBool("Dial_First_RollTreasure", true),
+            () => Scenes.Prefab("Window_" + W.Dial).GetComponent<MDUIControlDial>().treasureInfos = new[] {
+            new MDUIControlDial.TreasureInfo { type = MDUIControlDial.TREASURE_TYPE.Coins, name = "", descFormat = "{0}", curve = new AnimationCurve() },
+            new MDUIControlDial.TreasureInfo { type = MDUIControlDial.TREASURE_TYPE.StrategyFire, count = 5, wight = 1f, euler = 90f,
+                name = "", descFormat = "{0}", curve = new AnimationCurve() } });
+        MDStrategyManager.StrategyInfo fire = MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Fire);
+        fire.currentCount = 6;
+        var dial = Window<MDUIControlDial>(W.Dial);
+        Assert.Equal(MDUIControlDial.TREASURE_TYPE.StrategyFire, dial.RollTreasure().type);
+        Press(dial, "OnStart");
+        Assert.True(Scenes.RunUntil(() => !dial.gameObject.activeSelf, 3000));
+        Assert.Equal(9, fire.currentCount);
+
+        int money = Player.Money;
+        MDHelper.GetUIManager().ShowWindow(W.Dial, true);
+        Press(dial, "OnStart");
+        Assert.True(Scenes.RunUntil(() => !dial.gameObject.activeSelf, 3000));
+        Assert.Equal(9, fire.currentCount);
+        Assert.Equal(money + 5000, Player.Money);
+    }
+
+    [Fact]
     public void ShopFromTheTopBarSwitchesTabsSellsARuneForDiamondsAndAStoreProductOnlyWhenPaid()
     {
         GameStart.ToLevelScreen(null, Products, ShopWindow);
@@ -263,7 +501,10 @@ public class ShopTests
 
         Press(shop, "OnTabGeneral");
         Assert.True(shop.shopGeneral.activeSelf);
+        var told = new List<(string, bool)>();
+        Shop.onBuyEvent += (id, paid) => told.Add((id, paid));
         Press(shop, "OnClickBuyProduct", shop.products[0].gameObject);
+        Assert.Equal((Item("item_Diamond300"), false), told.Single());
         Assert.Equal(Soul("item_Diamond300"), GarrarioHelper.lastBoughtId);
         Assert.Equal(70, Player.Diamonds);
         GarrarioHelper.AnswerPaid(Soul("item_Diamond300"));

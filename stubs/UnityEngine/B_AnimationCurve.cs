@@ -9,10 +9,13 @@ namespace UnityEngine
         public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
-    /// <summary>Keys sorted by time; Evaluate interpolates linearly and clamps outside the first/last key.</summary>
+    /// <summary>Keys sorted by time; Evaluate interpolates linearly and clamps outside the first/last key.
+    /// Serialized by value, as in Unity, so Instantiate copies it.</summary>
+    [System.Serializable]
     public sealed class AnimationCurve
     {
         Keyframe[] _keys = new Keyframe[0];
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public Keyframe[] keys
         {
