@@ -10,9 +10,11 @@ namespace UnityEngine
     }
 
     /// <summary>Keys sorted by time; Evaluate interpolates linearly and clamps outside the first/last key.</summary>
+    [System.Serializable]
     public sealed class AnimationCurve
     {
         Keyframe[] _keys = new Keyframe[0];
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public Keyframe[] keys
         {
