@@ -1,5 +1,6 @@
 // The start's scenes: actor, hero and missile prefabs laid out as the game's prefabs are, built through the engine stand-in.
 using System;
+using System.Linq;
 using SmoothMoves;
 using UnityEngine;
 
@@ -13,22 +14,31 @@ using UnityEngine;
 public static partial class Scenes
 {
     /// <summary>An actor prefab registered as "Prefabs/prefabName" and listed by both actor info managers.
-    /// moneyBuildCost doubles as the kill's score; moneyReward is what a kill pays.</summary>
+    /// buildCost is what building one costs and the score its kill gives; the kill pays half of it.</summary>
     public static MDActor AddActorPrefab(ACTOR_TYPE type, ITEM_TYPE item, Type ai = null, float health = 100f,
-        float power = 10f, float speed = 4f, float attackDistance = 2f, int buildCost = 0, int reward = 0, string prefabName = null)
+        float power = 10f, float speed = 4f, float attackDistance = 2f, int buildCost = 0, string prefabName = null)
     {
         prefabName = prefabName ?? type.ToString();
+        MDActor actor = ActorObject(prefabName, type, item, ai, health, power, speed, attackDistance, buildCost);
+        AddPrefab(prefabName, actor.gameObject);
+        AddActor(type, item, prefabName);
+        return actor;
+    }
+
+    static MDActor ActorObject(string name, ACTOR_TYPE type, ITEM_TYPE item, Type ai, float health, float power, float speed,
+        float attackDistance, int buildCost)
+    {
         using (Engine.Defer())
         {
-            var go = new GameObject(prefabName);
+            var go = new GameObject(name);
             prefabs.Add(go);
             MDActor actor = (MDActor)Comp(go, typeof(MDActor));
             MDActorProperty p = actor.actorProperty = (MDActorProperty)Comp(go, typeof(MDActorProperty));
             actor.actorState = (MDActorState)Comp(go, typeof(MDActorState));
-            Comp(go, typeof(PhotonView));
             p.actorType = type; p.itemType = item; p.faction = FACTION.None;
             p.maxHealthBase = health; p.attackPowerBase = power; p.moveSpeedBase = speed; p.attackDistance = attackDistance;
-            p.attackRateBase = 1f; p.moneyBuildCost = buildCost; p.moneyReward = reward; p.maxEnergy = 100f;
+            p.attackRateBase = 1f; p.maxEnergy = 100f;
+            p.buildCostList = new[] { new MDActorProperty.tagMoneyGradeInfo { grade = 0, money = buildCost } };
             actor.bodyWidth = 0.5f;
             actor.corePosition = new Vector2(0f, 1f);
             actor.deadDuration = 1f;
@@ -49,10 +59,40 @@ public static partial class Scenes
                 actor.actorAI = (MDActorAI)Comp(go, ai);
                 actor.actorAI.attackDistance = attackDistance;
             }
-            AddPrefab(prefabName, go);
-            AddActor(type, item, prefabName);
             return actor;
         }
+    }
+
+    /// <summary>The god-mode buff the buff manager gives units built from a slot, for duration seconds
+    /// (hits leave their health as it is; their power doubles).</summary>
+    public static void AddGodModeBuff(float duration)
+    {
+        var buff = (MDBuffComponent)Comp(Add("GameManager/buffManager/GodMode"), typeof(MDBuffComponent));
+        buff.buffInfo = new MDBuff { buffType = MDBuff.BUFF_TYPE.GodMode, duration = duration };
+        Get<MDBuffManager>().godModeBuff = buff;
+    }
+
+    /// <summary>A skill of the hero (Fire, Ice, Thunder, Protecter...) listed by the strategy manager: its prefab
+    /// casts a sphere of damage (radius) round the hero at once. count charges are stored; without one it costs
+    /// costDiamond diamonds.</summary>
+    public static MDStrategyManager.StrategyInfo AddStrategy(MDStrategy.Strategy_Type type, int count, int costDiamond,
+        float power = 50f, float radius = 50f)
+    {
+        MDActor actor = ActorObject("Strategy_" + type, ACTOR_TYPE.None, ITEM_TYPE.Strategy, null, 1f, power, 0f, radius, 0);
+        MDSkill skill = AddSkill(actor, type.ToString(), 0.2f, MDDamage.DAMAGE_TYPE.sphere, (0.05f, "LineOne"));
+        skill.damageObject.radius = radius;
+        using (Engine.Defer())
+        {
+            MDStrategy strategy = (MDStrategy)Comp(actor.gameObject, typeof(MDStrategy));
+            strategy.strategyType = type;
+            strategy.targetType = MDStrategy.Strategy_TargetType.None;
+            strategy.skill = skill;
+        }
+        AddPrefab(actor.name, actor.gameObject);
+        var info = new MDStrategyManager.StrategyInfo { strategyType = type, strategyName = type.ToString(), prefab = actor.gameObject,
+            level = 1, levelMax = 1, cd = 1f, currentCount = count, costDiamond = costDiamond, powerBase = power, spriteName = "", description = "" };
+        foreach (MDStrategyManager m in held.OfType<MDStrategyManager>()) m.stragegyList.Add(info);
+        return info;
     }
 
     /// <summary>A skill of the actor: an MDSkill playing clip (length seconds) whose user triggers (time, tag)
@@ -75,7 +115,6 @@ public static partial class Scenes
             AnimationClipSM clip = actor.boneAnimation.AddClip(name, length);
             foreach (var (time, tag) in triggers) clip.AddUserTrigger(time, tag);
             actor.skills = Append(actor.skills, skill);
-            FillPending();
             return skill;
         }
     }
@@ -83,10 +122,10 @@ public static partial class Scenes
     /// <summary>The hero prefab (ACTOR_TYPE.Hero): an actor with MDHero, MDActorAvator and one weapon of the
     /// given type and name, whose heavy and rampage skill is a shot ("Shoot", firing the missile prefab
     /// missle at 0.05 s). The weapon manager gets the weapon's info (energy to full in energyTime seconds).</summary>
-    public static MDHero AddHeroPrefab(string missle, float health = 100f, float energyTime = 0.5f,
+    public static MDHero AddHeroPrefab(string missle, float health = 100f, float power = 30f, float energyTime = 0.5f,
         MDWeapon.WEAPON_TYPE weaponType = MDWeapon.WEAPON_TYPE.Gun, string weaponName = "Gun")
     {
-        MDActor actor = AddActorPrefab(ACTOR_TYPE.Hero, ITEM_TYPE.None, null, health, 1f, 0f, 30f);
+        MDActor actor = AddActorPrefab(ACTOR_TYPE.Hero, ITEM_TYPE.None, null, health, power, 0f, 30f);
         using (Engine.Defer())
         {
             GameObject go = actor.gameObject;
@@ -105,9 +144,8 @@ public static partial class Scenes
             weapon.standAnimation = weapon.reviveAnimation = weapon.freezeAnimation = "Stand";
             hero.weapons = new[] { weapon };
             hero.weapon = weapon;
-            FillPending();
             MDWeaponManager wm = Get<MDWeaponManager>();
-            wm.powerBase = 1f;
+            wm.powerBase = power;
             wm.weaponInfos = Append(wm.weaponInfos, new MDWeapon.tagWeaponInfo {
                 weaponType = weaponType, weaponName = weaponName, grade = 1, energyPercentHeavy = 1f, energyTime = energyTime,
                 cd = 0.1f, powerPercent1Base = 1f, victoryAnimation = "Victory", deadAnimation = "Dead", reviveAnimation = "Stand",
@@ -127,6 +165,7 @@ public static partial class Scenes
             MDMissle m = (MDMissle)Comp(go, typeof(MDMissle));
             m.missleName = name; m.speed = speed; m.hitBody = true;
             AddPrefab(name, go);
+            if (pending.Remove(m)) Fill(m, 0);
             m.subMissle = null;                            // no second missile (the fill gives every GameObject field one)
             return m;
         }

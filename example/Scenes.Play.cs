@@ -49,6 +49,10 @@ public static partial class Scenes
         GameObject aim = Find("GameScene/HeroProp").GetComponent<MDHeroProp>().aimLine;
         ((MeshRenderer)Comp(aim, typeof(MeshRenderer))).material = new Material();
 
+        MDCoinBonusFXManager coins = GameManager.coinBonusFXManager;   // the "+N" a kill shows
+        Comp(coins.coinBonusPrefab, typeof(MDUICoinBonus));
+        Comp(coins.coinBonusPrefab, typeof(MDAutoControl));
+
         // windows of the way out of a level: the unlock tip (scale-in, its actor's colour tween)
         MDUIControlUnlockTipWnd unlock = GameManager.uiManager.uiControlUnlockTipWnd;
         Comp(unlock.gameObject, typeof(TweenScale));

@@ -3,85 +3,111 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>The content a level needs, and the way in: level screen, level info OK, actor select, start.</summary>
 public static class Play
 {
     public static MDLevel level1, level2;
-    public static MDHero hero;
-    public static MDActor knift, enemy;
     public static readonly List<string> errors = new List<string>();
+    public const int KniftCost = 20, EnemyCost = 20, EnemyReward = 10;   // a kill pays half the build cost
 
-    /// <summary>Chapter1 holds level1 (index 0: one wave of enemy units at the given times) and level2.
-    /// The red unit Knift and the black unit BroadSword fight with "Point" hits; the hero shoots "Bullet".</summary>
+    /// <summary>Chapter1 holds level1 (index 0) and level2 (index 1, open), each one wave of BroadSword enemies
+    /// at the given times. The red Knift and the black BroadSword hit ("Point") every second; the hero's shot
+    /// ("Bullet") takes an enemy's 30 health at once. The player has 100 coins, 5 lives and 10 diamonds.</summary>
     public static void Content(float[] spawnTimes, float enemyPower = 10f, float heroHealth = 100f)
     {
         level1 = Scenes.Get<MDLevel>("level1");
-        MDLevelBig chapter = Scenes.Get<MDLevelBig>("Chapter1");
-        level2 = Scenes.AddLevel(chapter, "level2", 1);
+        level2 = Scenes.AddLevel(Scenes.Get<MDLevelBig>("Chapter1"), "level2", 1);
+        level2.Locked = false;
         foreach (MDLevel l in new[] { level1, level2 })
         {
             l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = 20f, levelAI =
                 spawnTimes.Select(t => new MDLevel.tagLevelAI { time = t, actorType = ACTOR_TYPE.BroadSword }).ToArray() } };
-            l.actorElements = new List<MDLevel.tagActorElement> { new MDLevel.tagActorElement { actorType = ACTOR_TYPE.BroadSword, grade = 0, showInPreview = false } };
+            l.actorElements = new List<MDLevel.tagActorElement> {
+                new MDLevel.tagActorElement { actorType = ACTOR_TYPE.BroadSword, showInPreview = false } };
             l.starConditions = new[] { 1, 2, 3 }.Select(s => new MDLevel.tagStarCondition { starCount = s, score = 10 * s, bonusCoin = 5 * s }).ToArray();
+        }
+        foreach (MDPlayer p in new[] { Scenes.Get<MDPlayer>("player"), Scenes.Get<MDPlayer>("debugPlayer") })
+        {
+            p.money = 100; p.lifes = 5; p.lifeMax = 5; p.lifesDuration = 3600f; p.diamonds = 10; p.maxItemCount = 4;
         }
 
         Scenes.AddMisslePrefab("Bullet");
-        hero = Scenes.AddHeroPrefab("Bullet", heroHealth);
-        knift = Scenes.AddActorPrefab(ACTOR_TYPE.Knift, ITEM_TYPE.Soldier, typeof(MDActorAI), 30f, 10f, 4f, 2f, 20, 0);
+        Scenes.AddHeroPrefab("Bullet", heroHealth);
+        MDActor knift = Scenes.AddActorPrefab(ACTOR_TYPE.Knift, ITEM_TYPE.Soldier, typeof(MDActorAI), 30f, 10f, 4f, 2f, KniftCost);
         Scenes.AddSkill(knift, "Attack", 0.5f, MDDamage.DAMAGE_TYPE.point, (0.25f, "Point"));
-        enemy = Scenes.AddActorPrefab(ACTOR_TYPE.BroadSword, ITEM_TYPE.Soldier, typeof(MDActorAI), 30f, enemyPower, 4f, 2f, 25, 15);
+        MDActor enemy = Scenes.AddActorPrefab(ACTOR_TYPE.BroadSword, ITEM_TYPE.Soldier, typeof(MDActorAI), 30f, enemyPower, 4f, 2f, EnemyCost);
         Scenes.AddSkill(enemy, "Attack", 0.5f, MDDamage.DAMAGE_TYPE.point, (0.25f, "Point"));
+        Scenes.AddGodModeBuff(1f);
 
-        var items = Scenes.Get<MDStrategyItemManager>();
-        items.strategyItemInfos = new[] {
+        Scenes.Get<MDStrategyItemManager>().strategyItemInfos = new[] {
             Item(MDStrategyItemManager.StrategyItemType.Town, 0f, heroHealth), Item(MDStrategyItemManager.StrategyItemType.Rampage, 5f, 0f),
             Item(MDStrategyItemManager.StrategyItemType.SoldierLimit, 5f, 0f), Item(MDStrategyItemManager.StrategyItemType.CoolDown, 1f, 0f),
             Item(MDStrategyItemManager.StrategyItemType.MoneyEarn, 1f, 0f) };
-        Scenes.Get<MDStrategyManager>().stragegyList = new List<MDStrategyManager.StrategyInfo> {
-            new MDStrategyManager.StrategyInfo { strategyType = MDStrategy.Strategy_Type.Fire, locked = true, strategyName = "", spriteName = "", description = "" } };
+        Scenes.AddStrategy(MDStrategy.Strategy_Type.Fire, 1, 5);
     }
 
-    static string Dbg() { var t = Scenes.GameManager.uiManager.uiControlScene.readyControl.transform; string r = ""; for (; t != null; t = t.parent) r += t.name + ":" + t.gameObject.activeSelf + " "; return r; }
     static MDStrategyItemManager.tagStrategyItemInfo Item(MDStrategyItemManager.StrategyItemType type, float v1, float v2) =>
         new MDStrategyItemManager.tagStrategyItemInfo { type = type, grade = 1, value1Base = v1, value2Base = v2, itemName = type.ToString() };
 
     /// <summary>From the start to the level playing: the level screen, the level's info window OK (level 0
-    /// costs no life), the actor select with Knift picked, and its start button.</summary>
-    public static MDGameManager ToGame(params Action[] content)
+    /// costs no life), the actor select with Knift picked, and its start.</summary>
+    public static MDGameManager ToGame(MDLevel level = null, params Action[] content)
     {
         errors.Clear();
-        Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s + (s.Contains("readyControl") ? Dbg() : "")); };
+        Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s); };
         MDGameManager gm = GameStart.ToLevelScreen(null, content);
         Scenes.PlayScene(2);
         MDUIControlLevelInfo info = gm.uiManager.uiControlLevel.uiControlLevelInfo;
-        info.SetLevel(level1);
+        info.SetLevel(level ?? level1);
         info.gameObject.SendMessage("OnOK");
-        Engine.Step();
+        Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120);
         Assert.True(gm.GameState == MDGameManager.GAME_STATE.actor_Select, string.Join("\n", errors));
         // the loadout the actor select keeps, and its start (MDUIControlActorSelect.DoStart)
         MDHelper.GetPlayer().SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Knift, true);
         errors.Clear();
         gm.GameState = MDGameManager.GAME_STATE.game;
         Engine.Step();
-        Assert.True(gm.GameState == MDGameManager.GAME_STATE.game, string.Join("\n", errors));
         return gm;
     }
+
+    public static List<MDActor> Units(FACTION f) => MDHelper.GetMyActorSpawner(f).GetActorList().Where(a => !a.IsHero()).ToList();
 }
 
 public class PlayTests
 {
-    readonly ITestOutputHelper output;
-    public PlayTests(ITestOutputHelper output) { this.output = output; }
-
     [Fact]
     public void PlayALevel()
     {
-        MDGameManager gm = Play.ToGame(() => Play.Content(new[] { 1f }));
-        Scenes.RunUntil(() => false, 600);
-        foreach (string e in Play.errors.Distinct().Take(10)) output.WriteLine(e);
+        MDGameManager gm = Play.ToGame(null, () => Play.Content(new[] { 1f, 6f }));
+        MDUIControlScene scene = gm.uiManager.uiControlScene;
+        Assert.Equal(100, Play.level1.GetCurrentMoney());
+
+        // the wave's first enemy spawns at its time; the hero aims while the shoot button and the touch are
+        // held, and shoots on release: the shot kills, the kill pays and scores, the hit counts as a combo
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        MDActor enemy = Play.Units(FACTION.BLACK)[0];
+        scene.gameObject.SendMessage("OnBtnShootPress");
+        Engine.SetMouseButton(0, true, new Vector3(900, 300, 0));
+        Engine.Run(40);
+        scene.gameObject.SendMessage("OnBtnShootRelease");
+        Engine.SetMouseButton(0, false, new Vector3(900, 300, 0));
+        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 120), string.Join("\n", Play.errors));
+        Assert.Equal(1, gm.hero.GetComboMax());
+        Assert.Equal(100 + Play.EnemyReward, Play.level1.GetCurrentMoney());
+        Assert.Equal(string.Format(MDHelper.LoadString("Score_Format"), Play.EnemyCost), scene.labelScore.text);
+
+        // a slot click builds a unit for the level's money; it walks out when the slot's cooldown is over,
+        // meets the second enemy and they fight until one dies
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Slot 0"));
+        Assert.Equal(100 + Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
+        Assert.True(Scenes.RunUntil(() => Play.Units(FACTION.RED).Count == 1, 120));
+        MDActor knift = Play.Units(FACTION.RED)[0];
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 2, 900));
+        enemy = Play.Units(FACTION.BLACK)[0];
+        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 900), string.Join("\n", Play.errors));
+        Assert.False(knift.IsDead());
+        Assert.Equal(100 + 2 * Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
         Assert.Empty(Play.errors);
     }
 }
