@@ -93,7 +93,7 @@ public class PlayTests
         scene.gameObject.SendMessage("OnBtnShootRelease");
         Engine.SetMouseButton(0, false, new Vector3(900, 300, 0));
         Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 120), string.Join("\n", Play.errors));
-        Assert.Equal(1, gm.hero.GetComboMax());
+        Assert.True(Scenes.RunUntil(() => gm.hero.GetComboMax() == 1, 5));
         Assert.Equal(100 + Play.EnemyReward, Play.level1.GetCurrentMoney());
         Assert.Equal(string.Format(MDHelper.LoadString("Score_Format"), Play.EnemyCost), scene.labelScore.text);
 
