@@ -53,10 +53,28 @@ public static partial class Scenes
         Comp(coins.coinBonusPrefab, typeof(MDUICoinBonus));
         Comp(coins.coinBonusPrefab, typeof(MDAutoControl));
 
+        // the level screen's level buttons (a level's stars, record and lock)
+        MDUIControlLevelSelect levels = GameManager.uiManager.uiControlLevel;
+        string small = "UI Root/" + levels.name + "/" + levels.LevelSmall.name + "/Level ";
+        for (int i = 0; i < 4; i++)
+        {
+            Button(small + i, "OnClickLevel", levels.gameObject);
+            levels.levelSelectObjects = Append(levels.levelSelectObjects, Add(small + i, typeof(MDLevelSelect)).GetComponent<MDLevelSelect>());
+            Add(small + i + "/Caption", typeof(UILabel)); Add(small + i + "/RecordScore", typeof(UILabel));
+            Add(small + i + "/Locked", typeof(UISlicedSprite)); Add(small + i + "/Background", typeof(UISlicedSprite));
+            Add(small + i + "/Stars", typeof(UISlicedSprite));
+        }
+
+        Comp(levels.uiControlLevelInfo.gameObject, typeof(MDAutoControl));
+
         // windows of the way out of a level: the unlock tip (scale-in, its actor's colour tween)
         MDUIControlUnlockTipWnd unlock = GameManager.uiManager.uiControlUnlockTipWnd;
         Comp(unlock.gameObject, typeof(TweenScale));
         Comp(unlock.actorUnock.actorSprite.gameObject, typeof(TweenColor));
+        // the result board: its frame tweens (UITweener is abstract, so the fill leaves them unset)
+        MDUIControlResultBoard board = GameManager.uiManager.uiControlResultBoard;
+        board.frameTweener = (UITweener)Comp(Child(board, "frameTweener"), typeof(TweenScale));
+        board.frameTweener2 = (UITweener)Comp(Child(board, "frameTweener2"), typeof(TweenScale));
         FillPending();
     }
 

@@ -58,9 +58,12 @@ public static class Play
         Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s); };
         MDGameManager gm = GameStart.ToLevelScreen(null, content);
         Scenes.PlayScene(2);
-        MDUIControlLevelInfo info = gm.uiManager.uiControlLevel.uiControlLevelInfo;
-        info.SetLevel(level ?? level1);
-        info.gameObject.SendMessage("OnOK");
+        level = level ?? level1;
+        MDHelper.GetLevelManager().SelectLevelBig(level.transform.parent.GetComponent<MDLevelBig>());   // its chapter's button
+        Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelSmall/Level " + level.levelIndex), Scenes.State());
+        GameObject info = gm.uiManager.uiControlLevel.uiControlLevelInfo.gameObject;
+        Assert.True(info.activeSelf, string.Join("\n", errors));
+        info.SendMessage("OnOK");
         Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120);
         Assert.True(gm.GameState == MDGameManager.GAME_STATE.actor_Select, string.Join("\n", errors));
         // the loadout the actor select keeps, and its start (MDUIControlActorSelect.DoStart)
@@ -69,6 +72,17 @@ public static class Play
         gm.GameState = MDGameManager.GAME_STATE.game;
         Engine.Step();
         return gm;
+    }
+
+    /// <summary>Shoots the nearest enemy as the player does: shoot button and touch held, then released.</summary>
+    public static void Shoot(MDGameManager gm, int holdFrames = 40)
+    {
+        GameObject scene = gm.uiManager.uiControlScene.gameObject;
+        scene.SendMessage("OnBtnShootPress");
+        Engine.SetMouseButton(0, true, new Vector3(900, 300, 0));
+        Engine.Run(holdFrames);
+        scene.SendMessage("OnBtnShootRelease");
+        Engine.SetMouseButton(0, false, new Vector3(900, 300, 0));
     }
 
     public static List<MDActor> Units(FACTION f) => MDHelper.GetMyActorSpawner(f).GetActorList().Where(a => !a.IsHero()).ToList();
@@ -87,11 +101,7 @@ public class PlayTests
         // held, and shoots on release: the shot kills, the kill pays and scores, the hit counts as a combo
         Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
         MDActor enemy = Play.Units(FACTION.BLACK)[0];
-        scene.gameObject.SendMessage("OnBtnShootPress");
-        Engine.SetMouseButton(0, true, new Vector3(900, 300, 0));
-        Engine.Run(40);
-        scene.gameObject.SendMessage("OnBtnShootRelease");
-        Engine.SetMouseButton(0, false, new Vector3(900, 300, 0));
+        Play.Shoot(gm);
         Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 120), string.Join("\n", Play.errors));
         Assert.True(Scenes.RunUntil(() => gm.hero.GetComboMax() == 1, 5));
         Assert.Equal(100 + Play.EnemyReward, Play.level1.GetCurrentMoney());
@@ -108,6 +118,41 @@ public class PlayTests
         Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 900), string.Join("\n", Play.errors));
         Assert.False(knift.IsDead());
         Assert.Equal(100 + 2 * Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void WinALevel()
+    {
+        // level1 was cleared before with one star; this time the hero shoots its one enemy
+        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 1f }); Play.level1.recordStars = 1; });
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        Play.Shoot(gm);
+
+        // the last wave cleared finishes the level; the result board shows after the unlock tips close
+        MDUIControlResultBoard board = gm.uiManager.uiControlResultBoard;
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", Play.errors));
+        GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
+        for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
+        Assert.True(board.gameObject.activeSelf, Scenes.State() + string.Join("\n", Play.errors));
+
+        // score 20 earns two stars (10/20/30) and their 10 coins; with the kill's 10 the award is 20
+        Assert.False(Play.level2.Locked);
+        Assert.Equal(2, Play.level1.recordStars);
+        Assert.Equal(20, Play.level1.recordScore);
+        Assert.Equal(20, Play.level1.recordCoins);
+        Assert.Equal(120, player.Money);
+        Assert.True(string.Format(MDHelper.LoadString("Best_Format"), 20) == board.labelBest.text, string.Join("\n", Play.errors));
+        Assert.True(board.starObjects.Length == 0 || board.starObjects[1].gameObject.activeSelf);
+        Assert.NotEmpty(System.IO.Directory.GetFiles(Engine.persistentDataPath, "*.dat"));
+
+        // next level spends a life and goes to the actor select of level2
+        int lives = player.Lifes;
+        board.gameObject.SendMessage("OnNextLevel");
+        Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
+        Assert.Equal(lives - 1, player.Lifes);
+        Assert.Same(Play.level2, gm.GetCurrentLevel());
         Assert.Empty(Play.errors);
     }
 }
