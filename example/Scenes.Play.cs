@@ -71,10 +71,12 @@ public static partial class Scenes
         MDUIControlUnlockTipWnd unlock = GameManager.uiManager.uiControlUnlockTipWnd;
         Comp(unlock.gameObject, typeof(TweenScale));
         Comp(unlock.actorUnock.actorSprite.gameObject, typeof(TweenColor));
-        // the result board: its frame tweens (UITweener is abstract, so the fill leaves them unset)
+        // the result board: its frame tweens and three stars (UITweener is abstract: the fill leaves them unset)
         MDUIControlResultBoard board = GameManager.uiManager.uiControlResultBoard;
         board.frameTweener = (UITweener)Comp(Child(board, "frameTweener"), typeof(TweenScale));
         board.frameTweener2 = (UITweener)Comp(Child(board, "frameTweener2"), typeof(TweenScale));
+        for (int i = 0; i < 3; i++)
+            board.starObjects = Append(board.starObjects, (UITweener)Comp(Child(board, "Star " + i), typeof(TweenScale)));
         FillPending();
     }
 

@@ -11,14 +11,14 @@ public static class Play
     public static readonly List<string> errors = new List<string>();
     public const int KniftCost = 20, EnemyCost = 20, EnemyReward = 10;   // a kill pays half the build cost
 
-    /// <summary>Chapter1 holds level1 (index 0) and level2 (index 1, open), each one wave of BroadSword enemies
+    /// <summary>Chapter1 holds level1 (index 0) and level2 (index 1, open unless told), each one wave of BroadSword enemies
     /// at the given times. The red Knift and the black BroadSword hit ("Point") every second; the hero's shot
     /// ("Bullet") takes an enemy's 30 health at once. The player has 100 coins, 5 lives and 10 diamonds.</summary>
-    public static void Content(float[] spawnTimes, float enemyPower = 10f, float heroHealth = 100f)
+    public static void Content(float[] spawnTimes, float enemyPower = 10f, float heroHealth = 100f, bool level2Open = true)
     {
         level1 = Scenes.Get<MDLevel>("level1");
         level2 = Scenes.AddLevel(Scenes.Get<MDLevelBig>("Chapter1"), "level2", 1);
-        level2.Locked = false;
+        level2.Locked = !level2Open;
         foreach (MDLevel l in new[] { level1, level2 })
         {
             l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = 20f, levelAI =
@@ -52,15 +52,15 @@ public static class Play
 
     /// <summary>From the start to the level playing: the level screen, the level's info window OK (level 0
     /// costs no life), the actor select with Knift picked, and its start.</summary>
-    public static MDGameManager ToGame(MDLevel level = null, params Action[] content)
+    public static MDGameManager ToGame(Func<MDLevel> level = null, params Action[] content)
     {
         errors.Clear();
         Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s); };
         MDGameManager gm = GameStart.ToLevelScreen(null, content);
         Scenes.PlayScene(2);
-        level = level ?? level1;
-        MDHelper.GetLevelManager().SelectLevelBig(level.transform.parent.GetComponent<MDLevelBig>());   // its chapter's button
-        Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelSmall/Level " + level.levelIndex), Scenes.State());
+        MDLevel l = level != null ? level() : level1;
+        MDHelper.GetLevelManager().SelectLevelBig(l.transform.parent.GetComponent<MDLevelBig>());   // its chapter's button
+        Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelSmall/Level " + l.levelIndex), Scenes.State());
         GameObject info = gm.uiManager.uiControlLevel.uiControlLevelInfo.gameObject;
         Assert.True(info.activeSelf, string.Join("\n", errors));
         info.SendMessage("OnOK");
@@ -125,7 +125,8 @@ public class PlayTests
     public void WinALevel()
     {
         // level1 was cleared before with one star; this time the hero shoots its one enemy
-        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 1f }); Play.level1.recordStars = 1; });
+        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 1f }, level2Open: false); Play.level1.recordStars = 1; });
+        Assert.True(Play.level2.Locked);
         MDPlayer player = MDHelper.GetPlayer();
         Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
         Play.Shoot(gm);
@@ -144,14 +145,43 @@ public class PlayTests
         Assert.Equal(20, Play.level1.recordCoins);
         Assert.Equal(120, player.Money);
         Assert.True(string.Format(MDHelper.LoadString("Best_Format"), 20) == board.labelBest.text, string.Join("\n", Play.errors));
-        Assert.True(board.starObjects.Length == 0 || board.starObjects[1].gameObject.activeSelf);
-        Assert.NotEmpty(System.IO.Directory.GetFiles(Engine.persistentDataPath, "*.dat"));
+        Assert.Equal(new[] { true, true, false }, board.starObjects.Select(t => t.gameObject.activeSelf));
 
         // next level spends a life and goes to the actor select of level2
         int lives = player.Lifes;
         board.gameObject.SendMessage("OnNextLevel");
         Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
         Assert.Equal(lives - 1, player.Lifes);
+        Assert.Same(Play.level2, gm.GetCurrentLevel());
+        Assert.Empty(Play.errors);
+
+        // the progress was saved with the result: the next start loads it
+        GameStart.ToMenu(Engine.persistentDataPath, () => Play.Content(new[] { 1f }, level2Open: false));
+        Assert.Equal(2, MDHelper.GetLevelManager().GetLevel("level1").recordStars);
+        Assert.False(MDHelper.GetLevelManager().GetLevel("level2").Locked);
+        Assert.Equal(120, MDHelper.GetPlayer().Money);
+    }
+
+    [Fact]
+    public void LoseALevel()
+    {
+        // level2 (best score 15 before) costs a life to enter; its strong first enemy beats the hero
+        MDGameManager gm = Play.ToGame(() => Play.level2, () => { Play.Content(new[] { 1f, 60f }, enemyPower: 60f); Play.level2.recordScore = 15; });
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.Equal(4, player.Lifes);
+        Assert.True(Scenes.RunUntil(() => Play.level2.GetLevelState() == MDLevel.LEVEL_STATE.Defeated, 900), string.Join("\n", Play.errors));
+
+        // the defeated board: best score and the share of the wave that came out (1 of 2)
+        MDUIControlDefeatedBoard board = gm.uiManager.uiControlDefeatedBoard;
+        Assert.True(board.gameObject.activeSelf);
+        Assert.Equal(string.Format(MDHelper.LoadString("Best_Format"), 15), board.labelBestScore.text);
+        Assert.Equal(string.Format(MDHelper.LoadString("Wave_Format"), 50), board.labelWave.text);
+
+        // again spends a life and goes back to the actor select of the same level
+        int lives = player.Lifes;
+        board.gameObject.SendMessage("OnAgain");
+        Assert.Equal(lives - 1, player.Lifes);
+        Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
         Assert.Same(Play.level2, gm.GetCurrentLevel());
         Assert.Empty(Play.errors);
     }
