@@ -67,10 +67,15 @@ public static partial class Scenes
 
         Comp(levels.uiControlLevelInfo.gameObject, typeof(MDAutoControl));
 
-        // windows of the way out of a level: the unlock tip (scale-in, its actor's colour tween)
+        // windows on the way out of a level: the unlock tip (scale-in, its actor's colour tween)
         MDUIControlUnlockTipWnd unlock = GameManager.uiManager.uiControlUnlockTipWnd;
         Comp(unlock.gameObject, typeof(TweenScale));
         Comp(unlock.actorUnock.actorSprite.gameObject, typeof(TweenColor));
+        // the lotto (its light sits in a box that the code hides; a prize card's background)
+        MDUIControlLotto lotto = GameManager.uiManager.uiControlLotto;
+        Boxed(lotto.lottoLight);
+        Comp(Child(lotto.lottoLightItem, "UISlicedSprite"), typeof(UISlicedSprite));
+
         // the result board: its frame tweens and three stars (UITweener is abstract: the fill leaves them unset)
         MDUIControlResultBoard board = GameManager.uiManager.uiControlResultBoard;
         board.frameTweener = (UITweener)Comp(Child(board, "frameTweener"), typeof(TweenScale));

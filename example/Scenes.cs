@@ -20,6 +20,7 @@ public static partial class Scenes
     public static readonly Assembly GameAssembly = typeof(MDGameManager).Assembly;
     public static readonly List<Action> Content = new List<Action>();
 
+    static readonly float BlackX = MDGameManager.blackSpawnPosition;  // the game's value before any run moved it
     static readonly List<Component> held = new List<Component>();     // what the scene holds by design
     static readonly List<Component> pending = new List<Component>();  // game components still to fill
     static readonly HashSet<GameObject> prefabs = new HashSet<GameObject>();
@@ -45,6 +46,7 @@ public static partial class Scenes
     public static string Start(string dataPath = null, params Action[] content)
     {
         Engine.Reset();                                // a new run of the program: no library keeps state
+        MDGameManager.blackSpawnPosition = BlackX;     // nor the game: InitSpawner moves it on from what it finds
         PreviewLabs.PlayerPrefs.DeleteAll();
         PhotonServerSettings.Reset();
         com.selnolia.metaldefense.garrario.GarrarioHelper.Reset();
@@ -78,7 +80,7 @@ public static partial class Scenes
                 Add(rootOf.TryGetValue(f.Name, out string r) ? r : "GameManager/" + f.Name, f.FieldType);
         foreach (MDActorInfoManager m in held.OfType<MDActorInfoManager>()) m.ActorInfoName = m.gameObject.name;
         Spawner("redActorSpawner", FACTION.RED, MDGameManager.redSpawnPosition, 1f);
-        Spawner("BlackActorSpawner", FACTION.BLACK, MDGameManager.blackSpawnPosition, -1f);
+        Spawner("BlackActorSpawner", FACTION.BLACK, BlackX, -1f);
         Spawner("BoxSpawner", FACTION.None, 0f, 0f);
 
         gm.gameSceneObject = Add("GameScene");

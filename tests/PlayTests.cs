@@ -85,6 +85,16 @@ public static class Play
         Engine.SetMouseButton(0, false, new Vector3(900, 300, 0));
     }
 
+    /// <summary>Both players' (the debug one too) coins and diamonds.</summary>
+    public static void Wallet(int money, int diamonds)
+    {
+        foreach (MDPlayer p in new[] { Scenes.Get<MDPlayer>("player"), Scenes.Get<MDPlayer>("debugPlayer") }) { p.money = money; p.diamonds = diamonds; }
+    }
+
+    public static MDUIControlSmallShop Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE type) =>
+        Engine.AllGameObjects().Select(g => g.GetComponent<MDUIControlSmallShop>())
+            .FirstOrDefault(c => c != null && c.gameObject.activeInHierarchy && c.shopType == type);
+
     public static List<MDActor> Units(FACTION f) => MDHelper.GetMyActorSpawner(f).GetActorList().Where(a => !a.IsHero()).ToList();
 }
 
@@ -184,5 +194,79 @@ public class PlayTests
         Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
         Assert.Same(Play.level2, gm.GetCurrentLevel());
         Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void SlotAndSkillButtonsSpendMoneyChargesThenDiamonds()
+    {
+        // 10 coins, too few for Knift (20): the slot pauses the game and opens the money shop
+        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 30f }); Play.Wallet(10, 5); });
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Slot 0"));
+        Assert.True(gm.IsPause());
+        MDUIControlSmallShop shop = Play.Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE.SmallMoneyShop);
+        Assert.NotNull(shop);
+        Assert.Equal(10, Play.level1.GetCurrentMoney());
+        shop.gameObject.SendMessage("OnClose");
+        Assert.False(gm.IsPause());
+
+        // Fire uses its one charge and casts; after its cooldown it costs 5 diamonds; then, with neither,
+        // the game pauses and the diamond shop opens
+        MDStrategyManager.StrategyInfo fire = MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Fire);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
+        Assert.Equal(0, fire.currentCount);
+        Assert.Equal(5, player.Diamonds);
+        Assert.Contains(Engine.AllGameObjects(), g => g.GetComponent<MDStrategy>() != null);
+        Engine.Run(70);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
+        Assert.Equal(0, player.Diamonds);
+        Engine.Run(70);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
+        Assert.True(gm.IsPause());
+        Assert.NotNull(Play.Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE.SmallDiamondShop));
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void AwardCapsTheMoneyTimesMoneyEarnAndAFirstStarClearOpensTheLotto()
+    {
+        // maxCoins 12: the award of 20 becomes 12 + 8/3 = 14, doubled by MoneyEarn 2 to 28
+        MDGameManager gm = Play.ToGame(null, () => {
+            Play.Content(new[] { 1f });
+            Play.level1.maxCoins = 12;
+            Scenes.Get<MDStrategyItemManager>().GetStrategyItemInfo(MDStrategyItemManager.StrategyItemType.MoneyEarn).value1Base = 2f;
+        });
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        Play.Shoot(gm);
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", Play.errors));
+        Assert.Equal(100 + 28, MDHelper.GetPlayer().Money);
+        Assert.Equal(28, Play.level1.recordCoins);
+
+        // a first clear with stars fills the lotto points: after the unlock tips the lotto opens, then the board
+        GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
+        for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
+        Assert.True(gm.uiManager.uiControlLotto.gameObject.activeSelf, Scenes.State() + string.Join("\n", Play.errors));
+        Assert.False(gm.uiManager.uiControlResultBoard.gameObject.activeSelf);
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void LosingLevel0AgainIsFreeAndReturnGoesToTheLevelScreen()
+    {
+        MDGameManager gm = Play.ToGame(null, () => Play.Content(new[] { 1f }, enemyPower: 60f));
+        MDPlayer player = MDHelper.GetPlayer();
+        MDUIControlDefeatedBoard board = gm.uiManager.uiControlDefeatedBoard;
+        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", Play.errors));
+        Assert.Equal(string.Format(MDHelper.LoadString("Wave_Format"), 100), board.labelWave.text);
+        board.gameObject.SendMessage("OnAgain");
+        Assert.Equal(5, player.Lifes);
+        Assert.Equal(MDGameManager.GAME_STATE.actor_Select, gm.GameState);
+
+        gm.GameState = MDGameManager.GAME_STATE.game;
+        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", Play.errors));
+        board.gameObject.SendMessage("OnReturnToLevel");
+        Assert.Equal(MDGameManager.GAME_STATE.level, gm.GameState);
+        Assert.True(gm.uiManager.uiControlLevel.gameObject.activeSelf);
+        Assert.Equal(5, player.Lifes);
     }
 }
