@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The play screen (MDUIControlScene) and its windows as the game's scene lays them out: the components its
 /// code takes from its own objects (tweens, auto-hide controls, follow targets), the unit slots with their
-/// "Icon", "Caption", "moneyIcon", "Tune/Icon2" and "Mask" children, and one skill button per strategy type
-/// with its "Lock" and "Sprite" children. Runs on the live scene, after the start, before the level is played.
+/// "Icon", "Caption", "moneyIcon", "Tune/Icon2" and "Mask" children, one skill button per strategy type with its
+/// "Lock" and "Sprite" children, the coin text a kill shows, the level screen's level buttons, and what the unlock
+/// tip, the lotto and the result board need. Runs on the live scene, after the start, before a level is played.
 /// </summary>
 public static partial class Scenes
 {
