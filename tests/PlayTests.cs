@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The content a level needs, and the way in: level screen, level info OK, actor select, start.</summary>
+public static class Play
+{
+    public static MDLevel level1, level2;
+    public static readonly List<string> errors = new List<string>();
+    public const int KniftCost = 20, EnemyCost = 20, EnemyReward = 10;   // a kill pays half the build cost
+
+    /// <summary>Chapter1 holds level1 (index 0) and level2 (index 1, open unless told), each one wave of BroadSword enemies
+    /// at the given times. The red Knift and the black BroadSword hit ("Point") every second; the hero's shot
+    /// ("Bullet") takes an enemy's 30 health at once. The player has 100 coins, 5 lives and 10 diamonds.</summary>
+    public static void Content(float[] spawnTimes, float enemyPower = 10f, float heroHealth = 100f, bool level2Open = true)
+    {
+        level1 = Scenes.Get<MDLevel>("level1");
+        level2 = Scenes.AddLevel(Scenes.Get<MDLevelBig>("Chapter1"), "level2", 1);
+        level2.Locked = !level2Open;
+        foreach (MDLevel l in new[] { level1, level2 })
+        {
+            l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = 20f, levelAI =
+                spawnTimes.Select(t => new MDLevel.tagLevelAI { time = t, actorType = ACTOR_TYPE.BroadSword }).ToArray() } };
+            l.actorElements = new List<MDLevel.tagActorElement> {
+                new MDLevel.tagActorElement { actorType = ACTOR_TYPE.BroadSword, showInPreview = false } };
+            l.starConditions = new[] { 1, 2, 3 }.Select(s => new MDLevel.tagStarCondition { starCount = s, score = 10 * s, bonusCoin = 5 * s }).ToArray();
+        }
+        foreach (MDPlayer p in new[] { Scenes.Get<MDPlayer>("player"), Scenes.Get<MDPlayer>("debugPlayer") })
+        {
+            p.money = 100; p.lifes = 5; p.lifeMax = 5; p.lifesDuration = 3600f; p.diamonds = 10; p.maxItemCount = 4;
+        }
+
+        Scenes.AddMisslePrefab("Bullet");
+        Scenes.AddHeroPrefab("Bullet", heroHealth);
+        MDActor knift = Scenes.AddActorPrefab(ACTOR_TYPE.Knift, ITEM_TYPE.Soldier, typeof(MDActorAI), 30f, 10f, 4f, 2f, KniftCost);
+        Scenes.AddSkill(knift, "Attack", 0.5f, MDDamage.DAMAGE_TYPE.point, (0.25f, "Point"));
+        MDActor enemy = Scenes.AddActorPrefab(ACTOR_TYPE.BroadSword, ITEM_TYPE.Soldier, typeof(MDActorAI), 30f, enemyPower, 4f, 2f, EnemyCost);
+        Scenes.AddSkill(enemy, "Attack", 0.5f, MDDamage.DAMAGE_TYPE.point, (0.25f, "Point"));
+        Scenes.AddGodModeBuff(1f);
+
+        Scenes.Get<MDStrategyItemManager>().strategyItemInfos = new[] {
+            Item(MDStrategyItemManager.StrategyItemType.Town, 0f, heroHealth), Item(MDStrategyItemManager.StrategyItemType.Rampage, 5f, 0f),
+            Item(MDStrategyItemManager.StrategyItemType.SoldierLimit, 5f, 0f), Item(MDStrategyItemManager.StrategyItemType.CoolDown, 1f, 0f),
+            Item(MDStrategyItemManager.StrategyItemType.MoneyEarn, 1f, 0f) };
+        Scenes.AddStrategy(MDStrategy.Strategy_Type.Fire, 1, 5);
+    }
+
+    static MDStrategyItemManager.tagStrategyItemInfo Item(MDStrategyItemManager.StrategyItemType type, float v1, float v2) =>
+        new MDStrategyItemManager.tagStrategyItemInfo { type = type, grade = 1, value1Base = v1, value2Base = v2, itemName = type.ToString() };
+
+    /// <summary>From the start to the level playing: the level screen, the level's info window OK (level 0
+    /// costs no life), the actor select with Knift picked, and its start.</summary>
+    public static MDGameManager ToGame(Func<MDLevel> level = null, params Action[] content)
+    {
+        errors.Clear();
+        Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s); };
+        MDGameManager gm = GameStart.ToLevelScreen(null, content);
+        Scenes.PlayScene(2);
+        MDLevel l = level != null ? level() : level1;
+        MDHelper.GetLevelManager().SelectLevelBig(l.transform.parent.GetComponent<MDLevelBig>());   // its chapter's button
+        Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelSmall/Level " + l.levelIndex), Scenes.State());
+        GameObject info = gm.uiManager.uiControlLevel.uiControlLevelInfo.gameObject;
+        Assert.True(info.activeSelf, string.Join("\n", errors));
+        info.SendMessage("OnOK");
+        Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120);
+        Assert.True(gm.GameState == MDGameManager.GAME_STATE.actor_Select, string.Join("\n", errors));
+        // the loadout the actor select keeps, and its start (MDUIControlActorSelect.DoStart)
+        MDHelper.GetPlayer().SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Knift, true);
+        errors.Clear();
+        gm.GameState = MDGameManager.GAME_STATE.game;
+        Engine.Step();
+        return gm;
+    }
+
+    /// <summary>Shoots the nearest enemy as the player does: shoot button and touch held, then released.</summary>
+    public static void Shoot(MDGameManager gm, int holdFrames = 40)
+    {
+        GameObject scene = gm.uiManager.uiControlScene.gameObject;
+        scene.SendMessage("OnBtnShootPress");
+        Engine.SetMouseButton(0, true, new Vector3(900, 300, 0));
+        Engine.Run(holdFrames);
+        scene.SendMessage("OnBtnShootRelease");
+        Engine.SetMouseButton(0, false, new Vector3(900, 300, 0));
+    }
+
+    /// <summary>Both players' (the debug one too) coins and diamonds.</summary>
+    public static void Wallet(int money, int diamonds)
+    {
+        foreach (MDPlayer p in new[] { Scenes.Get<MDPlayer>("player"), Scenes.Get<MDPlayer>("debugPlayer") }) { p.money = money; p.diamonds = diamonds; }
+    }
+
+    public static MDUIControlSmallShop Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE type) =>
+        Engine.AllGameObjects().Select(g => g.GetComponent<MDUIControlSmallShop>())
+            .FirstOrDefault(c => c != null && c.gameObject.activeInHierarchy && c.shopType == type);
+
+    public static List<MDActor> Units(FACTION f) => MDHelper.GetMyActorSpawner(f).GetActorList().Where(a => !a.IsHero()).ToList();
+}
+
+public class PlayTests
+{
+    [Fact]
+    public void PlayALevel()
+    {
+        MDGameManager gm = Play.ToGame(null, () => Play.Content(new[] { 1f, 6f }));
+        MDUIControlScene scene = gm.uiManager.uiControlScene;
+        Assert.Equal(100, Play.level1.GetCurrentMoney());
+
+        // the wave's first enemy spawns at its time; the hero aims while the shoot button and the touch are
+        // held, and shoots on release: the shot kills, the kill pays and scores, the hit counts as a combo
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        MDActor enemy = Play.Units(FACTION.BLACK)[0];
+        Play.Shoot(gm);
+        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 120), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => gm.hero.GetComboMax() == 1, 5));
+        Assert.Equal(100 + Play.EnemyReward, Play.level1.GetCurrentMoney());
+        Assert.Equal(string.Format(MDHelper.LoadString("Score_Format"), Play.EnemyCost), scene.labelScore.text);
+
+        // a slot click builds a unit for the level's money; it walks out when the slot's cooldown is over,
+        // meets the second enemy and they fight until one dies
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Slot 0"));
+        Assert.Equal(100 + Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
+        Assert.True(Scenes.RunUntil(() => Play.Units(FACTION.RED).Count == 1, 120));
+        MDActor knift = Play.Units(FACTION.RED)[0];
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 2, 900));
+        enemy = Play.Units(FACTION.BLACK)[0];
+        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 900), string.Join("\n", Play.errors));
+        Assert.False(knift.IsDead());
+        Assert.Equal(100 + 2 * Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void WinALevel()
+    {
+        // level1 was cleared before with one star; this time the hero shoots its one enemy
+        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 1f }, level2Open: false); Play.level1.recordStars = 1; });
+        Assert.True(Play.level2.Locked);
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        Play.Shoot(gm);
+
+        // the last wave cleared finishes the level; the result board shows after the unlock tips close
+        MDUIControlResultBoard board = gm.uiManager.uiControlResultBoard;
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", Play.errors));
+        GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
+        for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
+        Assert.True(board.gameObject.activeSelf, Scenes.State() + string.Join("\n", Play.errors));
+
+        // score 20 earns two stars (10/20/30) and their 10 coins; with the kill's 10 the award is 20
+        Assert.False(Play.level2.Locked);
+        Assert.Equal(2, Play.level1.recordStars);
+        Assert.Equal(20, Play.level1.recordScore);
+        Assert.Equal(20, Play.level1.recordCoins);
+        Assert.Equal(120, player.Money);
+        Assert.True(string.Format(MDHelper.LoadString("Best_Format"), 20) == board.labelBest.text, string.Join("\n", Play.errors));
+        Assert.Equal(new[] { true, true, false }, board.starObjects.Select(t => t.gameObject.activeSelf));
+
+        // next level spends a life and goes to the actor select of level2
+        int lives = player.Lifes;
+        board.gameObject.SendMessage("OnNextLevel");
+        Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
+        Assert.Equal(lives - 1, player.Lifes);
+        Assert.Same(Play.level2, gm.GetCurrentLevel());
+        Assert.Empty(Play.errors);
+
+        // the progress was saved with the result: the next start loads it
+        GameStart.ToMenu(Engine.persistentDataPath, () => Play.Content(new[] { 1f }, level2Open: false));
+        Assert.Equal(2, MDHelper.GetLevelManager().GetLevel("level1").recordStars);
+        Assert.False(MDHelper.GetLevelManager().GetLevel("level2").Locked);
+        Assert.Equal(120, MDHelper.GetPlayer().Money);
+    }
+
+    [Fact]
+    public void LoseALevel()
+    {
+        // level2 (best score 15 before) costs a life to enter; its strong first enemy beats the hero
+        MDGameManager gm = Play.ToGame(() => Play.level2, () => { Play.Content(new[] { 1f, 60f }, enemyPower: 60f); Play.level2.recordScore = 15; });
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.Equal(4, player.Lifes);
+        Assert.True(Scenes.RunUntil(() => Play.level2.GetLevelState() == MDLevel.LEVEL_STATE.Defeated, 900), string.Join("\n", Play.errors));
+
+        // the defeated board: best score and the share of the wave that came out (1 of 2)
+        MDUIControlDefeatedBoard board = gm.uiManager.uiControlDefeatedBoard;
+        Assert.True(board.gameObject.activeSelf);
+        Assert.Equal(string.Format(MDHelper.LoadString("Best_Format"), 15), board.labelBestScore.text);
+        Assert.Equal(string.Format(MDHelper.LoadString("Wave_Format"), 50), board.labelWave.text);
+
+        // again spends a life and goes back to the actor select of the same level
+        int lives = player.Lifes;
+        board.gameObject.SendMessage("OnAgain");
+        Assert.Equal(lives - 1, player.Lifes);
+        Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
+        Assert.Same(Play.level2, gm.GetCurrentLevel());
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void SlotAndSkillButtonsSpendMoneyChargesThenDiamonds()
+    {
+        // 10 coins, too few for Knift (20): the slot pauses the game and opens the money shop
+        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 30f }); Play.Wallet(10, 5); });
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Slot 0"));
+        Assert.True(gm.IsPause());
+        MDUIControlSmallShop shop = Play.Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE.SmallMoneyShop);
+        Assert.NotNull(shop);
+        Assert.Equal(10, Play.level1.GetCurrentMoney());
+        shop.gameObject.SendMessage("OnClose");
+        Assert.False(gm.IsPause());
+
+        // Fire uses its one charge and casts; after its cooldown it costs 5 diamonds; then, with neither,
+        // the game pauses and the diamond shop opens
+        MDStrategyManager.StrategyInfo fire = MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Fire);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
+        Assert.Equal(0, fire.currentCount);
+        Assert.Equal(5, player.Diamonds);
+        Assert.Contains(Engine.AllGameObjects(), g => g.GetComponent<MDStrategy>() != null);
+        Engine.Run(70);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
+        Assert.Equal(0, player.Diamonds);
+        Engine.Run(70);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
+        Assert.True(gm.IsPause());
+        Assert.NotNull(Play.Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE.SmallDiamondShop));
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void AwardCapsTheMoneyTimesMoneyEarnAndAFirstStarClearOpensTheLotto()
+    {
+        // maxCoins 12: the award of 20 becomes 12 + 8/3 = 14, doubled by MoneyEarn 2 to 28
+        MDGameManager gm = Play.ToGame(null, () => {
+            Play.Content(new[] { 1f });
+            Play.level1.maxCoins = 12;
+            Scenes.Get<MDStrategyItemManager>().GetStrategyItemInfo(MDStrategyItemManager.StrategyItemType.MoneyEarn).value1Base = 2f;
+        });
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        Play.Shoot(gm);
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", Play.errors));
+        Assert.Equal(100 + 28, MDHelper.GetPlayer().Money);
+        Assert.Equal(28, Play.level1.recordCoins);
+
+        // a first clear with stars fills the lotto points: after the unlock tips the lotto opens, then the board
+        GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
+        for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
+        Assert.True(gm.uiManager.uiControlLotto.gameObject.activeSelf, Scenes.State() + string.Join("\n", Play.errors));
+        Assert.False(gm.uiManager.uiControlResultBoard.gameObject.activeSelf);
+        Assert.Empty(Play.errors);
+    }
+
+    [Fact]
+    public void LosingLevel0AgainIsFreeAndReturnGoesToTheLevelScreen()
+    {
+        MDGameManager gm = Play.ToGame(null, () => Play.Content(new[] { 1f }, enemyPower: 60f));
+        MDPlayer player = MDHelper.GetPlayer();
+        MDUIControlDefeatedBoard board = gm.uiManager.uiControlDefeatedBoard;
+        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", Play.errors));
+        Assert.Equal(string.Format(MDHelper.LoadString("Wave_Format"), 100), board.labelWave.text);
+        board.gameObject.SendMessage("OnAgain");
+        Assert.Equal(5, player.Lifes);
+        Assert.Equal(MDGameManager.GAME_STATE.actor_Select, gm.GameState);
+
+        gm.GameState = MDGameManager.GAME_STATE.game;
+        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", Play.errors));
+        board.gameObject.SendMessage("OnReturnToLevel");
+        Assert.Equal(MDGameManager.GAME_STATE.level, gm.GameState);
+        Assert.True(gm.uiManager.uiControlLevel.gameObject.activeSelf);
+        Assert.Equal(5, player.Lifes);
+    }
+}
