@@ -209,6 +209,27 @@ public class LevelFlowTests : System.IDisposable
     }
 
     [Fact]
+    public void EscapeMidLevelPausesBehindTheQuitBoxAndNoResumesUnlessThePlayerHadPaused()
+    {
+        MDGameManager gm = ToGame();
+        Engine.SetKey(KeyCode.Escape, true); Engine.Step();
+        Engine.SetKey(KeyCode.Escape, false); Engine.Step();
+        Assert.True(Scenes.Find(Confirm).activeSelf);
+        Assert.True(gm.IsPause());
+        Assert.True(Scenes.Click(Confirm + "/Button - Close"));
+        Assert.False(gm.IsPause());
+        Assert.Equal(1f, Time.timeScale);
+
+        Scenes.Click(Play + "/Button - Pause");                 // a pause the player chose stays after "no"
+        Engine.SetKey(KeyCode.Escape, true); Engine.Step();
+        Engine.SetKey(KeyCode.Escape, false); Engine.Step();
+        Scenes.Click(Confirm + "/Button - Close");
+        Assert.True(gm.IsPause());
+        Assert.True(Scenes.Find(Pause).activeSelf);
+        Assert.False(Engine.quitRequested);
+    }
+
+    [Fact]
     public void TheAppPausedMidLevelSavesAndOpensThePauseScreen()
     {
         MDGameManager gm = ToGame();
