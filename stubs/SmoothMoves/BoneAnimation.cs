@@ -137,13 +137,6 @@ namespace SmoothMoves
 		public void RegisterUserTriggerDelegate(UserTriggerDelegate d) { RT.user += d; }
 		public void RegisterColliderTriggerDelegate(ColliderTriggerDelegate d) { RT.collider += d; }
 
-		/// <summary>For hosts/tests: a bone collider touched <paramref name="other"/>; goes to the collider delegates.</summary>
-		public void FireColliderTrigger(ColliderTriggerEvent.TRIGGER_TYPE type, Collider other, Vector3 closestPoint)
-		{
-			ColliderTriggerDelegate d = RT.collider;
-			if (d != null) d(new ColliderTriggerEvent { triggerType = type, otherCollider = other, otherColliderClosestPointToBone = closestPoint });
-		}
-
 		public Transform GetBoneTransform(string boneName) { return FindBone(transform, boneName); }
 		static Transform FindBone(Transform t, string boneName)
 		{

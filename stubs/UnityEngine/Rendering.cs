@@ -23,8 +23,6 @@ namespace UnityEngine
             if (index >= _positions.Length) Array.Resize(ref _positions, index + 1);
             _positions[index] = position;
         }
-        /// <summary>The position last set at index (zero if none).</summary>
-        public Vector3 GetPosition(int index) => index >= 0 && index < _positions.Length ? _positions[index] : Vector3.zero;
     }
 
     public class TrailRenderer : Renderer
@@ -37,8 +35,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
         public void SetTextureScale(string propertyName, Vector2 scale) => _scales[propertyName] = scale;
-        /// <summary>The scale last set for propertyName (one if none).</summary>
-        public Vector2 GetTextureScale(string propertyName) => _scales.TryGetValue(propertyName, out Vector2 s) ? s : Vector2.one;
     }
 
     public class Texture : Object { }

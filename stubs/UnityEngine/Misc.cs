@@ -20,9 +20,7 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        /// <summary>Number of Vibrate calls so far (tests may read or reset it).</summary>
-        public static int vibrateCount;
-        public static void Vibrate() => vibrateCount++;
+        public static void Vibrate() { }
     }
 
     public enum iPhoneGeneration { Unknown, iPhone4, iPhone4S, iPhone5, iPad2Gen, iPad3Gen, iPadMini1Gen }
@@ -49,9 +47,9 @@ namespace UnityEngine
     public enum Space { World = 0, Self = 1 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
-    /// <summary>Engine.Reset calls this: forgets touching colliders, zeroes the vibrate count, reseeds Random.</summary>
+    /// <summary>Engine.Reset calls this: forgets touching colliders, reseeds Random.</summary>
     internal static class BState
     {
-        internal static void Reset() { Physics.ResetTriggers(); Handheld.vibrateCount = 0; Random.seed = 12345; }
+        internal static void Reset() { Physics.ResetTriggers(); Random.seed = 12345; }
     }
 }

@@ -6,7 +6,7 @@ namespace UnityEngine
         static int _seed = 12345;
         static System.Random _rng = new System.Random(_seed);
         /// <summary>Reseeds the generator (tests use it to get repeatable draws).</summary>
-        public static int seed { get => _seed; set { _seed = value; _rng = new System.Random(value); } }
+        internal static int seed { get => _seed; set { _seed = value; _rng = new System.Random(value); } }
         /// <summary>In [0, 1].</summary>
         public static float value => (float)_rng.Next(0, 16777217) / 16777216f;
         /// <summary>min inclusive, max inclusive.</summary>
