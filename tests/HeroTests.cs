@@ -9,8 +9,8 @@ public class HeroTests : IDisposable
 {
     const string HeroButton = "UI Root/uiControlBase/Button - Hero";
 
-    public HeroTests() => Train.Errors.Clear();
-    public void Dispose() => Assert.Empty(Train.Errors);
+    public HeroTests() => GameStart.Errors.Clear();
+    public void Dispose() => Assert.Empty(GameStart.Errors);
 
     /// <summary>The two heroes' outfits (Default free, one locked for 20 diamonds each), the outfit item's
     /// buttons, the avatar window's hero tabs and the top bar's hero button.</summary>

@@ -7,9 +7,7 @@ using Xunit;
 public class LevelFlowTests : System.IDisposable
 {
     // Each job runs through without the game code throwing (the engine logs and swallows what it throws).
-    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
-    public LevelFlowTests() { Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s); }; }
-    public void Dispose() { Engine.log = System.Console.WriteLine; Assert.True(errors.Count == 0, string.Join("\n", errors)); }
+    public void Dispose() => Assert.True(GameStart.Errors.Count == 0, string.Join("\n", GameStart.Errors));
 
     const string Level = "UI Root/uiControlLevel", Info = Level + "/LevelInfo", Select = "UI Root/uiControlActorSelect",
         Play = "UI Root/uiControlScene", Pause = "UI Root/uiControlPause", Confirm = "UI Root/uiControlComfirmBox";

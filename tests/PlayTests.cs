@@ -8,7 +8,6 @@ using Xunit;
 public static class Play
 {
     public static MDLevel level1, level2;
-    public static readonly List<string> errors = new List<string>();
     public const int KniftCost = 20, EnemyCost = 20, EnemyReward = 10;   // a kill pays half the build cost
 
     /// <summary>Chapter1 holds level1 (index 0) and level2 (index 1, open unless told), each one wave of BroadSword enemies
@@ -54,21 +53,19 @@ public static class Play
     /// costs no life), the actor select with Knift picked, and its start.</summary>
     public static MDGameManager ToGame(Func<MDLevel> level = null, params Action[] content)
     {
-        errors.Clear();
-        Engine.log = s => { if (s.StartsWith("Error")) errors.Add(s); };
         MDGameManager gm = GameStart.ToLevelScreen(null, content);
         Scenes.PlayScene(2);
         MDLevel l = level != null ? level() : level1;
         MDHelper.GetLevelManager().SelectLevelBig(l.transform.parent.GetComponent<MDLevelBig>());   // its chapter's button
         Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelSmall/Level " + l.levelIndex), Scenes.State());
         GameObject info = gm.uiManager.uiControlLevel.uiControlLevelInfo.gameObject;
-        Assert.True(info.activeSelf, string.Join("\n", errors));
+        Assert.True(info.activeSelf, string.Join("\n", GameStart.Errors));
         info.SendMessage("OnOK");
         Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120);
-        Assert.True(gm.GameState == MDGameManager.GAME_STATE.actor_Select, string.Join("\n", errors));
+        Assert.True(gm.GameState == MDGameManager.GAME_STATE.actor_Select, string.Join("\n", GameStart.Errors));
         // the loadout the actor select keeps, and its start (MDUIControlActorSelect.DoStart)
         MDHelper.GetPlayer().SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Knift, true);
-        errors.Clear();
+        GameStart.Errors.Clear();
         gm.GameState = MDGameManager.GAME_STATE.game;
         Engine.Step();
         return gm;
@@ -112,7 +109,7 @@ public class PlayTests
         Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
         MDActor enemy = Play.Units(FACTION.BLACK)[0];
         Play.Shoot(gm);
-        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 120), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 120), string.Join("\n", GameStart.Errors));
         Assert.True(Scenes.RunUntil(() => gm.hero.GetComboMax() == 1, 5));
         Assert.Equal(100 + Play.EnemyReward, Play.level1.GetCurrentMoney());
         Assert.Equal(string.Format(MDHelper.LoadString("Score_Format"), Play.EnemyCost), scene.labelScore.text);
@@ -125,10 +122,10 @@ public class PlayTests
         MDActor knift = Play.Units(FACTION.RED)[0];
         Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 2, 900));
         enemy = Play.Units(FACTION.BLACK)[0];
-        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 900), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 900), string.Join("\n", GameStart.Errors));
         Assert.False(knift.IsDead());
         Assert.Equal(100 + 2 * Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
-        Assert.Empty(Play.errors);
+        Assert.Empty(GameStart.Errors);
     }
 
     [Fact]
@@ -143,10 +140,10 @@ public class PlayTests
 
         // the last wave cleared finishes the level; the result board shows after the unlock tips close
         MDUIControlResultBoard board = gm.uiManager.uiControlResultBoard;
-        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", GameStart.Errors));
         GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
         for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
-        Assert.True(board.gameObject.activeSelf, Scenes.State() + string.Join("\n", Play.errors));
+        Assert.True(board.gameObject.activeSelf, Scenes.State() + string.Join("\n", GameStart.Errors));
 
         // score 20 earns two stars (10/20/30) and their 10 coins; with the kill's 10 the award is 20
         Assert.False(Play.level2.Locked);
@@ -154,7 +151,7 @@ public class PlayTests
         Assert.Equal(20, Play.level1.recordScore);
         Assert.Equal(20, Play.level1.recordCoins);
         Assert.Equal(120, player.Money);
-        Assert.True(string.Format(MDHelper.LoadString("Best_Format"), 20) == board.labelBest.text, string.Join("\n", Play.errors));
+        Assert.True(string.Format(MDHelper.LoadString("Best_Format"), 20) == board.labelBest.text, string.Join("\n", GameStart.Errors));
         Assert.Equal(new[] { true, true, false }, board.starObjects.Select(t => t.gameObject.activeSelf));
 
         // next level spends a life and goes to the actor select of level2
@@ -163,7 +160,7 @@ public class PlayTests
         Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
         Assert.Equal(lives - 1, player.Lifes);
         Assert.Same(Play.level2, gm.GetCurrentLevel());
-        Assert.Empty(Play.errors);
+        Assert.Empty(GameStart.Errors);
 
         // the progress was saved with the result: the next start loads it
         GameStart.ToMenu(Engine.persistentDataPath, () => Play.Content(new[] { 1f }, level2Open: false));
@@ -179,7 +176,7 @@ public class PlayTests
         MDGameManager gm = Play.ToGame(() => Play.level2, () => { Play.Content(new[] { 1f, 60f }, enemyPower: 60f); Play.level2.recordScore = 15; });
         MDPlayer player = MDHelper.GetPlayer();
         Assert.Equal(4, player.Lifes);
-        Assert.True(Scenes.RunUntil(() => Play.level2.GetLevelState() == MDLevel.LEVEL_STATE.Defeated, 900), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => Play.level2.GetLevelState() == MDLevel.LEVEL_STATE.Defeated, 900), string.Join("\n", GameStart.Errors));
 
         // the defeated board: best score and the share of the wave that came out (1 of 2)
         MDUIControlDefeatedBoard board = gm.uiManager.uiControlDefeatedBoard;
@@ -193,7 +190,7 @@ public class PlayTests
         Assert.Equal(lives - 1, player.Lifes);
         Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
         Assert.Same(Play.level2, gm.GetCurrentLevel());
-        Assert.Empty(Play.errors);
+        Assert.Empty(GameStart.Errors);
     }
 
     [Fact]
@@ -224,7 +221,7 @@ public class PlayTests
         Assert.True(Scenes.Click("UI Root/uiControlScene/Strategy - Fire"));
         Assert.True(gm.IsPause());
         Assert.NotNull(Play.Shop(MDUIControlSmallShop.SMALL_SHOP_TYPE.SmallDiamondShop));
-        Assert.Empty(Play.errors);
+        Assert.Empty(GameStart.Errors);
     }
 
     [Fact]
@@ -238,16 +235,16 @@ public class PlayTests
         });
         Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
         Play.Shoot(gm);
-        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", GameStart.Errors));
         Assert.Equal(100 + 28, MDHelper.GetPlayer().Money);
         Assert.Equal(28, Play.level1.recordCoins);
 
         // a first clear with stars fills the lotto points: after the unlock tips the lotto opens, then the board
         GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
         for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
-        Assert.True(gm.uiManager.uiControlLotto.gameObject.activeSelf, Scenes.State() + string.Join("\n", Play.errors));
+        Assert.True(gm.uiManager.uiControlLotto.gameObject.activeSelf, Scenes.State() + string.Join("\n", GameStart.Errors));
         Assert.False(gm.uiManager.uiControlResultBoard.gameObject.activeSelf);
-        Assert.Empty(Play.errors);
+        Assert.Empty(GameStart.Errors);
     }
 
     [Fact]
@@ -256,14 +253,14 @@ public class PlayTests
         MDGameManager gm = Play.ToGame(null, () => Play.Content(new[] { 1f }, enemyPower: 60f));
         MDPlayer player = MDHelper.GetPlayer();
         MDUIControlDefeatedBoard board = gm.uiManager.uiControlDefeatedBoard;
-        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", GameStart.Errors));
         Assert.Equal(string.Format(MDHelper.LoadString("Wave_Format"), 100), board.labelWave.text);
         board.gameObject.SendMessage("OnAgain");
         Assert.Equal(5, player.Lifes);
         Assert.Equal(MDGameManager.GAME_STATE.actor_Select, gm.GameState);
 
         gm.GameState = MDGameManager.GAME_STATE.game;
-        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", Play.errors));
+        Assert.True(Scenes.RunUntil(() => board.gameObject.activeSelf, 900), string.Join("\n", GameStart.Errors));
         board.gameObject.SendMessage("OnReturnToLevel");
         Assert.Equal(MDGameManager.GAME_STATE.level, gm.GameState);
         Assert.True(gm.uiManager.uiControlLevel.gameObject.activeSelf);

@@ -7,8 +7,8 @@ using W = MDUIManager.WINDOW_TYPE;
 /// <summary>Train and upgrade (jobs row 13) and the unlock pop-ups (row 14).</summary>
 public class TrainTests : IDisposable
 {
-    public TrainTests() => Train.Errors.Clear();
-    public void Dispose() => Assert.Empty(Train.Errors);     // no handler on the way threw
+    public TrainTests() => GameStart.Errors.Clear();
+    public void Dispose() => Assert.Empty(GameStart.Errors);     // no handler on the way threw
 
     const string SoldierButton = "UI Root/uiControlBase/Anchor-LeftBottom/Navigate/RadioRoot/Button - Soldier";
     const string MachineButton = "UI Root/uiControlBase/Anchor-LeftBottom/Navigate/RadioRoot/Button - Machine";
@@ -300,14 +300,6 @@ public class TrainTests : IDisposable
 /// <summary>Content the train, hero and honor tests make through the builder, and presses on window buttons.</summary>
 static class Train
 {
-    /// <summary>Errors the engine logged (an exception in a message handler is logged, not thrown).</summary>
-    public static readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
-    static Train()
-    {
-        Action<string> log = Engine.log;
-        Engine.log = m => { if (m.StartsWith("Error")) Errors.Add(m); log(m); };
-    }
-
     static MDActorInfoManager[] Managers =>
         new[] { Scenes.Get<MDActorInfoManager>("actorInfoManager"), Scenes.Get<MDActorInfoManager>("debugActorInfoManager") };
 
