@@ -119,13 +119,14 @@ public static partial class Scenes
         }
     }
 
-    /// <summary>The hero prefab (ACTOR_TYPE.Hero): an actor with MDHero, MDActorAvator and one weapon of the
-    /// given type and name, whose heavy and rampage skill is a shot ("Shoot", firing the missile prefab
-    /// missle at 0.05 s). The weapon manager gets the weapon's info (energy to full in energyTime seconds).</summary>
+    /// <summary>The hero prefab (ACTOR_TYPE.Hero, or its robot form Hero_Robot): an actor with MDHero, MDActorAvator
+    /// and one weapon of the given type and name, whose heavy and rampage skill is a shot ("Shoot", firing the
+    /// missile prefab missle at 0.05 s). The weapon manager gets the weapon's info (energy to full in energyTime
+    /// seconds) unless it lists that weapon already; the hero prop gets the aim line the hero shows while aiming.</summary>
     public static MDHero AddHeroPrefab(string missle, float health = 100f, float power = 30f, float energyTime = 0.5f,
-        MDWeapon.WEAPON_TYPE weaponType = MDWeapon.WEAPON_TYPE.Gun, string weaponName = "Gun")
+        MDWeapon.WEAPON_TYPE weaponType = MDWeapon.WEAPON_TYPE.Gun, string weaponName = "Gun", ACTOR_TYPE type = ACTOR_TYPE.Hero)
     {
-        MDActor actor = AddActorPrefab(ACTOR_TYPE.Hero, ITEM_TYPE.None, null, health, power, 0f, 30f);
+        MDActor actor = AddActorPrefab(type, ITEM_TYPE.None, null, health, power, 0f, 30f);
         using (Engine.Defer())
         {
             GameObject go = actor.gameObject;
@@ -146,10 +147,14 @@ public static partial class Scenes
             hero.weapon = weapon;
             MDWeaponManager wm = Get<MDWeaponManager>();
             wm.powerBase = power;
-            wm.weaponInfos = Append(wm.weaponInfos, new MDWeapon.tagWeaponInfo {
-                weaponType = weaponType, weaponName = weaponName, grade = 1, energyPercentHeavy = 1f, energyTime = energyTime,
-                cd = 0.1f, powerPercent1Base = 1f, victoryAnimation = "Victory", deadAnimation = "Dead", reviveAnimation = "Stand",
-                upgradeInfo = new MDWeapon.tagWeaponUpgradeInfo[0], icon = "", description = "" });
+            if (wm.weaponInfos == null || !wm.weaponInfos.Any(i => i.weaponType == weaponType))
+                wm.weaponInfos = Append(wm.weaponInfos, new MDWeapon.tagWeaponInfo {
+                    weaponType = weaponType, weaponName = weaponName, grade = 1, energyPercentHeavy = 1f, energyTime = energyTime,
+                    cd = 0.1f, powerPercent1Base = 1f, victoryAnimation = "Victory", deadAnimation = "Dead", reviveAnimation = "Stand",
+                    upgradeInfo = new MDWeapon.tagWeaponUpgradeInfo[0], icon = "", description = "" });
+            GameObject aim = Add("GameScene/HeroProp/aimLine", typeof(MeshRenderer));
+            aim.GetComponent<MeshRenderer>().material = new Material();
+            Get<MDHeroProp>().aimLine = aim;
             return hero;
         }
     }

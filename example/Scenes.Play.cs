@@ -47,8 +47,6 @@ public static partial class Scenes
         Comp(s.freezeProgress.foreground.gameObject, typeof(UISprite));
         foreach (UILabel label in new[] { s.labelScore, s.labelBulletCount, s.labelBulletCount2, s.labelMyActorCount, s.labelMyActorCount2 })
             Boxed(label);             // the code shows and hides a label's box: label.transform.parent
-        GameObject aim = Find("GameScene/HeroProp").GetComponent<MDHeroProp>().aimLine;
-        ((MeshRenderer)Comp(aim, typeof(MeshRenderer))).material = new Material();
 
         MDCoinBonusFXManager coins = GameManager.coinBonusFXManager;   // the "+N" a kill shows
         Comp(coins.coinBonusPrefab, typeof(MDUICoinBonus));

@@ -327,50 +327,25 @@ public class LevelFlowTests : System.IDisposable
         Scenes.SelectButton(ITEM_TYPE.Waepon, weapon: MDWeapon.WEAPON_TYPE.Gun);
         gun2 = Scenes.SelectButton(ITEM_TYPE.Waepon, weapon: MDWeapon.WEAPON_TYPE.Gun2);
         ice = Scenes.SelectButton(ITEM_TYPE.Strategy, strategy: MDStrategy.Strategy_Type.Ice);
-        Scenes.Get<MDWeaponManager>().weaponInfos = new[] { MDWeapon.WEAPON_TYPE.Gun, MDWeapon.WEAPON_TYPE.Gun2 }.Select(w =>
-            new MDWeapon.tagWeaponInfo { weaponType = w, weaponName = w.ToString(), grade = 1, icon = "", description = "",
-                upgradeInfo = new MDWeapon.tagWeaponUpgradeInfo[0] }).ToArray();
+        Hero();
+        MDWeaponManager weapons = Scenes.Get<MDWeaponManager>();     // the hero's Gun is listed; Gun2 joins it
+        weapons.weaponInfos = Scenes.Append(weapons.weaponInfos, new MDWeapon.tagWeaponInfo { weaponType = MDWeapon.WEAPON_TYPE.Gun2,
+            weaponName = "Gun2", grade = 1, icon = "", description = "", upgradeInfo = new MDWeapon.tagWeaponUpgradeInfo[0] });
         Scenes.Get<MDStrategyManager>().stragegyList = new[] { MDStrategy.Strategy_Type.Fire, MDStrategy.Strategy_Type.Ice,
             MDStrategy.Strategy_Type.Thunder, MDStrategy.Strategy_Type.Protecter, MDStrategy.Strategy_Type.Wind,
             MDStrategy.Strategy_Type.ThunderDark }.Select(t => new MDStrategyManager.StrategyInfo {
                 strategyType = t, strategyName = t.ToString(), locked = t != MDStrategy.Strategy_Type.Ice,
                 level = t == MDStrategy.Strategy_Type.Ice ? 1 : 0, unlockStar = 999, spriteName = "", description = "" }).ToList();
-        Hero();
     };
 
-    /// <summary>The hero actor: its prefab (actor, hero, one gun with its two skills, the "Actor" and
-    /// "HeroPrivot" children), the town and rampage items that its Awake reads, and the aim line.</summary>
+    /// <summary>The hero actor: the builder's hero prefab (actor, hero, one gun with its info, the aim line) and its
+    /// missile, and the town and rampage items that its Awake reads.</summary>
     static void Hero()
     {
-        Scenes.AddActor(ACTOR_TYPE.Hero, ITEM_TYPE.None, "Hero");
-        GameObject hero = Scenes.AddPrefab("Hero", typeof(MDActor), typeof(MDActorProperty), typeof(MDActorState),
-            typeof(MDHero), typeof(MDActorAvator), typeof(SmoothMoves.BoneAnimation));
-        MDActor actor = hero.GetComponent<MDActor>();
-        MDHero h = hero.GetComponent<MDHero>();
-        actor.actorProperty = hero.GetComponent<MDActorProperty>();
-        actor.actorProperty.actorType = ACTOR_TYPE.Hero;
-        actor.actorState = hero.GetComponent<MDActorState>();
-        actor.boneAnimation = h.boneAnimation = hero.GetComponent<SmoothMoves.BoneAnimation>();
-        h.heroActor = actor;
-        new GameObject("Actor").transform.parent = hero.transform;
-        new GameObject("HeroPrivot").transform.parent = hero.transform;
-        MDWeapon gun = new GameObject("Gun").AddComponent<MDWeapon>();
-        gun.transform.parent = hero.transform;
-        gun.WeaponType = MDWeapon.WEAPON_TYPE.Gun;
-        gun.weaponName = "Gun";
-        gun.skillHeavy = hero.AddComponent<MDSkill>();
-        gun.skillHeavy.damageObject = hero.AddComponent<MDDamage>();
-        gun.skillRampage = hero.AddComponent<MDSkill>();
-        gun.skillRampage.damageObject = hero.AddComponent<MDDamage>();
-        h.weapons = new[] { gun };
-        h.weapon = gun;
-        Scenes.Placeholders(actor);
-        Scenes.Placeholders(h);
+        Scenes.AddMisslePrefab("Bullet");
+        Scenes.AddHeroPrefab("Bullet");
         Scenes.Get<MDStrategyItemManager>().strategyItemInfos = new[] { MDStrategyItemManager.StrategyItemType.Town,
             MDStrategyItemManager.StrategyItemType.Rampage, MDStrategyItemManager.StrategyItemType.SoldierLimit }
             .Select(t => new MDStrategyItemManager.tagStrategyItemInfo { type = t, grade = 1, value1Base = 10, value2Base = 100 }).ToArray();
-        GameObject aim = Scenes.Add("GameScene/HeroProp/aimLine", typeof(MeshRenderer));
-        aim.GetComponent<MeshRenderer>().material = new Material();
-        Scenes.Get<MDHeroProp>().aimLine = aim;
     }
 }

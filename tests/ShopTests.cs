@@ -73,26 +73,9 @@ public class ShopTests
     /// loadout with its build slot, and the fire-skill button.</summary>
     static void Level()
     {
-        foreach (ACTOR_TYPE type in new[] { ACTOR_TYPE.Hero, ACTOR_TYPE.Hero_Robot })
-        {
-            Scenes.AddActor(type, ITEM_TYPE.None, type.ToString());
-            GameObject hero = Scenes.AddPrefab(type.ToString(), typeof(MDActor), typeof(MDActorState), typeof(MDActorProperty), typeof(MDHero));
-            if (type == ACTOR_TYPE.Hero_Robot) hero.AddComponent<MDHeroRobotAI>();
-            MDActor actor = hero.GetComponent<MDActor>();
-            actor.actorProperty = hero.GetComponent<MDActorProperty>();
-            actor.actorProperty.actorType = type;
-            actor.actorState = hero.GetComponent<MDActorState>();
-            new GameObject("Actor").transform.parent = hero.transform;
-            var bones = new GameObject("Bones");
-            bones.transform.parent = hero.transform;
-            new GameObject("HeroPrivot").transform.parent = bones.transform;
-            MDHero h = hero.GetComponent<MDHero>();
-            h.heroActor = actor;
-            h.weapon = hero.AddComponent<MDWeapon>();
-            h.weapon.energyTime = 1f;
-            actor.boneAnimation = h.boneAnimation = bones.AddComponent<SmoothMoves.BoneAnimation>();
-        }
-        Scenes.Get<MDWeaponManager>().weaponInfos = new[] { new MDWeapon.tagWeaponInfo { weaponName = "" } };
+        Scenes.AddMisslePrefab("Bullet");
+        Scenes.AddHeroPrefab("Bullet", energyTime: 1f);
+        Scenes.AddHeroPrefab("Bullet", energyTime: 1f, type: ACTOR_TYPE.Hero_Robot).gameObject.AddComponent<MDHeroRobotAI>();
         Scenes.AddActor(ACTOR_TYPE.Knift, ITEM_TYPE.Soldier, "Knift");
         Scenes.AddPrefab("Knift", typeof(MDActorProperty)).GetComponent<MDActorProperty>().buildCostList =
             new[] { new MDActorProperty.tagMoneyGradeInfo { grade = 0, money = 100 } };
@@ -112,9 +95,6 @@ public class ShopTests
         Scenes.Add("UI Root/uiControlScene/tipContent", typeof(MDUITipContent), typeof(MDAutoControl));
         Scenes.Add("UI Root/uiControlScene/readyControl", typeof(MDUIReadyControl)).GetComponent<MDUIReadyControl>().tweenGo =
             Scenes.Add("UI Root/uiControlScene/readyControl/Go", typeof(TweenColor), typeof(UISlicedSprite)).GetComponent<TweenColor>();
-        GameObject aim = Scenes.Add("GameScene/HeroProp/aimLine", typeof(MeshRenderer));
-        aim.GetComponent<MeshRenderer>().material = new Material();
-        Scenes.Get<MDHeroProp>().aimLine = aim;
         Scenes.Get<MDStrategyItemManager>().strategyItemInfos = Enum.GetValues(typeof(MDStrategyItemManager.StrategyItemType))
             .Cast<MDStrategyItemManager.StrategyItemType>().Select(t => new MDStrategyItemManager.tagStrategyItemInfo {
                 type = t, grade = 1, value1Base = 10, value2Base = 100, DiamondBase = 10 }).ToArray();
