@@ -66,9 +66,8 @@ public static partial class Scenes
 
         Comp(levels.uiControlLevelInfo.gameObject, typeof(MDAutoControl));
 
-        // windows on the way out of a level: the unlock tip (scale-in, its actor's colour tween)
+        // windows on the way out of a level: the unlock tip (its actor's colour tween)
         MDUIControlUnlockTipWnd unlock = GameManager.uiManager.uiControlUnlockTipWnd;
-        Comp(unlock.gameObject, typeof(TweenScale));
         Comp(unlock.actorUnock.actorSprite.gameObject, typeof(TweenColor));
         // the lotto (its light sits in a box that the code hides; a prize card's background)
         MDUIControlLotto lotto = GameManager.uiManager.uiControlLotto;

@@ -102,18 +102,20 @@ public static partial class Scenes
         ui.tipContentObject = Add("UI Root/tipContentObject", typeof(MDAutoControl));
         Add("UI Root/tipContentObject/UILabel", typeof(UILabel));
         ui.tipContentObject.SetActive(false);
+        foreach (string window in new[] { "uiControlComfirmBox", "uiControlMessageBox", "uiControlUnlockTipWnd" })
+            Comp(Add("UI Root/" + window), typeof(TweenScale));         // the scale-in that Show plays
         foreach (string box in new[] { "uiControlComfirmBox", "uiControlMessageBox" })
         {
-            Comp(Add("UI Root/" + box), typeof(TweenScale));
             Button("UI Root/" + box + "/Button - OK", "OnOK", null);
             Button("UI Root/" + box + "/Button - Close", "OnClose", null);
         }
 
-        // Windows, in WINDOW_TYPE order, and the prefabs named by MDUIManager's prefab fields.
+        // Windows, in WINDOW_TYPE order, each with the scale-in its Show plays, and the prefabs named by
+        // MDUIManager's prefab fields.
         ui.windowsInfos = Enum.GetValues(typeof(W)).Cast<W>().OrderBy(w => (int)w).Select(w =>
             new MDUIManager.tagWindowInfo { windowType = w, prefabUIControl = "Window_" + w }).ToArray();
         foreach (MDUIManager.tagWindowInfo info in ui.windowsInfos)
-            AddPrefab(info.prefabUIControl, WindowClass[info.windowType]);
+            AddPrefab(info.prefabUIControl, WindowClass[info.windowType], typeof(TweenScale));
         foreach (var p in PrefabField)
         {
             string name = p.Key.Replace("Prefab", "").Replace("prefab", "");

@@ -85,7 +85,7 @@ public class HeroTests : IDisposable
     [Fact]
     public void LockedOutfitIsOnlyPreviewedAndWithoutDiamondsTheBuyOffersTheShop()
     {
-        GameStart.ToLevelScreen(null, Heroes, () => Train.Wallet(0, 10), () => Train.WindowButtons(W.Shop));
+        GameStart.ToLevelScreen(null, Heroes, () => Train.Wallet(0, 10));
         Assert.True(Scenes.Click(HeroButton));
         MDUIControlAvator window = Train.Window<MDUIControlAvator>();
         MDAvatorSelectInfo red = Item(window, "Red");

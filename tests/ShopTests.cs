@@ -53,7 +53,6 @@ public class ShopTests
     static void ShopWindow()
     {
         GameObject window = Scenes.Prefab("Window_" + W.Shop);
-        window.AddComponent<TweenScale>().enabled = false;
         var shop = window.GetComponent<MDUIControlShop>();
         shop.shopGeneral = new GameObject("shopGeneral");
         shop.shopGeneral.transform.parent = window.transform;

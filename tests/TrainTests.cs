@@ -54,7 +54,7 @@ public class TrainTests : IDisposable
     [Fact]
     public void UpgradeIsRefusedBelowTheStarsAtTheCapAndWithoutCoinsOrDiamonds()
     {
-        GameStart.ToLevelScreen(null, Soldiers, () => Train.Wallet(0, 0), () => Train.WindowButtons(W.Shop));
+        GameStart.ToLevelScreen(null, Soldiers, () => Train.Wallet(0, 0));
         MDHelper.GetUIManager().ShowActorTrain(ACTOR_TYPE.Knift);
         MDUIControlActorTrain window = Train.Window<MDUIControlActorTrain>();
         MDActorInfoManager.ActorInfo knift = Info(ACTOR_TYPE.Knift);
@@ -263,7 +263,6 @@ public class TrainTests : IDisposable
             MDTuneManager runes = Scenes.Get<MDTuneManager>();
             runes.lstTuneInfo = new[] { Train.Rune(TUNE_TYPE.Power1, 0) };
             runes.lstTuneAwardInfo = new[] { new MDTuneManager.tagTuneAwardInfo { awardId = "level1 rune", tuneType = TUNE_TYPE.Power1, unlockByLevelName = "level1" } };
-            Scenes.Add("UI Root/uiControlUnlockTipWnd", typeof(TweenScale));
             Scenes.Button("UI Root/uiControlUnlockTipWnd/Button - Close", "OnCloseUnlockItem", null);
         };
         GameStart.ToLevelScreen(null, content);
@@ -394,12 +393,11 @@ static class Train
         player.diamonds = diamonds;
     }
 
-    /// <summary>The window prefab's art that its code reads: the opening tween, and buttons ("btn" + the
-    /// function without "On") that each send their function to the window.</summary>
+    /// <summary>The window prefab's buttons ("btn" + the function without "On") that each send their function
+    /// to the window (the scene gives it its opening tween).</summary>
     public static GameObject WindowButtons(W type, params string[] functions)
     {
         GameObject window = Scenes.Prefab("Window_" + type);
-        if (window.GetComponent<TweenScale>() == null) window.AddComponent<TweenScale>().enabled = false;
         foreach (string f in functions) Child(window, "btn" + f.Substring(2), f, window);
         return window;
     }
