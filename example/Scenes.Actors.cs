@@ -95,6 +95,19 @@ public static partial class Scenes
         return info;
     }
 
+    /// <summary>An item of the strategy item manager at grade 1 (Town: the hero's armour and health; Rampage: its
+    /// rampage seconds; SoldierLimit: the units a side may have; CoolDown, MoneyEarn...), with its two values and
+    /// its diamond price.</summary>
+    public static MDStrategyItemManager.tagStrategyItemInfo AddStrategyItem(MDStrategyItemManager.StrategyItemType type,
+        float value1, float value2, float costDiamond = 0f)
+    {
+        var info = new MDStrategyItemManager.tagStrategyItemInfo { type = type, grade = 1, value1Base = value1, value2Base = value2,
+            DiamondBase = costDiamond, itemName = type.ToString() };
+        MDStrategyItemManager m = Get<MDStrategyItemManager>();
+        m.strategyItemInfos = Append(m.strategyItemInfos, info);
+        return info;
+    }
+
     /// <summary>A skill of the actor: an MDSkill playing clip (length seconds) whose user triggers (time, tag)
     /// fire its events ("Point", "LineOne", "Missle"...), with an MDDamage of the given shape.</summary>
     public static MDSkill AddSkill(MDActor actor, string name, float length, MDDamage.DAMAGE_TYPE damage,

@@ -344,8 +344,8 @@ public class LevelFlowTests : System.IDisposable
     {
         Scenes.AddMisslePrefab("Bullet");
         Scenes.AddHeroPrefab("Bullet");
-        Scenes.Get<MDStrategyItemManager>().strategyItemInfos = new[] { MDStrategyItemManager.StrategyItemType.Town,
-            MDStrategyItemManager.StrategyItemType.Rampage, MDStrategyItemManager.StrategyItemType.SoldierLimit }
-            .Select(t => new MDStrategyItemManager.tagStrategyItemInfo { type = t, grade = 1, value1Base = 10, value2Base = 100 }).ToArray();
+        foreach (MDStrategyItemManager.StrategyItemType t in new[] { MDStrategyItemManager.StrategyItemType.Town,
+            MDStrategyItemManager.StrategyItemType.Rampage, MDStrategyItemManager.StrategyItemType.SoldierLimit })
+            Scenes.AddStrategyItem(t, 10, 100);
     }
 }

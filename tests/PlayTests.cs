@@ -39,15 +39,13 @@ public static class Play
         Scenes.AddSkill(enemy, "Attack", 0.5f, MDDamage.DAMAGE_TYPE.point, (0.25f, "Point"));
         Scenes.AddGodModeBuff(1f);
 
-        Scenes.Get<MDStrategyItemManager>().strategyItemInfos = new[] {
-            Item(MDStrategyItemManager.StrategyItemType.Town, 0f, heroHealth), Item(MDStrategyItemManager.StrategyItemType.Rampage, 5f, 0f),
-            Item(MDStrategyItemManager.StrategyItemType.SoldierLimit, 5f, 0f), Item(MDStrategyItemManager.StrategyItemType.CoolDown, 1f, 0f),
-            Item(MDStrategyItemManager.StrategyItemType.MoneyEarn, 1f, 0f) };
+        Scenes.AddStrategyItem(MDStrategyItemManager.StrategyItemType.Town, 0f, heroHealth);
+        Scenes.AddStrategyItem(MDStrategyItemManager.StrategyItemType.Rampage, 5f, 0f);
+        Scenes.AddStrategyItem(MDStrategyItemManager.StrategyItemType.SoldierLimit, 5f, 0f);
+        Scenes.AddStrategyItem(MDStrategyItemManager.StrategyItemType.CoolDown, 1f, 0f);
+        Scenes.AddStrategyItem(MDStrategyItemManager.StrategyItemType.MoneyEarn, 1f, 0f);
         Scenes.AddStrategy(MDStrategy.Strategy_Type.Fire, 1, 5);
     }
-
-    static MDStrategyItemManager.tagStrategyItemInfo Item(MDStrategyItemManager.StrategyItemType type, float v1, float v2) =>
-        new MDStrategyItemManager.tagStrategyItemInfo { type = type, grade = 1, value1Base = v1, value2Base = v2, itemName = type.ToString() };
 
     /// <summary>From the start to the level playing: the level screen, the level's info window OK (level 0
     /// costs no life), the actor select with Knift picked, and its start.</summary>

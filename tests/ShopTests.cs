@@ -94,9 +94,8 @@ public class ShopTests
         Scenes.Add("UI Root/uiControlScene/tipContent", typeof(MDUITipContent), typeof(MDAutoControl));
         Scenes.Add("UI Root/uiControlScene/readyControl", typeof(MDUIReadyControl)).GetComponent<MDUIReadyControl>().tweenGo =
             Scenes.Add("UI Root/uiControlScene/readyControl/Go", typeof(TweenColor), typeof(UISlicedSprite)).GetComponent<TweenColor>();
-        Scenes.Get<MDStrategyItemManager>().strategyItemInfos = Enum.GetValues(typeof(MDStrategyItemManager.StrategyItemType))
-            .Cast<MDStrategyItemManager.StrategyItemType>().Select(t => new MDStrategyItemManager.tagStrategyItemInfo {
-                type = t, grade = 1, value1Base = 10, value2Base = 100, DiamondBase = 10 }).ToArray();
+        foreach (MDStrategyItemManager.StrategyItemType t in Enum.GetValues(typeof(MDStrategyItemManager.StrategyItemType)))
+            Scenes.AddStrategyItem(t, 10, 100, 10);
     }
 
     /// <summary>Plays the free level from the level screen: its OK button, then the start of actor select.</summary>
