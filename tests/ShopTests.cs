@@ -69,7 +69,7 @@ public class ShopTests
     }
 
     /// <summary>In-level content: the hero and its robot form (the level creates them), a soldier in the
-    /// loadout with its build slot, and the fire-skill button.</summary>
+    /// loadout with its build slot, the fire-skill button, and the play screen's parts the level start reads.</summary>
     static void Level()
     {
         Scenes.AddMisslePrefab("Bullet");
@@ -89,11 +89,8 @@ public class ShopTests
         scene.SlotList = new[] { slot.GetComponent<MDActorUIItemSlot>() };
         scene.StrategyObjects = new[] { fire.GetComponent<MDUIStrategyBtn>() };
         foreach (string p in new[] { "player", "debugPlayer" }) Scenes.Get<MDPlayer>(p).maxItemCount = 4;
-        scene.labelScore = Scenes.Add("UI Root/uiControlScene/Score/labelScore", typeof(UILabel)).GetComponent<UILabel>();
-        Scenes.Add("UI Root/uiControlScene/bossAlarm", typeof(MDUIAlarm), typeof(TweenPosition));
+        Scenes.PlayScreen();
         Scenes.Add("UI Root/uiControlScene/tipContent", typeof(MDUITipContent), typeof(MDAutoControl));
-        Scenes.Add("UI Root/uiControlScene/readyControl", typeof(MDUIReadyControl)).GetComponent<MDUIReadyControl>().tweenGo =
-            Scenes.Add("UI Root/uiControlScene/readyControl/Go", typeof(TweenColor), typeof(UISlicedSprite)).GetComponent<TweenColor>();
         foreach (MDStrategyItemManager.StrategyItemType t in Enum.GetValues(typeof(MDStrategyItemManager.StrategyItemType)))
             Scenes.AddStrategyItem(t, 10, 100, 10);
     }
