@@ -65,7 +65,7 @@ public class UISlider : IgnoreTimeScale
         get { return mValue; }
         set
         {
-            float v = value < 0f ? 0f : value > 1f ? 1f : value;
+            float v = Mathf.Clamp01(value);
             if (v == mValue) return;
             mValue = v;
             if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
@@ -85,7 +85,7 @@ public class UIScrollBar : MonoBehaviour
         get { return mValue; }
         set
         {
-            float v = value < 0f ? 0f : value > 1f ? 1f : value;
+            float v = Mathf.Clamp01(value);
             if (v == mValue) return;
             mValue = v;
             if (onChange != null) onChange(this);

@@ -55,7 +55,6 @@ public class ByteReader
     readonly string mText;
     public ByteReader(byte[] bytes) { mText = bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
     public ByteReader(TextAsset asset) { mText = asset == null || asset.text == null ? "" : asset.text.TrimStart('\uFEFF'); }
-    public bool canRead { get { return mText.Length > 0; } }
 
     // "key = value" lines; blank lines, lines starting with "//" and lines without '=' are skipped;
     // key and value are trimmed and "\n" in a value becomes a newline. A later key wins.

@@ -34,7 +34,6 @@ public abstract class UITweener : IgnoreTimeScale
     [NonSerialized] float mFactor, mDir = 1f, mStart;
     [NonSerialized] bool mStarted;
 
-    public float tweenFactor { get { return mFactor; } }
     public AnimationOrTween.Direction direction { get { return mDir < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; } }
 
     protected abstract void Apply(float factor);

@@ -40,7 +40,6 @@ public class RoomInfo
 	readonly Hashtable props = new Hashtable();
 	public string name { get; private set; }
 	public int maxPlayers { get; private set; }
-	public int playerCount { get { return PhotonNetwork.playerList.Length; } }
 	public Hashtable customProperties { get { return props; } }
 	internal RoomInfo(string name, int maxPlayers, Hashtable customProperties)
 	{
