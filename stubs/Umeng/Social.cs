@@ -4,7 +4,9 @@ public enum Platform { WEIXIN_CIRCLE }
 public class Social
 {
 	public delegate void ShareDelegate(Platform platform, int stCode, string errorMsg);
-	const int SuccessCode = 200;   // the status code the service answers a finished share with
+	const int SuccessCode = 200, FailCode = -1;   // the status codes the service answers a finished / failed share with
+	static ShareDelegate pending;                 // the callback of the share still waiting for its answer
+	static Platform pendingPlatform;
 
 	public static string appKey, wechatAppId, shareTitle, shareContent, targetUrl;
 
@@ -13,10 +15,21 @@ public class Social
 	public static void SetShareContent(string title, string content) { shareTitle = title; shareContent = content; Umeng.Analytics.calls.Add(new Umeng.Call("Social.SetShareContent", title, content)); }
 	public static void SetTargetUrl(string url) { targetUrl = url; Umeng.Analytics.calls.Add(new Umeng.Call("Social.SetTargetUrl", url)); }
 
-	// Records the share and answers at once as the service does after a finished share.
+	// Records the share and keeps its callback: only a test's own AnswerShared / AnswerFailed call answers it.
 	public static void DirectShare(Platform platform, string text, string imagePath, ShareDelegate callback)
 	{
 		Umeng.Analytics.calls.Add(new Umeng.Call("Social.DirectShare", platform, text, imagePath));
-		if (callback != null) callback(platform, SuccessCode, "");
+		pending = callback; pendingPlatform = platform;
+	}
+
+	// Test-only: the service reports the waiting share finished, or failed with the message.
+	public static void AnswerShared() { Answer(SuccessCode, ""); }
+	public static void AnswerFailed(string errorMsg) { Answer(FailCode, errorMsg); }
+
+	static void Answer(int stCode, string errorMsg)
+	{
+		ShareDelegate callback = pending;
+		pending = null;
+		if (callback != null) callback(pendingPlatform, stCode, errorMsg);
 	}
 }
