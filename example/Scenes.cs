@@ -191,6 +191,7 @@ public static partial class Scenes
         (typeof(MDUIControlUnlockTipWnd), "actorUnock/Face", new[] { typeof(UISprite) }),
         (typeof(MDUIControlTreasure), "treasureObject/ActorUnlock1", new[] { typeof(TweenScale), typeof(TweenPosition) }),
         (typeof(MDActorPrefabProp), "prefabHudText", new[] { typeof(HUDText) }),
+        (typeof(MDUILottoItem), "UISlicedSprite", new[] { typeof(UISlicedSprite) }),
     };
 
     static void Spawner(string name, FACTION faction, float x, float direction)
@@ -346,9 +347,11 @@ public static partial class Scenes
         finally { building = false; }
     }
 
+    static readonly List<Component> done = new List<Component>();   // filled by the running FillPending, for Paths
+
     static void FillPending()
     {
-        var done = new List<Component>();
+        done.Clear();
         while (pending.Count > 0)
         {
             Component c = pending[0];
@@ -407,7 +410,7 @@ public static partial class Scenes
         }
         if (depth > 4) return null;
         Component c = Comp(Child(owner, field), type);
-        if (pending.Remove(c)) Fill(c, depth + 1);
+        if (pending.Remove(c)) { Fill(c, depth + 1); done.Add(c); }
         return c;
     }
 

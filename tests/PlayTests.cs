@@ -20,7 +20,7 @@ public static class Play
         level2.Locked = !level2Open;
         foreach (MDLevel l in new[] { level1, level2 })
         {
-            l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = 20f, levelAI =
+            l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = Math.Max(20f, spawnTimes.Max()), levelAI =
                 spawnTimes.Select(t => new MDLevel.tagLevelAI { time = t, actorType = ACTOR_TYPE.BroadSword }).ToArray() } };
             l.actorElements = new List<MDLevel.tagActorElement> {
                 new MDLevel.tagActorElement { actorType = ACTOR_TYPE.BroadSword, showInPreview = false } };
@@ -63,7 +63,6 @@ public static class Play
         Assert.True(gm.GameState == MDGameManager.GAME_STATE.actor_Select, string.Join("\n", GameStart.Errors));
         // the loadout the actor select keeps, and its start (MDUIControlActorSelect.DoStart)
         MDHelper.GetPlayer().SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Knift, true);
-        GameStart.Errors.Clear();
         gm.GameState = MDGameManager.GAME_STATE.game;
         Engine.Step();
         return gm;

@@ -204,7 +204,6 @@ public class TutorialTests : System.IDisposable
         Assert.True(Scenes.Click(Level + "/LevelSmall/Level0"));
         Assert.True(Scenes.Click(Info + "/Button - OK"));
         Assert.Equal(MDGameManager.GAME_STATE.actor_Select, gm.GameState);
-        GameStart.Errors.Clear();        // PlayScene's lotto light item wakes without its sprites (not this job's)
         Assert.True(Scenes.Click(knift));
         Assert.True(Scenes.Click(Select + "/Button - Start"));
         Assert.Equal(MDGameManager.GAME_STATE.game, gm.GameState);
