@@ -8,7 +8,8 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // The stand-in for the Photon server side. Nothing ever dials out: every Connect* call ignores the address the
 // game names and "connects" to Host, which answers as a server with no other player on it (no rooms to join,
-// a created room holds only this player). Replies arrive one frame later, through a hidden "PhotonMono" object.
+// a created room holds only this player unless a test's own call lets another join). Replies arrive one frame
+// later, through a hidden "PhotonMono" object.
 public static class PhotonServerSettings
 {
 	public static string Host = Environment.GetEnvironmentVariable("PHOTON_HOST") ?? "127.0.0.1";
@@ -17,6 +18,20 @@ public static class PhotonServerSettings
 	public class SentRPC { public int viewID; public string method; public PhotonTargets target; public object[] args; }
 	public static readonly List<SentRPC> received = new List<SentRPC>();   // RPCs sent to the server, in order
 	public static void Reset() { PhotonNetwork.ResetAll(); received.Clear(); connectedHost = null; gameVersion = null; }
+
+	// Test hooks: a test's own call plays the server's part for another player (nothing here calls them).
+	// Another player enters the room this client is in; the server tells this client (OnPhotonPlayerConnected).
+	public static PhotonPlayer OtherPlayerJoins(string name) { return PhotonNetwork.OtherJoins(name); }
+	// An RPC reaches this client's view of that id, as the server forwards it from sender.
+	public static void Deliver(PhotonPlayer sender, int viewID, string method, params object[] args)
+	{
+		PhotonView view = PhotonView.Find(viewID);
+		if (view == null) { Debug.LogError("Received RPC \"" + method + "\" for view ID " + viewID + " but this PhotonView does not exist!"); return; }
+		view.Execute(method, args ?? new object[0], new PhotonMessageInfo(sender, Time.time, view));
+	}
+	// A prefab another player instantiated over the network appears here, owned by that player.
+	public static GameObject OtherPlayerInstantiates(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data)
+	{ return PhotonNetwork.Instantiate(owner, prefabName, position, rotation, data); }
 }
 
 public class NetworkingPeer
@@ -51,8 +66,8 @@ public static class PhotonNetwork
 	public static Room room { get { return currentRoom; } }
 	public static PhotonPlayer masterClient { get { return offline ? local : currentRoom != null ? currentRoom.master : null; } }
 	public static bool isMasterClient { get { return offline || (currentRoom != null && currentRoom.master == local); } }
-	public static PhotonPlayer[] playerList { get { return currentRoom != null ? new[] { local } : new PhotonPlayer[0]; } }
-	public static int countOfPlayers { get { return !offline && state == ConnectionState.Connected ? 1 : 0; } }
+	public static PhotonPlayer[] playerList { get { return currentRoom != null ? new[] { local }.Concat(currentRoom.others).ToArray() : new PhotonPlayer[0]; } }
+	public static int countOfPlayers { get { return !offline && state == ConnectionState.Connected ? 1 + (currentRoom != null ? currentRoom.others.Count : 0) : 0; } }
 
 	public static bool offlineMode
 	{
@@ -141,6 +156,18 @@ public static class PhotonNetwork
 	}
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
+	{ return Instantiate(local, prefabName, position, rotation, data); }
+
+	internal static PhotonPlayer OtherJoins(string name)
+	{
+		if (currentRoom == null || offline) { Debug.LogError("No player can join: this client is not in an online room."); return null; }
+		var p = new PhotonPlayer(2 + currentRoom.others.Count, name);
+		currentRoom.others.Add(p);
+		Broadcast("OnPhotonPlayerConnected", p);
+		return p;
+	}
+
+	internal static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data)
 	{
 		if (!connected) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be connected or in offline mode."); return null; }
 		var prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
@@ -153,8 +180,8 @@ public static class PhotonNetwork
 		GameObject go;
 		try { go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation); }
 		finally { for (int i = 0; i < prefabViews.Count; i++) prefabViews[i].instantiationData = saved[i]; }
-		foreach (var v in ViewsIn(go)) { v.owner = local; v.instantiationData = data; v.EnsureId(); }
-		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(local, Time.time, go.GetComponent<PhotonView>()), SendMessageOptions.DontRequireReceiver);
+		foreach (var v in ViewsIn(go)) { v.owner = owner; v.instantiationData = data; v.EnsureId(); }
+		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, Time.time, go.GetComponent<PhotonView>()), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
 
@@ -180,7 +207,7 @@ public static class PhotonNetwork
 		if (!connected) { Debug.LogError("Cannot send RPC \"" + methodName + "\" when not connected."); return; }
 		if (currentRoom == null) { Debug.LogWarning("Cannot send RPC \"" + methodName + "\" outside a room. RPC dropped."); return; }
 		if (parameters == null) parameters = new object[0];
-		// Only this player is in the room: Others reaches nobody, MasterClient is this player.
+		// Others goes to the server (recorded; a test may Deliver it); MasterClient runs here when this player is master.
 		if (target == PhotonTargets.MasterClient && isMasterClient)
 			view.Execute(methodName, parameters, new PhotonMessageInfo(local, Time.time, view));
 		else if (!offline)
@@ -188,10 +215,10 @@ public static class PhotonNetwork
 	}
 
 	// Sends a PUN callback to every live, active GameObject (receivers optional).
-	static void Broadcast(string message)
+	static void Broadcast(string message, object arg = null)
 	{
 		foreach (var go in Engine.AllGameObjects().ToList())
-			if (go != null && go.activeInHierarchy) go.SendMessage(message, null, SendMessageOptions.DontRequireReceiver);
+			if (go != null && go.activeInHierarchy) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 	}
 
 	static void Post(Action a)

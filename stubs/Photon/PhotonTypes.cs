@@ -51,6 +51,7 @@ public class RoomInfo
 public class Room : RoomInfo
 {
 	internal PhotonPlayer master;
+	internal readonly List<PhotonPlayer> others = new List<PhotonPlayer>();   // players a test let join
 	internal Room(string name, int maxPlayers, Hashtable customProperties, PhotonPlayer master) : base(name, maxPlayers, customProperties) { this.master = master; }
 }
 
