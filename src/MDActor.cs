@@ -182,7 +182,7 @@ public class MDActor: Photon.MonoBehaviour
 		DoInitActor(pos, faction, godMode);
 		if( MDHelper.IsInPhotonRoom() && photonView.isMine )
 		{
-			PhotonNetwork.RPC(photonView, "OnNetworkInitActor", PhotonTargets.Others, new object[]{pos, faction, godMode});
+			PhotonNetwork.RPC(photonView, "OnNetworkInitActor", PhotonTargets.Others, new object[]{pos, (int)faction, godMode});
 		}
 	}
 
@@ -1108,7 +1108,7 @@ public class MDActor: Photon.MonoBehaviour
 		DoSetTune(type);
 		if( MDHelper.IsInPhotonRoom() && photonView.isMine )
 		{
-			PhotonNetwork.RPC(photonView, "OnNetworkSetTune", PhotonTargets.Others, new object[]{type});
+			PhotonNetwork.RPC(photonView, "OnNetworkSetTune", PhotonTargets.Others, new object[]{(int)type});
 		}
 	}
 

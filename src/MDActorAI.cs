@@ -841,11 +841,11 @@ public class MDActorAI : Photon.MonoBehaviour
 		DoSkill (skill);
 		if(photonView.isMine)
 		{
-			object[] param = new object[]{skill.skillName , null , _targetHitPosition};
+			object[] param = new object[]{skill.skillName , 0 , _targetHitPosition};
 			
 			if(null != _targetObject)
 			{
-				// The target goes over the network as its view id, with null when there is no
+				// The target goes over the network as its view id, with 0 when there is no
 				// target; the receiver resolves the id back to an actor.
 				param[1]	=	GetTargetActor().photonView.viewID;
 			}
