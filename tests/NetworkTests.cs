@@ -41,7 +41,6 @@ public static class Vs
         MDGameManager gm = GameStart.ToMenu(null, () => Content(honors));
         Scenes.PlayScene(2);
         Engine.Step();
-        GameStart.Errors.Clear();      // as Play.ToGame: PlayScene loads the lotto window, whose light item wakes before its sprite is added
         MDHelper.GetPlayer().SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Knift, true);
         Scenes.Find("UI Root/uiControlMenu").SendMessage("OnClickAutoMatch");
         Scenes.RunUntil(() => Net.NetworkState == NM.NETWORK_STATE.WaitPlayer, 30);

@@ -20,7 +20,7 @@ public static class Play
         level2.Locked = !level2Open;
         foreach (MDLevel l in new[] { level1, level2 })
         {
-            l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = Math.Max(20f, spawnTimes.Max()), levelAI =
+            l.levelWaves = new[] { new MDLevel.tagWave { startTime = 0f, endTime = spawnTimes.Append(20f).Max(), levelAI =
                 spawnTimes.Select(t => new MDLevel.tagLevelAI { time = t, actorType = ACTOR_TYPE.BroadSword }).ToArray() } };
             l.actorElements = new List<MDLevel.tagActorElement> {
                 new MDLevel.tagActorElement { actorType = ACTOR_TYPE.BroadSword, showInPreview = false } };
