@@ -108,6 +108,19 @@ public class MDTaskManager : MonoBehaviour {
 	}
 
 	public void ShowTaskTip(TASK_ID id, Transform actor = null){
+		Task task=(Task)_taskMap[id];
+		if(task!=null&&task.started&&!task.finished){
+			if(task.UIObject!=null){
+				task.UIObject.SetActive(true);
+			}
+			if(!string.IsNullOrEmpty(task.TipContent)){
+				MDHelper.GetUIManager().ShowTipContent(MDHelper.LoadString(task.TipContent));
+			}
+			if(task.duration!=0.0f&&task.startTime==0.0f){
+				task.startTime=MDGameManager.timeGame;
+				_checkTaskTime=true;
+			}
+		}
 	}
 	public void SettaskStarted(TASK_ID id, bool b){
 		Task task=(Task)_taskMap[id];

@@ -12,13 +12,18 @@ public class TaskTests
 
     /// <summary>A won level1 starts Select_Level_Big, whose hint is a hand on the level screen and the scene tip;
     /// finishing it starts Select_Level. The level screen has its chapter card.</summary>
-    static void Tasks()
+    static void Tasks() => Tasks(false, 0f);
+
+    static void Tasks(bool started, float duration)
     {
         Play.Content(new[] { 1f });
         Play.level1.awardInfo.triggerTask = TASK_ID.Select_Level_Big;
         Scenes.LevelScreen(0);
+        GameObject hand = Scenes.Add(Hand);
+        hand.SetActive(false);
         Scenes.Get<MDTaskManager>().tasks = new[] {
-            new Task { id = TASK_ID.Select_Level_Big, UIObject = Scenes.Add(Hand), TipContent = "Tip_Chapter", triggerTask = TASK_ID.Select_Level },
+            new Task { id = TASK_ID.Select_Level_Big, UIObject = hand, TipContent = "Tip_Chapter", triggerTask = TASK_ID.Select_Level,
+                started = started, duration = duration },
             new Task { id = TASK_ID.Select_Level } };
     }
 
@@ -28,6 +33,7 @@ public class TaskTests
         MDGameManager gm = Play.ToGame(null, Tasks);
         MDTaskManager tasks = gm.taskManager;
         Assert.False(tasks.GetTask(TASK_ID.Select_Level_Big).started);
+        Assert.False(Scenes.Find(Hand).activeSelf);                 // the level screen showed no hint for it
         Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
         Play.Shoot(gm);
         Assert.True(Scenes.RunUntil(() => Play.level1.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", GameStart.Errors));
@@ -37,9 +43,9 @@ public class TaskTests
         gm.uiManager.uiControlResultBoard.OnReturnToLevel();
         Engine.Step();
         Assert.Equal(MDGameManager.GAME_STATE.level, gm.GameState);
-        gm.uiManager.ShowTipContent("Tip_Chapter");             // the task's hint (ShowTaskTip itself is empty)
         GameObject tip = gm.uiManager.tipContentObject;
-        Assert.True(tip.activeSelf);
+        Assert.True(tip.activeSelf);                               // the level screen shows the started task's hint
+        Assert.Equal(MDHelper.LoadString("Tip_Chapter"), tip.GetComponentInChildren<UILabel>().text);
         Assert.True(Scenes.Find(Hand).activeSelf);
         Assert.True(Scenes.Click("UI Root/uiControlLevel/Button - Back"), Scenes.State());
         Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelBig/Card0"), Scenes.State());
@@ -53,6 +59,24 @@ public class TaskTests
         Assert.True(gm.taskManager.GetTaskFinished(TASK_ID.Select_Level_Big));
         Assert.True(gm.taskManager.GetTask(TASK_ID.Select_Level).started);
         Assert.False(gm.taskManager.GetTaskFinished(TASK_ID.Select_Level));
+        Assert.Empty(GameStart.Errors);
+    }
+
+    [Fact]
+    public void ATimedTaskTipFinishesItsTaskWhenItsTimeIsUp()
+    {
+        MDGameManager gm = GameStart.ToLevelScreen(null, () => Tasks(true, 2f));
+        MDTaskManager tasks = gm.taskManager;
+        Engine.Step();
+        Assert.True(Scenes.Find(Hand).activeSelf);
+        Assert.True(gm.uiManager.tipContentObject.activeSelf);
+        Engine.Run(60);
+        Assert.False(tasks.GetTaskFinished(TASK_ID.Select_Level_Big));
+        Assert.True(Scenes.RunUntil(() => tasks.GetTaskFinished(TASK_ID.Select_Level_Big), 90));
+        Engine.Step();
+        Assert.False(Scenes.Find(Hand).activeSelf);
+        Assert.False(gm.uiManager.tipContentObject.activeSelf);
+        Assert.True(tasks.GetTask(TASK_ID.Select_Level).started);
         Assert.Empty(GameStart.Errors);
     }
 
