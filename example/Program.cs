@@ -11,7 +11,7 @@ public static class Program
     public static int Main(string[] args)
     {
         // The progress file lives in persistentDataPath; a fixed folder lets a second start load it.
-        string dataPath = Path.Combine(Path.GetTempPath(), "metaldefence-example");
+        string dataPath = Path.Combine(Path.GetTempPath(), "defence-example");
         bool minimal = Array.IndexOf(args, "--minimal") >= 0;   // the least content the start path reads
         for (int i = 0; i + 1 < args.Length; i++)
             if (args[i] == "--data") dataPath = args[i + 1];

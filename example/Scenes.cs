@@ -31,7 +31,7 @@ public static partial class Scenes
     /// <summary>Settings and the two scenes. Returns persistentDataPath (a new folder unless one is given).</summary>
     public static string Register(string dataPath = null, int width = 1280, int height = 720)
     {
-        if (string.IsNullOrEmpty(dataPath)) dataPath = Directory.CreateTempSubdirectory("metaldefence-").FullName;
+        if (string.IsNullOrEmpty(dataPath)) dataPath = Directory.CreateTempSubdirectory("defence-").FullName;
         Directory.CreateDirectory(dataPath);
         Engine.persistentDataPath = dataPath;
         Engine.platform = RuntimePlatform.Android;

@@ -36,7 +36,7 @@ public class GameCenterTests : IDisposable
         }
         foreach (MDPlayer p in new[] { Scenes.Get<MDPlayer>("player"), Scenes.Get<MDPlayer>("debugPlayer") }) p.shareDiamondReward = ShareReward;
         Scenes.Add("GameCenterObject/shareSDK", typeof(MDUmengShare)).GetComponent<MDUmengShare>().shareTexture = new Texture2D(8, 8);
-        Engine.RegisterResource("Chinese", new TextAsset("Share_Title = Metal\nShare_Conetent_Score = {0}|{1}|{2}|{3}\nreward_diamond = +{0}"));
+        Engine.RegisterResource("Chinese", new TextAsset("Share_Title = Title\nShare_Conetent_Score = {0}|{1}|{2}|{3}\nreward_diamond = +{0}"));
 
         MDShopManager shop = Scenes.Get<MDShopManager>();
         shop.item_Diamond300 = "Diamond300";
@@ -170,11 +170,11 @@ public class GameCenterTests : IDisposable
 
         Umeng.Call share = Calls("Social.DirectShare").Single();
         Assert.Equal(Platform.WEIXIN_CIRCLE, share.args[0]);
-        Assert.Equal("Metal", share.args[1]);
+        Assert.Equal("Title", share.args[1]);
         string image = (string)share.args[2];
         Assert.Equal(Engine.persistentDataPath, Path.GetDirectoryName(image));
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(image).Take(4));
-        Assert.Equal(new object[] { "Metal", "level1|20|20|1" }, Calls("Social.SetShareContent").Single().args);
+        Assert.Equal(new object[] { "Title", "level1|20|20|1" }, Calls("Social.SetShareContent").Single().args);
         Assert.Equal(diamonds, player.Diamonds);
 
         Social.AnswerShared();
