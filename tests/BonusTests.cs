@@ -72,10 +72,7 @@ public class BonusTests : IDisposable
     {
         MDGameManager gm = GameStart.ToMenu(null, content);
         MDHelper.GetPlayer().AddBonusLevelPoints(points);
-        Engine.SetMouseButton(0, true, new Vector3(100, 100, 0));
-        Engine.Step();
-        Engine.SetMouseButton(0, false, new Vector3(100, 100, 0));
-        Engine.Step();
+        GameStart.PressOnMenu();
         Assert.Equal(MDGameManager.GAME_STATE.level, gm.GameState);
         return gm;
     }

@@ -22,14 +22,20 @@ public static class GameStart
         return Scenes.GameManager;
     }
 
-    /// <summary>As ToMenu, then a mouse press as the player would, to the level screen.</summary>
+    /// <summary>As ToMenu, then a press on the menu, to the level screen.</summary>
     public static MDGameManager ToLevelScreen(string dataPath = null, params Action[] content)
     {
         MDGameManager gm = ToMenu(dataPath, content);
+        PressOnMenu();
+        return gm;
+    }
+
+    /// <summary>A mouse press and release on the menu, as the player would, and a frame for each.</summary>
+    public static void PressOnMenu()
+    {
         Engine.SetMouseButton(0, true, new Vector3(100, 100, 0));
         Engine.Step();
         Engine.SetMouseButton(0, false, new Vector3(100, 100, 0));
         Engine.Step();
-        return gm;
     }
 }

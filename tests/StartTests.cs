@@ -14,10 +14,7 @@ public class StartTests
         string data = Engine.persistentDataPath;
         Assert.True(Scenes.GameManager.uiManager.uiControlMenuNew.gameObject.activeSelf);
 
-        Engine.SetMouseButton(0, true, new Vector3(100, 100, 0));
-        Engine.Step();
-        Engine.SetMouseButton(0, false, new Vector3(100, 100, 0));
-        Engine.Step();
+        GameStart.PressOnMenu();
         Assert.Equal(MDGameManager.GAME_STATE.level, Scenes.GameManager.GameState);
         Assert.True(Scenes.GameManager.uiManager.uiControlLevel.gameObject.activeSelf);
 
