@@ -552,6 +552,7 @@ public class MDHelper : MonoBehaviour {
    public static float GetGameSpeedScale()
    {
       float speed = 1.0f;
+      if (PreviewLabs.PlayerPrefs.GetBool("speed_two")) speed = 2.0f;
       return speed;
    }
    

@@ -234,7 +234,7 @@ public class MDPlayer : MonoBehaviour {
 			PreviewLabs.PlayerPrefs.SetBool("soldier_update", b);
 		else if(itemType == ITEM_TYPE.Machine)
 			PreviewLabs.PlayerPrefs.SetBool("machine_update", b);
-		else if(itemType == ITEM_TYPE.Waepon)
+		else if(itemType == ITEM_TYPE.Waepon || itemType == ITEM_TYPE.Strategy)
 			PreviewLabs.PlayerPrefs.SetBool("skill_update", b);
 	}
 	

@@ -112,9 +112,9 @@ public class MDTaskManager : MonoBehaviour {
 		if(task!=null&&task.started&&!task.finished){
 			if(task.UIObject!=null){
 				task.UIObject.SetActive(true);
-			}
-			if(!string.IsNullOrEmpty(task.TipContent)){
-				MDHelper.GetUIManager().ShowTipContent(MDHelper.LoadString(task.TipContent));
+				if(!string.IsNullOrEmpty(task.TipContent)){
+					MDHelper.GetUIManager().ShowTipContent(MDHelper.LoadString(task.TipContent));
+				}
 			}
 			if(task.duration!=0.0f&&task.startTime==0.0f){
 				task.startTime=MDGameManager.timeGame;

@@ -75,12 +75,13 @@ public class MDUIControlPause : MDUIControl
                 return;
             }
             MDPlayer player = MDHelper.GetPlayer();
-            // When a life is spent, the restart waits for Update's delay; with no life left, a
-            // message is shown and nothing restarts.
-            if (player.UseLife())
+            // Level 0 restarts free. When a life is spent, the restart waits for Update's delay; with
+            // no life left, a message is shown and nothing restarts.
+            bool free = MDHelper.GetGameManager().GetCurrentLevel().levelIndex == 0;
+            if (free || player.UseLife())
             {
                 restartTime = Time.realtimeSinceStartup;
-                this.DoUseLifeAnimation();
+                if (!free) this.DoUseLifeAnimation();
                 return;
             }
             MDUIManager uiManager = MDHelper.GetUIManager();

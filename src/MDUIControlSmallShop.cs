@@ -127,12 +127,12 @@ public class MDUIControlSmallShop : MDUIControl {
 	}
 
 	/// <summary>
-	/// Only successful purchases with a non-empty identifier are processed; failures leave the
-	/// panel open.
+	/// Only successful purchases with a non-empty identifier are processed, and only by the open
+	/// window; failures leave the panel open.
 	/// </summary>
 	void OnBuyProduct(string strIdentifier, bool b)
 	{
-		if (!string.IsNullOrEmpty(strIdentifier) && b)
+		if (!string.IsNullOrEmpty(strIdentifier) && b && gameObject.activeSelf)
 			DoBuyFinish (strIdentifier);
 	}
 	

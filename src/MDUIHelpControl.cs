@@ -11,7 +11,7 @@ public class MDUIHelpControl : MonoBehaviour
 	{
 		scrollPanelControl.ScrollChangeEvent += OnScrollChange;
 		// Throws if tutorialTips is empty.
-		labelTips.text = tutorialTips[0];
+		labelTips.text = MDUILocalization.instance.LoadString(tutorialTips[0]);
 	}
 	
 	// Update is called once per frame

@@ -176,9 +176,9 @@ public class LevelFlowTests : System.IDisposable
     }
 
     [Fact]
-    public void RestartSpendsALifeAndGoesBackToActorSelectOrTellsThereIsNone()
+    public void RestartSpendsALifeAndGoesBackToActorSelectOrTellsThereIsNoneButLevel0IsFree()
     {
-        MDGameManager gm = ToGame(lives: 1);
+        MDGameManager gm = ToGame(lives: 2, level: "Level1");   // level2 (index 1): starting it spent a life
         Scenes.Click(Play + "/Button - Pause");
         Scenes.Click(Pause + "/Button - Restart");
         Scenes.Click(Confirm + "/Button - Close");              // cancelled: still paused, nothing spent
@@ -191,7 +191,7 @@ public class LevelFlowTests : System.IDisposable
         Assert.Equal(MDGameManager.GAME_STATE.game, gm.GameState);
         Engine.Run(95);                                         // 1.5 s of real time while paused
         Assert.Equal(MDGameManager.GAME_STATE.actor_Select, gm.GameState);
-        Assert.Equal("level1", MDHelper.GetLevelManager().GetLevel().levelName);
+        Assert.Equal("level2", MDHelper.GetLevelManager().GetLevel().levelName);
         Assert.False(gm.IsPause());
         Assert.Equal(1f, Time.timeScale);
 
@@ -204,6 +204,14 @@ public class LevelFlowTests : System.IDisposable
         Assert.Equal(MDGameManager.GAME_STATE.game, gm.GameState);
         Assert.Equal("Life_Tip_Content", gm.uiManager.uiControlMessageBox.labelContent.text);
         Assert.True(Scenes.Find(Pause).activeSelf);
+
+        gm = ToGame(lives: 0);                                  // level1 (index 0) restarts with no life
+        Scenes.Click(Play + "/Button - Pause");
+        Scenes.Click(Pause + "/Button - Restart");
+        Scenes.Click(Confirm + "/Button - OK");
+        Engine.Run(95);
+        Assert.Equal(MDGameManager.GAME_STATE.actor_Select, gm.GameState);
+        Assert.Equal("level1", MDHelper.GetLevelManager().GetLevel().levelName);
     }
 
     [Fact]
@@ -250,7 +258,13 @@ public class LevelFlowTests : System.IDisposable
 
         Assert.True(Scenes.Click(Play + "/check2Speed"));
         Assert.True(PreviewLabs.PlayerPrefs.GetBool("speed_two"));
-        Assert.Equal(1f, Time.timeScale);                       // MDHelper.GetGameSpeedScale is 1 whatever the flag
+        Assert.Equal(2f, Time.timeScale);
+        float before = MDGameManager.timeGame;
+        Engine.Run(60);
+        Assert.Equal(2f, MDGameManager.timeGame - before, 2);   // 60 frames: 2 s of game time
+        Scenes.Click(Play + "/Button - Pause");
+        Scenes.Click(Pause + "/Button - Resume");
+        Assert.Equal(2f, Time.timeScale);
 
         gm.uiManager.uiControlScene.gameObject.SendMessage("OnSpeed");     // the other handler flips the flag
         Assert.False(PreviewLabs.PlayerPrefs.GetBool("speed_two"));
@@ -268,18 +282,19 @@ public class LevelFlowTests : System.IDisposable
 
     static MDGameManager ToLevelScreen(int lives = 0, string data = null) => GameStart.ToLevelScreen(data, Content(lives));
 
-    static MDGameManager ToActorSelect(int lives = 0, string data = null)
+    static MDGameManager ToActorSelect(int lives = 0, string data = null, string level = "Level0")
     {
         MDGameManager gm = ToLevelScreen(lives, data);
         Scenes.Click(Level + "/LevelBig/Card0");
-        Scenes.Click(Level + "/LevelSmall/Level0");
+        Scenes.Click(Level + "/LevelSmall/" + level);
         Scenes.Click(Info + "/Button - OK");
+        Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120);   // a spent life's animation
         return gm;
     }
 
-    static MDGameManager ToGame(int lives = 0, string data = null)
+    static MDGameManager ToGame(int lives = 0, string data = null, string level = "Level0")
     {
-        MDGameManager gm = ToActorSelect(lives, data);
+        MDGameManager gm = ToActorSelect(lives, data, level);
         if (MDHelper.GetPlayer().GetSelectedItemInfo().Count == 0) Scenes.Click(knift);
         Scenes.Click(Select + "/Button - Start");
         Assert.Equal(MDGameManager.GAME_STATE.game, gm.GameState);

@@ -195,6 +195,7 @@ public class OptionTests
             GameObject help = Scenes.Prefab("UIControlOption").GetComponent<MDUIControlOption>().helpPanel;
             MDUIHelpControl control = help.AddComponent<MDUIHelpControl>();
             control.tutorialTips = tips;
+            Engine.RegisterResource("Chinese", new TextAsset("Help_1 = Move\nHelp_2 = Shoot\nHelp_3 = Build"));
             control.labelTips = Part<UILabel>(help, "labelTips");
             MDUIScrollPanelControl pages = control.scrollPanelControl = Part<MDUIScrollPanelControl>(help, "pages");
             pages.ScrollBar = Part<UIScrollBar>(pages.gameObject, "scrollBar");
@@ -207,18 +208,18 @@ public class OptionTests
         Assert.True(o.helpPanel.activeSelf && !o.optionPanel.activeSelf);
         UILabel label = o.helpPanel.transform.Find("labelTips").GetComponent<UILabel>();
         UIScrollBar bar = o.helpPanel.transform.Find("pages/scrollBar").GetComponent<UIScrollBar>();
-        Assert.Equal(tips[0], label.text);
+        Assert.Equal("Move", label.text);                        // each page translated, the first one too
 
         Assert.True(Scenes.Click(Window + "helpPanel/Button - Next"));
         Assert.True(Scenes.RunUntil(() => bar.scrollValue == 0.5f, 120));
-        Assert.Equal(tips[1], label.text);
+        Assert.Equal("Shoot", label.text);
         bar.scrollValue = 1f;                                    // dragged to the end
-        Assert.Equal(tips[2], label.text);
+        Assert.Equal("Build", label.text);
         Assert.True(Scenes.Click(Window + "helpPanel/Button - Next"));
         Engine.Run(60);
-        Assert.Equal((1f, tips[2]), (bar.scrollValue, label.text));
+        Assert.Equal((1f, "Build"), (bar.scrollValue, label.text));
         Assert.True(Scenes.Click(Window + "helpPanel/Button - Preview"));
         Assert.True(Scenes.RunUntil(() => bar.scrollValue == 0.5f, 120));
-        Assert.Equal(tips[1], label.text);
+        Assert.Equal("Shoot", label.text);
     }
 }

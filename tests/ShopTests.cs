@@ -205,19 +205,19 @@ public class ShopTests
         MDLevel level = Play();
         MDUIControlScene scene = MDHelper.GetUIManager().uiControlScene;
 
-        Press(scene.SlotList[0], "OnClick");
-        Assert.True(Window<MDUIControlSmallShop>(W.SmallMoneyShop).gameObject.activeSelf);
-        Assert.True(Scenes.GameManager.IsPause());
-        GarrarioHelper.AnswerPaid(Soul("item_Coin80000"));      // paid in play: the level's money too
-        Assert.Equal(80000, level.GetCurrentMoney());
-        Press(Window<MDUIControlSmallShop>(W.SmallMoneyShop), "OnClose");
-
         MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Fire).costDiamond = 5;
         Player.Diamonds = 0;
         Press(scene, "OnStrategyFire");
         Assert.True(Window<MDUIControlSmallShop>(W.SmallDiamondShop).gameObject.activeSelf);
         Assert.True(Scenes.GameManager.IsPause());
         Press(Window<MDUIControlSmallShop>(W.SmallDiamondShop), "OnClose");
+
+        Press(scene.SlotList[0], "OnClick");
+        Assert.True(Window<MDUIControlSmallShop>(W.SmallMoneyShop).gameObject.activeSelf);
+        Assert.True(Scenes.GameManager.IsPause());
+        GarrarioHelper.AnswerPaid(Soul("item_Coin80000"));      // paid in play: the level's money too, once
+        Assert.Equal(80000, level.GetCurrentMoney());
+        Press(Window<MDUIControlSmallShop>(W.SmallMoneyShop), "OnClose");
 
         Player.robotBulletCount = 0;
         Press(scene, "OnBtnHeroTransform");

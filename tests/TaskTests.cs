@@ -24,7 +24,7 @@ public class TaskTests
         Scenes.Get<MDTaskManager>().tasks = new[] {
             new Task { id = TASK_ID.Select_Level_Big, UIObject = hand, TipContent = "Tip_Chapter", triggerTask = TASK_ID.Select_Level,
                 started = started, duration = duration },
-            new Task { id = TASK_ID.Select_Level } };
+            new Task { id = TASK_ID.Select_Level, TipContent = "Tip_Level" } };     // text, no hint object: never shown
     }
 
     [Fact]
@@ -51,8 +51,9 @@ public class TaskTests
         Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelBig/Card0"), Scenes.State());
         Assert.True(tasks.GetTaskFinished(TASK_ID.Select_Level_Big));
         Assert.False(Scenes.Find(Hand).activeSelf);
-        Assert.False(tip.activeSelf);
         Assert.True(tasks.GetTask(TASK_ID.Select_Level).started);
+        Engine.Step();
+        Assert.False(tip.activeSelf);
 
         Assert.True(Scenes.Quit());
         gm = GameStart.ToMenu(Engine.persistentDataPath, Tasks);

@@ -259,7 +259,9 @@ public class TrainTests : IDisposable
             Train.Actor(ACTOR_TYPE.Fat, ITEM_TYPE.Soldier);
             Train.Entry(ACTOR_TYPE.Fat, i => { i.unlockRemandStar = 10; i.won = true; });
             Scenes.Get<MDWeaponManager>().weaponInfos = new[] { Train.Weapon(MDWeapon.WEAPON_TYPE.Gun2) };
-            Scenes.Get<MDStrategyManager>().stragegyList.Add(Train.Skill(MDStrategy.Strategy_Type.Fire));
+            MDStrategyManager.StrategyInfo fire = Train.Skill(MDStrategy.Strategy_Type.Fire);
+            fire.unlockStar = 12;
+            Scenes.Get<MDStrategyManager>().stragegyList.Add(fire);
             MDTuneManager runes = Scenes.Get<MDTuneManager>();
             runes.lstTuneInfo = new[] { Train.Rune(TUNE_TYPE.Power1, 0) };
             runes.lstTuneAwardInfo = new[] { new MDTuneManager.tagTuneAwardInfo { awardId = "level1 rune", tuneType = TUNE_TYPE.Power1, unlockByLevelName = "level1" } };
@@ -274,16 +276,22 @@ public class TrainTests : IDisposable
             shown.Add(tip.actorName.text);
             Assert.True(Scenes.Click("UI Root/uiControlUnlockTipWnd/Button - Close"));
         }
-        Assert.Equal(new[] { MDHelper.LoadString(MDHelper.GetActorTypeName(ACTOR_TYPE.Fat)), "Gun2", "Fire", "Power1" }, shown);
+        Assert.Equal(new[] { MDHelper.LoadString(MDHelper.GetActorTypeName(ACTOR_TYPE.Fat)), "Gun2", "Power1" }, shown);
         Assert.Equal(MDHelper.LoadString("Rune_Unlocked_Tip"), Confirm.labelContent.text);     // once, after the last
 
         Assert.False(Info(ACTOR_TYPE.Fat).locked);
         Assert.Equal(1, Info(ACTOR_TYPE.Fat).level);
         Assert.Equal(1, MDHelper.GetWeaponManager().GetWeaponInfo(MDWeapon.WEAPON_TYPE.Gun2).grade);
-        Assert.False(MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Fire).locked);
         Assert.Equal(1, MDHelper.GetTuneManager().GetTuneInfo(TUNE_TYPE.Power1).gotCount);
 
-        MDHelper.GetUIManager().uiControlLevel.Show(true);  // the level screen again: nothing new to show
+        PreviewLabs.PlayerPrefs.SetBool("skill_update", false);        // the skill list was seen
+        MDHelper.GetPlayer().stars = 12;
+        MDHelper.GetUIManager().uiControlLevel.Show(true);  // the level screen again: the skill alone, with its badge
+        Assert.Equal("Fire", tip.actorName.text);
+        Assert.True(PreviewLabs.PlayerPrefs.GetBool("skill_update"));
+        Assert.False(MDHelper.GetStrategyManager().GetStrategyInfo(MDStrategy.Strategy_Type.Fire).locked);
+        Assert.True(Scenes.Click("UI Root/uiControlUnlockTipWnd/Button - Close"));
+        MDHelper.GetUIManager().uiControlLevel.Show(true);  // nothing new to show
         Assert.False(tip.gameObject.activeSelf);
 
         Assert.True(Scenes.Quit());
