@@ -6,7 +6,8 @@ using UnityEngine;
 /// code takes from its own objects (tweens, auto-hide controls, follow targets), the unit slots with their
 /// "Icon", "Caption", "moneyIcon", "Tune/Icon2" and "Mask" children, one skill button per strategy type with its
 /// "Lock" and "Sprite" children, the coin text a kill shows, the level screen's level buttons, and what the unlock
-/// tip, the lotto and the result board need. Runs on the live scene, after the start, before a level is played.
+/// tip, the lotto and the result board (its frame, stars and bonus life) need. Runs on the live scene, after the
+/// start, before a level is played.
 /// </summary>
 public static partial class Scenes
 {
@@ -78,6 +79,7 @@ public static partial class Scenes
         board.frameTweener2 = (UITweener)Comp(Child(board, "frameTweener2"), typeof(TweenScale));
         for (int i = 0; i < 3; i++)
             board.starObjects = Append(board.starObjects, (UITweener)Comp(Child(board, "Star " + i), typeof(TweenScale)));
+        Comp(board.lifeAddControl.gameObject, typeof(TweenPosition));     // the bonus life's slide beside its scale
         FillPending();
     }
 

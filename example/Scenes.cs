@@ -49,7 +49,7 @@ public static partial class Scenes
         MDGameManager.blackSpawnPosition = BlackX;     // nor the game: InitSpawner moves it on from what it finds
         PreviewLabs.PlayerPrefs.DeleteAll();
         PhotonServerSettings.Reset();
-        com.selnolia.metaldefense.garrario.GarrarioHelper.Reset();
+        AndroidBilling.GarrarioHelper.Reset();
         Umeng.Analytics.calls.Clear();
         Content.Clear();
         Content.AddRange(content);
@@ -104,11 +104,16 @@ public static partial class Scenes
         ui.tipContentObject.SetActive(false);
         foreach (string window in new[] { "uiControlComfirmBox", "uiControlMessageBox", "uiControlUnlockTipWnd" })
             Comp(Add("UI Root/" + window), typeof(TweenScale));         // the scale-in that Show plays
-        foreach (string box in new[] { "uiControlComfirmBox", "uiControlMessageBox" })
+        foreach (var (box, ok) in new[] { ("uiControlComfirmBox", "OnOK"), ("uiControlMessageBox", "OnClose") })
         {
-            Button("UI Root/" + box + "/Button - OK", "OnOK", null);
+            Button("UI Root/" + box + "/Button - OK", ok, null);
             Button("UI Root/" + box + "/Button - Close", "OnClose", null);
         }
+        // the play screen's level debug panel, hidden until Q shows it, and its close button
+        MDUIControlScene scene = Get<MDUIControlScene>();
+        scene.panelLevelDebugInfo = Add("UI Root/uiControlScene/panelLevelDebugInfo", typeof(MDLevelDebugInfo)).GetComponent<MDLevelDebugInfo>();
+        Button("UI Root/uiControlScene/panelLevelDebugInfo/Button - Close", "OnClose", null);
+        scene.panelLevelDebugInfo.gameObject.SetActive(false);
 
         // Windows, in WINDOW_TYPE order, each with the scale-in its Show plays, and the prefabs named by
         // MDUIManager's prefab fields.
@@ -123,6 +128,7 @@ public static partial class Scenes
             typeof(MDUIManager).GetField(p.Key).SetValue(ui, name);
             AddPrefab(name, p.Value);
         }
+        Prefab("Window_" + W.Lotto).SetActive(false);    // the result board reads it before it shows it
         foreach (var w in new[] { W.Gift2, W.GiftTank })
             Prefab("Window_" + w).GetComponent<MDUIControlGift>().giftType =
                 w == W.GiftTank ? MDUIControlGift.GIFT_TYPE.Tank_Gift : MDUIControlGift.GIFT_TYPE.play_Gift;
@@ -132,6 +138,12 @@ public static partial class Scenes
         foreach (string face in new[] { "UI_HeroMaleFace", "UI_HeroFemaleFace", "UI_HeroMaleFace_Small", "UI_HeroFemaleFace_Small" })
             AddPrefab(face, typeof(MDUIAvatorControl));
         AddPrefab("UIAvatorSelectItem", typeof(MDAvatorSelectInfo), typeof(UIButtonMessage), typeof(UICheckbox));
+        // the talk bubble MDTalkManager puts over an actor: it hides after its time; its "UILabel" and "Background"
+        GameObject bubble = AddPrefab("TalkBubble", typeof(MDAutoControl));
+        bubble.GetComponent<MDAutoControl>().time = 1f;
+        Comp(Child(bubble.transform, "UILabel"), typeof(UILabel));
+        Child(bubble.transform, "Background");
+        Get<MDTalkManager>().tipPrefab = bubble;
 
         foreach (Action content in Content) content();
     }
@@ -192,6 +204,7 @@ public static partial class Scenes
         (typeof(MDUIControlTreasure), "treasureObject/ActorUnlock1", new[] { typeof(TweenScale), typeof(TweenPosition) }),
         (typeof(MDActorPrefabProp), "prefabHudText", new[] { typeof(HUDText) }),
         (typeof(MDUILottoItem), "UISlicedSprite", new[] { typeof(UISlicedSprite) }),
+        (typeof(MDUILifeControl), "lifeSprite", new[] { typeof(TweenScale) }),
     };
 
     static void Spawner(string name, FACTION faction, float x, float direction)
@@ -371,13 +384,16 @@ public static partial class Scenes
                 }
                 foreach (Type type in comps) Comp(t.gameObject, type);
             }
+        foreach (MDUILifeControl life in done.OfType<MDUILifeControl>())
+            Boxed(life.lifeTimeLabel);      // SetLife shows and hides the timer label's box
     }
 
     // ---------------------------------------------------------------- the generic fill
 
     /// <summary>Fills c's unset serialized fields as a scene would: the game's own components point at the scene's
     /// instance of that class; engine and NGUI components, GameObjects and Transforms get blank placeholder children
-    /// named after the field, holding that component (strings, arrays and lists the engine already made empty).
+    /// named after the field, holding that component, and materials a blank material (strings, arrays and lists the
+    /// engine already made empty).
     /// Game content classes stay unset. Public: a test fills the content it adds the same way.</summary>
     public static void Placeholders(Component c) => Fill(c, 0);
 
@@ -402,6 +418,7 @@ public static partial class Scenes
     {
         if (type == typeof(GameObject)) return Child(owner, field);
         if (type == typeof(Transform)) return Child(owner, field).transform;
+        if (type == typeof(Material)) return new Material { name = field };
         if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || IsContent(type)) return null;
         if (!inPrefab && (IsGame(type) || type == typeof(Camera) || type == typeof(UIRoot)))
         {

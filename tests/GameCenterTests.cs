@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using com.selnolia.metaldefense.garrario;
+using AndroidBilling;
 using UnityEngine;
 using Xunit;
 using W = MDUIManager.WINDOW_TYPE;

@@ -107,7 +107,7 @@ public class OptionTests
 
         shop.Buy(shop.item_Diamond100, 1f);                      // the billing answers unpaid
         Assert.False(o.checkForbidAD.enabled);
-        com.selnolia.metaldefense.garrario.GarrarioHelper.AnswerPaid(com.selnolia.metaldefense.garrario.GarrarioHelper.lastBoughtId);
+        AndroidBilling.GarrarioHelper.AnswerPaid(AndroidBilling.GarrarioHelper.lastBoughtId);
         Assert.Equal(100, MDHelper.GetPlayer().Diamonds);
         Assert.True(o.checkForbidAD.enabled);
         Assert.True(Scenes.Click(Window + "optionPanel/checkForbidAD"));

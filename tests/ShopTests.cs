@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using com.selnolia.metaldefense.garrario;
+using AndroidBilling;
 using UnityEngine;
 using Xunit;
 using W = MDUIManager.WINDOW_TYPE;

@@ -1,7 +1,7 @@
-// Stand-in for the Android billing SDK (Java class driven through AndroidJavaClass): com.selnolia.metaldefense.garrario.GarrarioHelper.
+// Stand-in for the Android billing SDK (the Java class GarrarioHelper that MDMMGarraRio drives through AndroidJavaClass).
 using UnityEngine;
 
-namespace com.selnolia.metaldefense.garrario
+namespace AndroidBilling
 {
 	// Answers every purchase UNPAID. Only a test's own AnswerPaid call reports a payment.
 	public static class GarrarioHelper

@@ -57,6 +57,7 @@ public static class PhotonNetwork
 	static int session;                       // bumped by Disconnect/Reset so replies still on their way are dropped
 	static PhotonHandler handler;
 	static bool roomOpInFlight;               // a create/join request awaits the server's answer
+	static readonly List<GameObject> roomObjects = new List<GameObject>();   // made by Instantiate in the current room
 
 	public static bool connected { get { return offline || state == ConnectionState.Connected; } }
 	public static ConnectionState connectionState { get { return offline ? ConnectionState.Connected : state; } }
@@ -100,10 +101,10 @@ public static class PhotonNetwork
 
 	public static void Disconnect()
 	{
-		if (offline) { offline = false; currentRoom = null; local.id = -1; Broadcast("OnDisconnectedFromPhoton"); return; }
+		if (offline) { offline = false; Left(); Broadcast("OnDisconnectedFromPhoton"); return; }
 		if (state == ConnectionState.Disconnected) return;
 		session++; pending.Clear(); roomOpInFlight = false;
-		state = ConnectionState.Disconnected; currentRoom = null; local.id = -1;
+		state = ConnectionState.Disconnected; Left();
 		Broadcast("OnDisconnectedFromPhoton");
 	}
 
@@ -150,9 +151,17 @@ public static class PhotonNetwork
 	public static void LeaveRoom()
 	{
 		if (currentRoom == null) { Debug.LogWarning("LeaveRoom ignored: not in a room."); return; }
-		currentRoom = null; local.id = -1;
+		Left();
 		if (offline) Broadcast("OnLeftRoom");
 		else Post(() => { Broadcast("OnLeftRoom"); Broadcast("OnJoinedLobby"); });   // back on the master, in the lobby
+	}
+
+	// Out of the room: as PUN, the objects that Instantiate made in it are destroyed.
+	static void Left()
+	{
+		currentRoom = null; local.id = -1;
+		foreach (var go in roomObjects) if (go != null) UnityEngine.Object.Destroy(go);
+		roomObjects.Clear();
 	}
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
@@ -181,6 +190,7 @@ public static class PhotonNetwork
 		try { go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation); }
 		finally { for (int i = 0; i < prefabViews.Count; i++) prefabViews[i].instantiationData = saved[i]; }
 		foreach (var v in ViewsIn(go)) { v.owner = owner; v.instantiationData = data; v.EnsureId(); }
+		roomObjects.Add(go);
 		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, Time.time, go.GetComponent<PhotonView>()), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
@@ -243,7 +253,7 @@ public static class PhotonNetwork
 
 	internal static void ResetAll()
 	{
-		session++; pending.Clear(); roomOpInFlight = false; offline = false; state = ConnectionState.Disconnected; currentRoom = null;
+		session++; pending.Clear(); roomOpInFlight = false; offline = false; roomObjects.Clear(); state = ConnectionState.Disconnected; currentRoom = null;
 		local = new PhotonPlayer(-1, ""); protocol = ConnectionProtocol.Udp; PingCloudRegions.overriddenRegion = null;
 		if (handler != null) UnityEngine.Object.Destroy(handler.gameObject);
 		handler = null; PhotonView.ResetIds();

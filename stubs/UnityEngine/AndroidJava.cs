@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): AndroidJavaClass, AndroidJavaObject, AndroidJavaRunnable.
 using System;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -7,7 +8,8 @@ namespace UnityEngine
     public delegate void AndroidJavaRunnable();
 
     /// <summary>Calls go nowhere and return default(T), except: when a loaded assembly holds a C# class whose
-    /// full name is the Java class name, its public static methods/fields/properties are used by name;
+    /// full name, or else whose name, is the Java class's full or simple name, its public static
+    /// methods/fields/properties are used by name;
     /// and com.unity3d.player.UnityPlayer.currentActivity is an object whose runOnUiThread runs the runnable at once.</summary>
     public sealed class AndroidJavaClass : IDisposable
     {
@@ -23,6 +25,12 @@ namespace UnityEngine
                 Type t = null;
                 try { t = asm.GetType(full, false); } catch { }
                 if (t != null) { _type = t; break; }
+            }
+            string simple = full?.Substring(full.LastIndexOf('.') + 1);
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (_type != null || simple == null) break;
+                try { _type = asm.GetTypes().FirstOrDefault(t => t.Name == simple); } catch { }
             }
         }
 
