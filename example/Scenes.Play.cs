@@ -70,8 +70,10 @@ public static partial class Scenes
         // windows on the way out of a level: the unlock tip (its actor's colour tween)
         MDUIControlUnlockTipWnd unlock = GameManager.uiManager.uiControlUnlockTipWnd;
         Comp(unlock.actorUnock.actorSprite.gameObject, typeof(TweenColor));
-        // the lotto (its light sits in a box that the code hides)
-        Boxed(GameManager.uiManager.uiControlLotto.lottoLight);
+        // the lotto (its light sits in a box that the code hides), made here and hidden until the game shows it
+        MDUIControlLotto lotto = GameManager.uiManager.uiControlLotto;
+        Boxed(lotto.lottoLight);
+        lotto.gameObject.SetActive(false);
 
         // the result board: its frame tweens and three stars (UITweener is abstract: the fill leaves them unset)
         MDUIControlResultBoard board = GameManager.uiManager.uiControlResultBoard;

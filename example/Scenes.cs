@@ -128,7 +128,6 @@ public static partial class Scenes
             typeof(MDUIManager).GetField(p.Key).SetValue(ui, name);
             AddPrefab(name, p.Value);
         }
-        Prefab("Window_" + W.Lotto).SetActive(false);    // the result board reads it before it shows it
         foreach (var w in new[] { W.Gift2, W.GiftTank })
             Prefab("Window_" + w).GetComponent<MDUIControlGift>().giftType =
                 w == W.GiftTank ? MDUIControlGift.GIFT_TYPE.Tank_Gift : MDUIControlGift.GIFT_TYPE.play_Gift;

@@ -19,8 +19,8 @@ public class GameCenterTests : IDisposable
 
     // ---------------------------------------------------------------- content and steps
 
-    /// <summary>Play's level content with the boss Tank among both levels' actors (each cleared before, in the
-    /// village), the share reward, texture and localized text, and a store product (the shop window's one button)
+    /// <summary>Play's level content with the boss Tank among both levels' actors (each cleared before), the
+    /// share reward, texture and localized text, and a store product (the shop window's one button)
     /// with its billing id.</summary>
     static void Content()
     {
@@ -31,7 +31,6 @@ public class GameCenterTests : IDisposable
         foreach (MDLevel l in new[] { Play.level1, Play.level2 })
         {
             l.recordStars = 1;                                  // cleared before: no lotto on the way to the board
-            l.sceneType = MDSceneControl.SCENE_TYPE.Village;
             l.actorElements.Add(new MDLevel.tagActorElement { actorType = ACTOR_TYPE.Tank, showInPreview = false });
         }
         foreach (MDPlayer p in new[] { Scenes.Get<MDPlayer>("player"), Scenes.Get<MDPlayer>("debugPlayer") }) p.shareDiamondReward = ShareReward;

@@ -44,6 +44,8 @@ public class LevelFlowTests : System.IDisposable
         Assert.Equal("Needs 20 stars", box.labelContent.text);
         Assert.Null(MDHelper.GetLevelManager().GetLevelBig());
         Assert.True(Scenes.Find(Level + "/LevelBig").activeSelf);
+        Assert.True(Scenes.Click("UI Root/uiControlMessageBox/Button - OK"));
+        Assert.False(box.gameObject.activeSelf);
 
         Scenes.Click(Level + "/LevelBig/Card0");
         Scenes.Click(Level + "/LevelSmall/Level0");

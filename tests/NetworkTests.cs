@@ -52,6 +52,14 @@ public static class Vs
     {
         MDGameManager gm = ToRoom();
         MDHelper.GetPlayer().SelectActor(ITEM_TYPE.Soldier, ACTOR_TYPE.Cheer, true);
+        var (other, black) = Match(gm);
+        return (gm, other, black);
+    }
+
+    /// <summary>From a room of our own, waiting: the other player joins, both get ready, the match starts; the other
+    /// player's hero arrives.</summary>
+    public static (PhotonPlayer, MDActor black) Match(MDGameManager gm)
+    {
         PhotonPlayer other = PhotonServerSettings.OtherPlayerJoins("G2");
         Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.network_Actor_Select, 400);
         Scenes.Click("UI Root/uiControlActorSelect/Button - Start");
@@ -60,7 +68,7 @@ public static class Vs
         Vector3 at = MDHelper.GetHeroSpawnPosition(false);
         GameObject black = PhotonServerSettings.OtherPlayerInstantiates(other, "Prefabs/Hero", at, Quaternion.identity,
             new object[] { Quaternion.identity, FACTION.BLACK, at });
-        return (gm, other, black.GetComponent<MDActor>());
+        return (other, black.GetComponent<MDActor>());
     }
 
     /// <summary>The RPCs this client sent to the server by that name.</summary>
@@ -155,7 +163,7 @@ public class NetworkTests : IDisposable
     }
 
     [Fact]
-    public void AgainFromTheResultLooksForAnotherMatch()
+    public void AgainFromTheResultLooksForAnotherMatchWhichRunsUntilAHeroFalls()
     {
         var (gm, _, black) = Vs.ToMatch();
         black.Hit(1, 1000f, true, false, null, gm.hero.heroActor);
@@ -168,5 +176,20 @@ public class NetworkTests : IDisposable
         Assert.True(Scenes.RunUntil(() => Vs.Net.NetworkState == NM.NETWORK_STATE.WaitPlayer, 30));
         Assert.NotNull(PhotonNetwork.room);
         Assert.Equal(1, MDHelper.GetPlayer().vsPlayCount);
+
+        // two more matches: leaving the room took the last one's heroes, so each runs until its new hero falls
+        for (int match = 2; match <= 3; match++)
+        {
+            Assert.True(Scenes.RunUntil(() => Vs.Net.NetworkState == NM.NETWORK_STATE.WaitPlayer, 30));
+            int honors = MDHelper.GetPlayer().Honors;
+            (_, black) = Vs.Match(gm);
+            Engine.Run(60);
+            Assert.Equal(MDGameManager.GAME_STATE.network_game, gm.GameState);
+            Assert.Equal((match - 1, honors), (Vs.Sent("OnNetworkShowResult").Length, MDHelper.GetPlayer().Honors));
+            black.Hit(1, 1000f, true, false, null, gm.hero.heroActor);
+            Assert.True(Scenes.RunUntil(() => MDHelper.GetPlayer().Honors == honors + 8, 30));
+            Assert.True(Scenes.RunUntil(() => window.vsResultObj.activeSelf, 300));
+            window.gameObject.SendMessage("OnAgain");
+        }
     }
 }

@@ -53,6 +53,7 @@ public static class Play
     {
         MDGameManager gm = GameStart.ToLevelScreen(null, content);
         Scenes.PlayScene(2);
+        Assert.False(gm.uiManager.uiControlLotto.gameObject.activeSelf);     // hidden until a win opens it
         MDLevel l = level != null ? level() : level1;
         MDHelper.GetLevelManager().SelectLevelBig(l.transform.parent.GetComponent<MDLevelBig>());   // its chapter's button
         Assert.True(Scenes.Click("UI Root/uiControlLevel/LevelSmall/Level " + l.levelIndex), Scenes.State());
@@ -97,7 +98,8 @@ public class PlayTests
     [Fact]
     public void PlayALevel()
     {
-        MDGameManager gm = Play.ToGame(null, () => Play.Content(new[] { 1f, 6f }));
+        // a snow mountain level: the hero's art takes the scene's house material
+        MDGameManager gm = Play.ToGame(null, () => { Play.Content(new[] { 1f, 6f }); Play.level1.sceneType = MDSceneControl.SCENE_TYPE.SnowMountain; });
         MDUIControlScene scene = gm.uiManager.uiControlScene;
         Assert.Equal(100, Play.level1.GetCurrentMoney());
 
@@ -122,6 +124,15 @@ public class PlayTests
         Assert.True(Scenes.RunUntil(() => enemy.IsDead(), 900), string.Join("\n", GameStart.Errors));
         Assert.False(knift.IsDead());
         Assert.Equal(100 + 2 * Play.EnemyReward - Play.KniftCost, Play.level1.GetCurrentMoney());
+
+        // Q shows the level's debug panel (hidden till then); its close button hides it
+        GameObject debug = scene.panelLevelDebugInfo.gameObject;
+        Assert.False(debug.activeSelf);
+        Engine.SetKey(KeyCode.Q, true); Engine.Step();
+        Engine.SetKey(KeyCode.Q, false);
+        Assert.True(debug.activeSelf);
+        Assert.True(Scenes.Click("UI Root/uiControlScene/panelLevelDebugInfo/Button - Close"));
+        Assert.False(debug.activeSelf);
         Assert.Empty(GameStart.Errors);
     }
 
@@ -164,6 +175,30 @@ public class PlayTests
         Assert.Equal(2, MDHelper.GetLevelManager().GetLevel("level1").recordStars);
         Assert.False(MDHelper.GetLevelManager().GetLevel("level2").Locked);
         Assert.Equal(120, MDHelper.GetPlayer().Money);
+    }
+
+    [Fact]
+    public void AFirstWinOfALaterLevelShowsItsStarsAndItsNextLevelButtonGivesTheBonusLife()
+    {
+        // level2 (index 1, never cleared; entering it spent one of 5 lives), then level3
+        MDGameManager gm = Play.ToGame(() => Play.level2, () => { Play.Content(new[] { 1f }); Scenes.AddLevel(Scenes.Get<MDLevelBig>("Chapter1"), "level3", 2); });
+        MDPlayer player = MDHelper.GetPlayer();
+        Assert.True(Scenes.RunUntil(() => Play.level2.GetSpawnCount() == 1, 120));
+        Play.Shoot(gm);
+        Assert.True(Scenes.RunUntil(() => Play.level2.GetLevelState() == MDLevel.LEVEL_STATE.Victory, 400), string.Join("\n", GameStart.Errors));
+        GameObject tip = gm.uiManager.uiControlUnlockTipWnd.gameObject;
+        for (int i = 0; i < 5 && tip.activeSelf; i++) tip.SendMessage("OnCloseUnlockItem");
+        gm.uiManager.uiControlLotto.gameObject.SendMessage("OnClose");     // a first clear's lotto, then the board
+
+        MDUIControlResultBoard board = gm.uiManager.uiControlResultBoard;
+        Assert.True(board.gameObject.activeSelf, Scenes.State());
+        Assert.Equal(new[] { true, true, false }, board.starObjects.Select(t => t.gameObject.activeSelf));
+        Assert.True(board.lifeAddControl.gameObject.activeSelf);
+        board.gameObject.SendMessage("OnNextLevel");                        // the bonus life in, the next level's out
+        Assert.Equal(4, player.Lifes);
+        Assert.True(Scenes.RunUntil(() => gm.GameState == MDGameManager.GAME_STATE.actor_Select, 120), Scenes.State());
+        Assert.Equal("level3", gm.GetCurrentLevel().levelName);
+        Assert.Empty(GameStart.Errors);
     }
 
     [Fact]

@@ -44,9 +44,6 @@ public class ShopTests
             tuneType = TUNE_TYPE.Power1, tuneName = "Power1", maxCount = 2, diamondPrice = 50 } };
         Scenes.Get<MDStrategyManager>().stragegyList = Enum.GetValues(typeof(MDStrategy.Strategy_Type)).Cast<MDStrategy.Strategy_Type>()
             .Select(t => new MDStrategyManager.StrategyInfo { strategyType = t, strategyName = t.ToString(), description = "", spriteName = "" }).ToList();
-        MDUILifeControl life = Scenes.Add("UI Root/uiControlBase/lifeControl", typeof(MDUILifeControl)).GetComponent<MDUILifeControl>();
-        life.lifeSprite = Scenes.Add("UI Root/uiControlBase/lifeControl/lifeSprite", typeof(UISprite), typeof(TweenScale)).GetComponent<UISprite>();
-        life.lifeTimeLabel = Scenes.Add("UI Root/uiControlBase/lifeControl/Time/lifeTimeLabel", typeof(UILabel)).GetComponent<UILabel>();
     }
 
     /// <summary>The top-bar shop window: a diamond product and a rune product, each a product button.</summary>
@@ -284,6 +281,7 @@ public class ShopTests
         GarrarioHelper.AnswerPaid(Soul("item_Life_Restore"));
         Assert.Equal(5, Player.Lifes);
         Assert.False(shop.gameObject.activeSelf);
+        Assert.Empty(GameStart.Errors);                          // the top bar's gauge played its rise
 
         Assert.Equal(MDHelper.LoadString("Recover_Life_Succ"), Message);
     }
@@ -301,7 +299,8 @@ public class ShopTests
         System.Threading.Thread.Sleep(3100);                    // the timer counts real seconds
         Scenes.RunUntil(() => false, 120);
         Assert.Equal(3, Player.Lifes);
-        Assert.Equal(1f, Player.GetLifePercent());              // full: the timer stops
+        Assert.Equal(1f, Player.GetLifePercent());              // full: the timer stops, its gauge and "+" stay
+        Assert.True(MDHelper.GetUIManager().uiControlBase.lifeControl.gameObject.activeInHierarchy);
 
         Engine.platform = RuntimePlatform.WindowsPlayer;        // the exchange buttons show off Android
         Press(MDHelper.GetUIManager().uiControlBase.lifeControl, "OnClickAdd");

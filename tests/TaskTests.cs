@@ -113,11 +113,6 @@ public class TaskTests
             ai.talkIntervel = 0.5f;
             ai.talkInfomations = new System.Collections.Generic.List<MDActorAI.tagTalkInfo> { new MDActorAI.tagTalkInfo {
                 content = "Enemy_Talk", showRateMin = 0f, showRateMax = 10f, triggerState = ACTOR_STATE.WAlK } };
-            GameObject bubble = Scenes.AddPrefab("TalkBubble", typeof(MDAutoControl));
-            bubble.GetComponent<MDAutoControl>().time = 1f;
-            new GameObject("UILabel").AddComponent<UILabel>().transform.parent = bubble.transform;
-            new GameObject("Background").transform.parent = bubble.transform;
-            Scenes.Get<MDTalkManager>().tipPrefab = bubble;
         });
         Transform parent = gm.talkManager.tipParent.transform;
         Assert.True(Scenes.RunUntil(() => parent.childCount == 1, 300), string.Join("\n", GameStart.Errors));
