@@ -8,8 +8,8 @@ namespace UnityEngine
     public delegate void AndroidJavaRunnable();
 
     /// <summary>Calls go nowhere and return default(T), except: when a loaded assembly holds a C# class whose
-    /// full name, or else whose name, is the Java class's full or simple name, its public static
-    /// methods/fields/properties are used by name;
+    /// full name is the Java class name, or else a stand-in of this assembly whose name is the Java class's simple
+    /// name, its public static methods/fields/properties are used by name;
     /// and com.unity3d.player.UnityPlayer.currentActivity is an object whose runOnUiThread runs the runnable at once.</summary>
     public sealed class AndroidJavaClass : IDisposable
     {
@@ -26,11 +26,10 @@ namespace UnityEngine
                 try { t = asm.GetType(full, false); } catch { }
                 if (t != null) { _type = t; break; }
             }
-            string simple = full?.Substring(full.LastIndexOf('.') + 1);
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            if (_type == null && full != null)          // else a stand-in of stubs/ by the simple name
             {
-                if (_type != null || simple == null) break;
-                try { _type = asm.GetTypes().FirstOrDefault(t => t.Name == simple); } catch { }
+                string simple = full.Substring(full.LastIndexOf('.') + 1);
+                _type = typeof(AndroidJavaClass).Assembly.GetTypes().FirstOrDefault(t => t.Name == simple);
             }
         }
 
