@@ -198,11 +198,12 @@ public class MDUILocalization : MonoBehaviour
 	
 	void UpdateLanguageScale()
 	{
-		// This needs languageInfos and every language asset to be non-null. The last match wins,
+		// Entries without a language asset are skipped. The last match wins,
 		// and with no match the scale stays unchanged.
+		if (languageInfos == null) return;
 		for (int i = 0, imax = languageInfos.Length; i < imax; ++i)
 		{
-			if (languageInfos[i].language.name == mLanguage)
+			if (languageInfos[i].language != null && languageInfos[i].language.name == mLanguage)
 			{
 				currentLanguageScale = languageInfos[i].scale;				
 			}											
