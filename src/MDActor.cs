@@ -812,12 +812,15 @@ public class MDActor: Photon.MonoBehaviour
 
 		if( playHitBlood )
 		{
-			// Only the owning side, or an actor without a photonView, shows the number and
-			// forwards it. This keeps each hit from being shown twice in a networked match.
+			// Only the owning side, or an actor without a photonView, shows the number. It is
+			// forwarded only in a room. This keeps each hit from being shown twice in a networked match.
 			if( photonView == null || photonView.isMine )
 			{
 				DoPlayBlood(nDamage);
-				PhotonNetwork.RPC(photonView, "OnNetworkPlayBlood", PhotonTargets.Others, new object[]{nDamage});
+				if( photonView != null && MDHelper.IsInPhotonRoom() )
+				{
+					PhotonNetwork.RPC(photonView, "OnNetworkPlayBlood", PhotonTargets.Others, new object[]{nDamage});
+				}
 			}
 		}
 
