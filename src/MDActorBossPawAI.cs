@@ -691,7 +691,7 @@ public class MDActorBossPawAI : MDActorBuildAI
 
                 this.SetPawState(E_PAW_STATE.LeftDead_Paw);
             }
-            else if (_pawState == E_PAW_STATE.Single_Paw && this._healthLeft < this._attachActor.actorProperty.maxHealth / 2 && !_TutorialMode)
+            else if (_pawState == E_PAW_STATE.Single_Paw && this._healthLeft < this._attachActor.actorProperty.maxHealth * 0.4f / 2 && !_TutorialMode)
             {
                 this.SetPawState(E_PAW_STATE.LeftToDouble_Paw);
             }
