@@ -90,6 +90,7 @@ public class MDActorCheerAI : MDActorAI
 
         if (!haveHero)
         {
+            _isCheeringState = false;
             // The unit stops just short of the enemy spawn edge. With attackDistance 3,
             // stopMoveDis is 1 - 0.11 = 0.89.
             float stopMoveDis = Mathf.Min(_attachActor.actorProperty.attackDistance, 1f) - 0.11f;
