@@ -160,8 +160,8 @@ public class MDActorDoctorAI : MDActorAI
         return foundFriend;
     }
     /// <summary>
-    /// Walks the allies ahead of the healer, each one farther than the last, and stops at the first
-    /// hurt one. If no ally is ahead, it falls back to the nearest enemy ahead.
+    /// Picks the nearest hurt ally ahead of the healer; without one, it takes a healthy ally ahead.
+    /// If no ally is ahead, it falls back to the nearest enemy ahead.
     /// </summary>
     private bool CheckHurtFriend()
     {
@@ -172,6 +172,7 @@ public class MDActorDoctorAI : MDActorAI
         Vector3 targetPosition = position;
         position.y = 0;
         float mindis = 0f;
+        float mindisHurt = float.MaxValue;
         foreach (MDActor actor in actorList)
         {
             if (actor == _attachActor  || actor.IsHero())
@@ -182,17 +183,25 @@ public class MDActorDoctorAI : MDActorAI
             float tempDis = Vector3.Distance(position, targetPosition);
             Vector3 direc = targetPosition - position;
             direc.Normalize();
-            // mindis starts at 0 and the test is mindis < tempDis, so each chosen ally is farther
-            // away than the one before; this does not select the nearest.
-            if (_attachActor.direction.x * direc.x > 0f && mindis < tempDis)
+            // Hurt allies are compared by nearest distance. While none is found, each chosen
+            // healthy ally is farther away than the one before.
+            if (_attachActor.direction.x * direc.x > 0f)
             {
-                _targetObject = actor.gameObject;
-                _targetHitPosition = actor.transform.position;
-                mindis = tempDis;
                 if (actor.actorState._healthLeft < actor.actorProperty.maxHealth)
                 {
-                    result = true;
-                    break;
+                    if (tempDis < mindisHurt)
+                    {
+                        _targetObject = actor.gameObject;
+                        _targetHitPosition = actor.transform.position;
+                        mindisHurt = tempDis;
+                        result = true;
+                    }
+                }
+                else if (!result && mindis < tempDis)
+                {
+                    _targetObject = actor.gameObject;
+                    _targetHitPosition = actor.transform.position;
+                    mindis = tempDis;
                 }
             }
         }
