@@ -65,7 +65,7 @@ public class MDActorGrade : MonoBehaviour
 	public int GetMoneyCost()
 	{
 		int cost = 0;
-		if (moneyCost.Length <= grade)
+		if (grade > 0 && grade <= moneyCost.Length)
 		{
 			cost = moneyCost[grade - 1];
 		}
@@ -76,7 +76,7 @@ public class MDActorGrade : MonoBehaviour
 	public int GetMoneyReward()
 	{
 		int reward = 0;
-		if (moneyReward.Length <= grade)
+		if (grade > 0 && grade <= moneyReward.Length)
 		{
 			reward = moneyReward[grade - 1];
 		}
