@@ -965,6 +965,8 @@ public class MDActorInfoManager : MonoBehaviour {
 		
 		spanwer.RebornActor(actor);
 		
+		actor.DeadEvent -= OnActorDeadEvent;
+		actor.DeadFinishEvent -= OnActorDeadFinishEvent;
 		actor.DeadEvent += OnActorDeadEvent;
 		actor.DeadFinishEvent += OnActorDeadFinishEvent;
 		
