@@ -223,6 +223,7 @@ public class MDBuff
             attachActor.SetPower(attachActor.actorProperty.EvaluateAttackPower(attachActor.actorProperty.grade));
         }else if(buffType == BUFF_TYPE.GodMode){
             attachActor.SetAlpha(1.0f);
+            attachActor.SetGodMode(false);
             attachActor.SetPower(attachActor.actorProperty.EvaluateAttackPower(attachActor.actorProperty.grade));
         }
     }
