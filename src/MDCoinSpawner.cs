@@ -58,7 +58,7 @@ public class MDCoinSpawner : MonoBehaviour {
 			var pos = new Vector3(left, 15, 0);
 			
 			// The weight ranges from 0 to total-1. GetSpawnInfo returns the first entry at which
-			// the running subtraction reaches zero or below, or the last entry if none does; an
+			// the running subtraction drops below zero, or the last entry if none does; an
 			// empty spawnInfos yields null.
 			var weight = Random.Range(0, _spawnTotalWeight);
 			var info = GetSpawnInfo(weight);
@@ -110,7 +110,7 @@ public class MDCoinSpawner : MonoBehaviour {
 		{
 			info = spawnInfos[i];
 			weight-=info.weight;
-			if(weight<=0)
+			if(weight<0)
 			{
 				break;
 			}
