@@ -253,8 +253,8 @@ public class MDDamage : Photon.MonoBehaviour {
 						{
 							if(actor.IsHero())
 							{
-								// This skips only heroes; a boss with noHitBoss set ends the whole
-								// method, so the remaining hits and the combo are skipped.
+								// This skips only heroes; a boss with noHitBoss set is skipped
+								// the same way below.
 								continue;
 							}
 						}
@@ -262,7 +262,7 @@ public class MDDamage : Photon.MonoBehaviour {
 						{
 							if(MDHelper.IsBossActorType(actor.actorProperty.actorType))
 							{
-								return ;
+								continue;
 							}
 						}
 						
@@ -304,6 +304,8 @@ public class MDDamage : Photon.MonoBehaviour {
 							lstHitTarget.Add(info);
 						}
 					}
+				}
+			}
 					
 					for(int k=0;k<lstHitTarget.Count;k++)
 					{
@@ -324,8 +326,6 @@ public class MDDamage : Photon.MonoBehaviour {
 							DoHit(info.target, power, realDamage, info.collisionObject, info.postion);
 						}
 					}
-				}
-			}
 			
 			// Combo
 			if(heroDamage)
@@ -442,7 +442,7 @@ public class MDDamage : Photon.MonoBehaviour {
 						{
 							if(MDHelper.IsBossActorType(actor.actorProperty.actorType))
 							{
-								return ;
+								continue;
 							}
 						}
 						
@@ -578,7 +578,8 @@ public class MDDamage : Photon.MonoBehaviour {
 						}
 					}
 					
-					// pos stays at the origin, so distance damping measures from posStart.x to 0.
+					// pos is the nearest collider's position, used for distance damping and the event.
+					pos = firstObject.transform.position;
 					var power = GetPower(pos, _damageIndex, actor);
 					DoHit(actor, power, realDamage, firstObject, pos);
 				}
