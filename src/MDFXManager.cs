@@ -145,6 +145,14 @@ public class MDFXManager : MonoBehaviour
                 {
                     if (findfx.State == MDFX.STATE.Dead && findfx.fxType == type)
                     {
+                        if (info.uiLayer)
+                        {
+                            findfx.transform.parent = MDHelper.GetUIManager().uiRoot.transform;
+                        }
+                        else
+                        {
+                            MDHelper.ChangeLayersRecursively(findfx.transform, layer);
+                        }
                         findfx.Reset(position, direction, value, playSound);
                         fx = findfx;
                         find = true;
