@@ -531,9 +531,13 @@ public class MDHero : Photon.MonoBehaviour
         else
         {
             // Energy fills from 0 to maxEnergy in weapon.energyTime seconds. For example, with
-            // maxEnergy 100 and energyTime 2, it gains 50 per second. Nothing here caps it at
+            // maxEnergy 100 and energyTime 2, it gains 50 per second. It is capped at
             // maxEnergy, and Shoot resets it to 0 only after a successful heavy shot.
             heroActor.actorState._energy += MDGameManager.deltaTimeGame * heroActor.actorProperty.maxEnergy * 1 / weapon.energyTime;
+            if (heroActor.actorState._energy > heroActor.actorProperty.maxEnergy)
+            {
+                heroActor.actorState._energy = heroActor.actorProperty.maxEnergy;
+            }
         }
     }
 
@@ -698,9 +702,8 @@ public class MDHero : Photon.MonoBehaviour
            }
         }
 
-        // Robot heroes also draw from the player's robot bullet stock on every attempt that passes
-        // the checks above, even when no skill played.
-        if (heroActor.actorProperty.actorType == ACTOR_TYPE.Hero_Robot)
+        // Robot heroes also draw from the player's robot bullet stock on every successful shot.
+        if (bSuccess && heroActor.actorProperty.actorType == ACTOR_TYPE.Hero_Robot)
         {
             int ret = MDHelper.GetPlayer().UseRobotBullet(1);
             MDHelper.GetUIManager().GetSceneUI().UpdateBulletCount();
