@@ -53,7 +53,7 @@ public class MDLevelRandom : MDLevel
 		UpdateInterval();
 		
 		UpdateGrade();
-		if (MDGameManager.timeGame > _randomSpawntime + randomSpawnInterval)
+		if (MDGameManager.timeGame > _randomSpawntime + _currentSpawnInterval)
 		{
             int count = DoSpawn();
             _randomSpawntime = MDGameManager.timeGame;
@@ -142,9 +142,9 @@ public class MDLevelRandom : MDLevel
 				}
 			}
 			weightValue -= temp;
-			// Subtracts weights until the roll reaches zero or below. If no element is reached,
+			// Subtracts weights until the roll drops below zero. If no element is reached,
 			// currentElement stays null and nothing is queued.
-			if (weightValue <= 0)
+			if (weightValue < 0)
 			{
 				currentElement = v;
 				break;
@@ -166,7 +166,7 @@ public class MDLevelRandom : MDLevel
 					}
 				}
 				weightValue -= temp;
-				if (weightValue <= 0)
+				if (weightValue < 0)
 				{
 					actorType = v.actorType;
 					break;
@@ -330,7 +330,7 @@ public class MDLevelRandom : MDLevel
 	{
 		if (MDGameManager.timeGame > _gradeUpdateTime+10)
 		{
-			int tempGrade = _currentGrade;
+			int tempGrade = 0;
 			// Takes the grade of the last gradeInfos entry whose time has passed, then adds a
 			// random bonus.
 			for (int i=0; i<gradeInfos.Length; i++)
@@ -343,6 +343,7 @@ public class MDLevelRandom : MDLevel
 			// The int range excludes 20, so the bonus is 0..19.
 			int addGrade = Random.Range(0, 20);
 			_currentGrade = tempGrade + addGrade;
+			_gradeUpdateTime = MDGameManager.timeGame;
 		}
 	}
 
@@ -516,7 +517,7 @@ public class MDLevelRandom : MDLevel
 			foreach (tagRandomSpawnStrategy elem in spawnStrategys)
 			{
 				randValue -= (int)elem.weight;
-				if ( randValue <= 0 )
+				if ( randValue < 0 )
 				{
 					ret = elem;
 					break;
