@@ -77,6 +77,7 @@ public class MDMissle : UnityEngine.MonoBehaviour {
     private bool _toDestoryDamage = false;
     private bool _toDestory = false;
     private float _destoryTime = 0f;
+    private bool _ignoreDestoryDelay = false;
 
     private UnityEngine.Vector3 _destoryPosition = UnityEngine.Vector3.zero;
     private MDActor _attachToTargetActor = null;
@@ -287,7 +288,7 @@ public class MDMissle : UnityEngine.MonoBehaviour {
     /// </summary>
     void DestroyMissle(UnityEngine.Vector3 pos, bool makeDamage) {
 
-        if (destoryDelayTime != 0.0f) {
+        if (destoryDelayTime != 0.0f && !_ignoreDestoryDelay) {
             if (MDGameManager.timeGame < _destoryTime + destoryDelayTime) {
                 return;
             }
@@ -586,7 +587,7 @@ public class MDMissle : UnityEngine.MonoBehaviour {
     public void OnActorDestory(MDActor actor) {
         if (_attachToTargetActor == actor) {
             _attachToTargetActor = null;
-            destoryDelayTime = 0.0f;
+            _ignoreDestoryDelay = true;
         }
     }
 
@@ -677,6 +678,7 @@ public class MDMissle : UnityEngine.MonoBehaviour {
         _toDestoryDamage = false;
         _toDestory = false;
         _destoryTime = 0f;
+        _ignoreDestoryDelay = false;
         _attachToTargetActor = null;
         _timeDamage = 0.0f;
         _madeDamageTimes = 0;
