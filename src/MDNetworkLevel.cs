@@ -142,19 +142,19 @@ public class MDNetworkLevel : MDLevel
         // _lastAddMoneyTime, so the first grant comes one interval after the level starts.
         if ((MDGameManager.timeGame - _lastAddMoneyTime) >= moneyAddInterval)
         {
-            // Every entry whose time has passed overwrites moneyAddOnce, so the last passed entry
+            // Every entry whose time has passed overwrites the amount, so the last passed entry
             // in array order wins; entries must be sorted by ascending time for the amount to step
-            // up over the match. If none has passed, the previous moneyAddOnce is kept.
+            // up over the match. If none has passed, moneyAddOnce is used.
+            int moneyAdd = moneyAddOnce;
             foreach (tagMoneyAddInfo info in moneyAddInfo)
             {
-                if (MDGameManager.timeGame > info.time)
+                if ((MDGameManager.timeGame - _levelStartTime) > info.time)
                 {
-                    // This overwrites the serialized field itself, so the raised amount persists
-                    // into later grants and into a later ReStart.
-                    moneyAddOnce = info.moneyAdd;
+                    // Only the local amount changes; the serialized field keeps its value.
+                    moneyAdd = info.moneyAdd;
                 }
             }
-            AddBuildMoney(moneyAddOnce);
+            AddBuildMoney(moneyAdd);
             _lastAddMoneyTime = MDGameManager.timeGame;
         }
     }
