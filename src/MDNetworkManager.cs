@@ -624,7 +624,7 @@ public class MDNetworkManager : Photon.MonoBehaviour
 	}
 	
 	public void Deserialize(XmlDocument xml, XmlNode nodeRoot){
-		string region = nodeRoot.Attributes["Regiontype"].Value;
+		string region = nodeRoot.Attributes["Regiontype"] != null ? nodeRoot.Attributes["Regiontype"].Value : string.Empty;
 		if (!string.IsNullOrEmpty (region)) {
 			_RegionType = (REGION_TYPE) Enum.Parse(typeof(REGION_TYPE),region,true);
 		}
