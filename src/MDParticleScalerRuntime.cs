@@ -53,7 +53,8 @@ public class MDParticleScalerRuntime : MonoBehaviour {
 			if(includeChildren) //Recursively scale all children as well
 				for(int i = 0; i<t.childCount; i++)
 				{
-					t.localPosition = t.localPosition * scaleChange;
+					if(scalePosition)
+						t.GetChild(i).localPosition = t.GetChild(i).localPosition * scaleChange;
 					ScaleParticle(t.GetChild(i) );
 				}
 		}
@@ -73,7 +74,7 @@ public class MDParticleScalerRuntime : MonoBehaviour {
 	}
 
 	private void ScaleTrailRenderers(Transform t, float scaleFactor){
-		TrailRenderer[] renderers = t.GetComponentsInChildren<TrailRenderer>();
+		TrailRenderer[] renderers = includeChildren ? t.GetComponents<TrailRenderer>() : t.GetComponentsInChildren<TrailRenderer>();
 
 		foreach(TrailRenderer tl in renderers)
 		{
