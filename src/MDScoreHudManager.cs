@@ -88,7 +88,8 @@ public class MDScoreHudManager : MonoBehaviour {
 		for(int i = lstText.Count-1; i >= 0  ; --i)
 		{
 			tagTextInfo ti = lstText[i];
-			Destroy(ti.textHud);
+			if(ti.textHud != null)
+				Destroy(ti.textHud.gameObject);
 		}
 		
 		lstText.Clear();
