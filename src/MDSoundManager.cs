@@ -61,6 +61,7 @@ public class MDSoundManager : MonoBehaviour
 			{
 				source.Stop();
 			}
+			lstFading.Clear();
 		}
 	}
 	#endregion
@@ -163,6 +164,7 @@ public class MDSoundManager : MonoBehaviour
         {
             source.Stop();
         }
+        lstFading.Clear();
     }
 
 	/// <summary>
@@ -275,12 +277,8 @@ public class MDSoundManager : MonoBehaviour
 	{
 		foreach (AudioSource source in _channels)
 		{
-			// Only sources still playing are unmuted; stopped ones stay muted until something
-			// clears mute.
-			if (source.isPlaying)
-			{
-				source.mute = false;
-			}		
+			// Every channel is unmuted, including ones that stopped during the pause.
+			source.mute = false;
 		}
 	}
 	public	void	ChangePitch()
