@@ -313,8 +313,8 @@ public class MDStrategyManager : MonoBehaviour
 	{
 		for (int i = _stragegyObjList.Count - 1; i >= 0; i--)
 		{
-			// Destroys the MDStrategy components, not their GameObjects.
-			Destroy(_stragegyObjList[i]);
+			// Destroys the GameObjects that carry the MDStrategy components.
+			Destroy(_stragegyObjList[i].gameObject);
 		}
 		_stragegyObjList.Clear();
 	}
