@@ -364,6 +364,7 @@ public class MDUIControlActorSelect : MDUIControl
 				}
 			}
 			
+			MDHelper.GetStrategyManager().SelectStrategy(btnActorSelect.strategyType, false);
 			MDHelper.GetPlayer().SelectStrategy(btnActorSelect.strategyType, false);
 			
 			
