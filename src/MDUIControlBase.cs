@@ -189,6 +189,7 @@ public class MDUIControlBase : MDUIControl
         bool skillShow = PlayerPrefs.GetBool("skill_update");
         bool shopShow = PlayerPrefs.GetBool("shop_update");
         bool canGetDaily = MDHelper.GetActivityManager().CanDoDailyAward();
+        bool soldierTip = false;
 
         // The guide tip is shared by the soldier and machine buttons; when both guides are pending
         // the machine check runs second and its position wins.
@@ -203,6 +204,7 @@ public class MDUIControlBase : MDUIControl
                 // 300 puts the tip at x 280.
                 pos.x = transform.Find("Anchor-LeftBottom/Navigate/RadioRoot/Button - Soldier").localPosition.x - 20;
                 tips.localPosition = pos;
+                soldierTip = true;
 
                 tips.gameObject.SetActive(true);
             }
@@ -227,7 +229,7 @@ public class MDUIControlBase : MDUIControl
                 tips.gameObject.SetActive(true);
             }
         }
-        else
+        else if (!soldierTip)
         {
             transform.Find("Anchor-LeftBottom/Navigate/Tips").gameObject.SetActive(false);
         }
