@@ -297,6 +297,8 @@ public class MDUIControlDial : MDUIControl {
 				text = string.Format(text, info.count, name);
 			else
 				text = string.Format(text, info.count);
+			if(info.label != null)
+				info.label.text = text;
 		}
 		
 	}
