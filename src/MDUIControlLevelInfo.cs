@@ -154,6 +154,7 @@ public class MDUIControlLevelInfo : MonoBehaviour
 		}
 		_show = false;
 		_currentLevel = null;
+		restartTime = -1f;
 	}
 	
 	void DoPlay() 
