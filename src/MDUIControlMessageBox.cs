@@ -30,9 +30,9 @@ public class MDUIControlMessageBox : MDUIControl {
   
   public void ShowMessage2(string title,string content,ComfirmDelegate d)
   {
-    // Handlers are added, not replaced, so a second ShowMessage2 without ShowMessage in between
-    // makes both handlers run on close.
-    ComfirmEvent += d;
+    // The handler is replaced, not added, so only the latest ShowMessage2 handler
+    // runs on close.
+    ComfirmEvent = d;
     labelTitle.text = title;
     labelContent.text = content;
     
