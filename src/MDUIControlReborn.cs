@@ -18,6 +18,7 @@ public class MDUIControlReborn : MDUIControl
   public int _currentTime = 3;
     float _startTime;
     bool _buying;
+    float _buyStartTime;
     bool _free;
   
   //-------------------------------------------------------------------------
@@ -118,6 +119,7 @@ public class MDUIControlReborn : MDUIControl
   void OnRebornClick()
   {
     _buying = true;
+    _buyStartTime = Time.realtimeSinceStartup;
     MDHelper.GetShopManager().Buy("com.selnolia.metaldefense.SkillWind", 0);
     diamondObject.SetActive(false);
   }
@@ -141,6 +143,9 @@ public class MDUIControlReborn : MDUIControl
   /// </summary>
   void OnBuyProduct(string strIdentifier,bool b)
   {
+    if(_buying && _startTime > 0)
+      _startTime += Time.realtimeSinceStartup - _buyStartTime;
+    
     if (!string.IsNullOrEmpty(strIdentifier) && b)
     {
       DoBuyFinish(strIdentifier);
