@@ -29,7 +29,7 @@ public class MDUIControlRegion : MDUIControl
   }
   
   /// <summary>
-  /// Only the matching checkbox is set; China has no case, so none is checked for it here.
+  /// Only the matching checkbox is set.
   /// </summary>
   void UpdateUI()
   {
@@ -50,6 +50,9 @@ public class MDUIControlRegion : MDUIControl
       break;
      case MDNetworkManager.REGION_TYPE.Japan:
       checkBoxJapan.isChecked = true;
+      break;
+     case MDNetworkManager.REGION_TYPE.China:
+      checkBoxChina.isChecked = true;
       break;
        
     }
