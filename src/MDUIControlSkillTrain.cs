@@ -177,6 +177,7 @@ public class MDUIControlSkillTrain : MDUIControl
 			// Grade 0 is not yet owned: power for grade 1 is shown and the face is drawn black.
 			if(info.grade <= 0){
 				labelPower.text = MDHelper.LoadString("SoldierInfo_Power") + ": " + (MDHelper.GetWeaponManager().powerBase*info.EvaluatePowerPercent1(1)).ToString();
+				buyObject2.SetActive(true);
 				labelCD.text = MDHelper.LoadString("SoldierInfo_CD") + ": " + info.cd.ToString();
 				spriteActorFace.color = Color.black;
 			}else{
