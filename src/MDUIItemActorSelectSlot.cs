@@ -15,6 +15,6 @@ public class MDUIItemActorSelectSlot : MDUIItemSlot
 	// Update is called once per frame
 	void Update () 
 	{
-		
+		base.Update();
 	}
 }
