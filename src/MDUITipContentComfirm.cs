@@ -28,14 +28,15 @@ public class MDUITipContentComfirm : MonoBehaviour {
 
         // The panel stays active when a queued prompt was loaded, and hides only once the queue is
         // empty.
+        ComfirmDelegate handler = ComfirmEvent;
         if(!CheckShow()) {
 
             gameObject.SetActive(false);
         }
 
-        if(ComfirmEvent != null) {
+        if(handler != null) {
 
-            ComfirmEvent(true);
+            handler(true);
         }
     }
 
