@@ -177,7 +177,11 @@ public class NetworkTests : IDisposable
         Assert.NotNull(PhotonNetwork.room);
         Assert.Equal(1, MDHelper.GetPlayer().vsPlayCount);
 
-        // two more matches: leaving the room took the last one's heroes, so each runs until its new hero falls
+        // two more matches: leaving the room took the last one's heroes, so each runs until its new hero falls;
+        // each match's first build money grant (every 5 s) is the base one, its raise comes 8 s into the match
+        MDNetworkLevel level = Vs.Net.networkLevel;
+        level.moneyAddOnce = 1;
+        level.moneyAddInfo = new[] { new MDNetworkLevel.tagMoneyAddInfo { time = 8f, moneyAdd = 50 } };
         for (int match = 2; match <= 3; match++)
         {
             Assert.True(Scenes.RunUntil(() => Vs.Net.NetworkState == NM.NETWORK_STATE.WaitPlayer, 30));
@@ -186,6 +190,8 @@ public class NetworkTests : IDisposable
             Engine.Run(60);
             Assert.Equal(MDGameManager.GAME_STATE.network_game, gm.GameState);
             Assert.Equal((match - 1, honors), (Vs.Sent("OnNetworkShowResult").Length, MDHelper.GetPlayer().Honors));
+            Engine.Run(300);
+            Assert.Equal(5000 + 1, level.GetCurrentMoney());
             black.Hit(1, 1000f, true, false, null, gm.hero.heroActor);
             Assert.True(Scenes.RunUntil(() => MDHelper.GetPlayer().Honors == honors + 8, 30));
             Assert.True(Scenes.RunUntil(() => window.vsResultObj.activeSelf, 300));

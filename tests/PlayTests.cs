@@ -137,6 +137,56 @@ public class PlayTests
     }
 
     [Fact]
+    public void AUnitsLineAttackHitsEachEnemyOnTheLineOnce()
+    {
+        // Knift's attack is a line: both enemies, one behind the other, are on it and take one hit each;
+        // each hit gives Knift energy, 8 for the first and half as much for each next
+        MDGameManager gm = Play.ToGame(null, () =>
+        {
+            Play.Content(new[] { 1f, 1.3f });
+            MDActor knift = Scenes.Prefab(ACTOR_TYPE.Knift.ToString()).GetComponent<MDActor>();
+            knift.skills[0].damageObject.damageType = MDDamage.DAMAGE_TYPE.line;
+            knift.skills[0].damageObject.addEnergyValue = 8f;
+            knift.boneAnimation.clips.First(c => c.name == "Attack").userTriggers[0].tag = "LineOne";
+        });
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 2, 120));
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Slot 0"));
+        List<MDActor> enemies = Play.Units(FACTION.BLACK);
+        Assert.True(Scenes.RunUntil(() => enemies.Any(e => e.actorState._healthLeft < 30f), 600), string.Join("\n", GameStart.Errors));
+        Assert.Equal(new[] { 20f, 20f }, enemies.Select(e => e.actorState._healthLeft));
+        Assert.Equal(8f + 4f, Play.Units(FACTION.RED)[0].actorState._energy);
+        Assert.Empty(GameStart.Errors);
+    }
+
+    [Fact]
+    public void TheInfinityLevelSpawnsFromItsTablesSoonerAfterASmallBatchAtAGradeItRollsEveryTenSeconds()
+    {
+        // one group of one BroadSword a batch; the base interval is 10 s, and a batch of one makes the next come in 2 s
+        MDLevelRandom infinity = null;
+        MDGameManager gm = Play.ToGame(() => infinity, () =>
+        {
+            Play.Content(new float[0], heroHealth: 100000f);
+            infinity = (MDLevelRandom)Scenes.AddLevel(Scenes.AddChapter("Challenge"), "Infinity", 0, typeof(MDLevelRandom));
+            infinity.levelWaves = new MDLevel.tagWave[0];
+            infinity.starConditions = Play.level1.starConditions;
+            infinity.randomSpawnInterval = 10f;
+            infinity.gradeInfos = new MDLevelRandom.gradeInfo[0];
+            infinity.intervalInfos = new MDLevelRandom.IntervalInfo[0];
+            infinity.tuneInfos = new MDLevelRandom.TuneInfo[0];
+            var always = new[] { new MDLevelRandom.weigthInfo { grade = 0f, weight = 1f } };
+            infinity.spawnElements = new[] { new MDLevelRandom.tagRandomSpawnElement { name = "Swords", weight = always,
+                elements = new[] { new MDLevelRandom.tagRandomElement { actorType = ACTOR_TYPE.BroadSword, weight = always } },
+                spawnStrategys = new[] { new MDLevelRandom.tagRandomSpawnStrategy { spawnCount = 1f, weight = 1f } } } };
+        });
+        Assert.True(infinity.IsLevelRandom());
+        Assert.True(Scenes.RunUntil(() => infinity.GetSpawnCount() == 1, 900));
+        Engine.Run(60 * 9);
+        Assert.InRange(infinity.GetSpawnCount(), 4, 6);
+        Assert.All(Play.Units(FACTION.BLACK), e => Assert.InRange(e.actorProperty.grade, 0, 19));
+        Assert.Empty(GameStart.Errors);
+    }
+
+    [Fact]
     public void WinALevel()
     {
         // level1 was cleared before with one star; this time the hero shoots its one enemy
