@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using W = MDUIManager.WINDOW_TYPE;
 
-/// <summary>The bonus level (jobs row 20): the top bar's bonus button, the bonus hero catching falling coins,
+/// <summary>The bonus level: the top bar's bonus button, the bonus hero catching falling coins,
 /// the pay-out times MoneyEarn, and the result window back to the level screen.</summary>
 public class BonusTests : IDisposable
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using CON = MDConversationManager.CON_TYPE;
 
-/// <summary>Conversations in a level (job 27): a level event, the boss's and the finish conversation pause the
+/// <summary>Conversations in a level: a level event, the boss's and the finish conversation pause the
 /// level in MDUIControlConversation; Next pages on, Close or the last page resumes.</summary>
 public class ConversationTests
 {

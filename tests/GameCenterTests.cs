@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using W = MDUIManager.WINDOW_TYPE;
 
-/// <summary>Achievements and records (job 21), the result board's share (job 22), and analytics (Umeng).</summary>
+/// <summary>Achievements and records, the result board's share, and analytics (Umeng).</summary>
 public class GameCenterTests : IDisposable
 {
     // Each job runs through without the game code throwing; on Android an iPhone native called would throw.
@@ -91,7 +91,7 @@ public class GameCenterTests : IDisposable
 
     static Umeng.Call[] Calls(string name) => Umeng.GA.calls.Where(c => c.name == name).ToArray();
 
-    // ---------------------------------------------------------------- achievements and records (job 21)
+    // ---------------------------------------------------------------- achievements and records
 
     [Fact]
     public void AWinWithAComboStarsAndABossGoesThroughTheGameCenterWithoutTheIphoneNatives()
@@ -157,7 +157,7 @@ public class GameCenterTests : IDisposable
         Assert.False(player.CanShowBonusLevel());
     }
 
-    // ---------------------------------------------------------------- share (job 22)
+    // ---------------------------------------------------------------- share
 
     [Fact]
     public void ShareFromTheResultBoardWritesTheImageHandsTheTextOnAndASuccessPaysTheReward()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using W = MDUIManager.WINDOW_TYPE;
 
-/// <summary>Hero and outfit in the avatar window (jobs row 28) and the honor exchange (row 29).</summary>
+/// <summary>Hero and outfit in the avatar window and the honor exchange.</summary>
 public class HeroTests : IDisposable
 {
     const string HeroButton = "UI Root/uiControlBase/Button - Hero";

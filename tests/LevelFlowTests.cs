@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Choosing a chapter and level, choosing the loadout, pausing and leaving a level (jobs 3, 4, 9, 10).</summary>
+/// <summary>Choosing a chapter and level, choosing the loadout, pausing and leaving a level.</summary>
 public class LevelFlowTests : System.IDisposable
 {
     // Each job runs through without the game code throwing (the engine logs and swallows what it throws).

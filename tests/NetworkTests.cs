@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using NM = MDNetworkManager;
 
-/// <summary>Network VS mode (jobs row 30) through the Photon stand-in: the server on this machine has no other player,
+/// <summary>Network VS mode through the Photon stand-in: the server on this machine has no other player,
 /// so the test plays the server's part for one (PhotonServerSettings.OtherPlayerJoins / Deliver / OtherPlayerInstantiates).</summary>
 public static class Vs
 {

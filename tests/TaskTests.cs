@@ -4,7 +4,7 @@ using Xunit;
 using Task = MDTaskManager.Task;
 using TASK_ID = MDTaskManager.TASK_ID;
 
-/// <summary>Tasks and tips (job 26's parts): MDTaskManager's tasks are triggered by the game and kept in the save;
+/// <summary>Tasks and tips: MDTaskManager's tasks are triggered by the game and kept in the save;
 /// the actors' talk bubbles (MDTalkManager) and the scene's tip texts show and hide.</summary>
 public class TaskTests
 {

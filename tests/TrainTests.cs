@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using W = MDUIManager.WINDOW_TYPE;
 
-/// <summary>Train and upgrade (jobs row 13) and the unlock pop-ups (row 14).</summary>
+/// <summary>Train and upgrade and the unlock pop-ups.</summary>
 public class TrainTests : IDisposable
 {
     public TrainTests() => GameStart.Errors.Clear();

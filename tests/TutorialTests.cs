@@ -4,7 +4,7 @@ using Xunit;
 using Tip = MDLevelTech.tagTechTip;
 using E = MDUIControlTeach.TEACH_EVENT;
 
-/// <summary>The tutorial (job 26): the level of index 0, its tips and teach window, and the menus' first-time hand tips.</summary>
+/// <summary>The tutorial: the level of index 0, its tips and teach window, and the menus' first-time hand tips.</summary>
 public class TutorialTests : System.IDisposable
 {
     public void Dispose() => Assert.True(GameStart.Errors.Count == 0, string.Join("\n", GameStart.Errors));
