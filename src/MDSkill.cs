@@ -154,13 +154,12 @@ public class MDSkill : MonoBehaviour
 		{
 			this.damageObject.SetAddEnergyPercent(1f);
 		}
-		MDSkill.MissleInfo[] array = this.missleInfo;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.missleInfo.Length; i++)
 		{
-			MDSkill.MissleInfo missleInfo = array[i];
-			if (missleInfo.damageObject != null)
+			MDSkill.MissleInfo info = this.missleInfo[i];
+			if (info.damageObject != null)
 			{
-				missleInfo.damageObject.SetAddEnergyPercent(1f);
+				info.damageObject.SetAddEnergyPercent(1f);
 			}
 		}
 	}
@@ -224,97 +223,97 @@ public class MDSkill : MonoBehaviour
 	{
 		if (triggerEvent.tag == "Missle" && this.missleInfo.Length > 0)
 		{
-			Vector3 vector;
-			Vector3 normalized;
-			Vector3 vector2 = this._posEnd;
+			Vector3 startPos;
+			Vector3 dir;
+			Vector3 endPos = this._posEnd;
 			if (this.autoDirection)
 			{
-				Transform boneTransform = triggerEvent.boneTransform;
-				vector = boneTransform.position;
-				vector.z = 0f;
+				Transform bone = triggerEvent.boneTransform;
+				startPos = bone.position;
+				startPos.z = 0f;
 				// In big mode the face direction is treated like hitPoint and aims at _posEnd.
 				// With no target, _posEnd is whatever the last SetTarget or PlaySkill left there.
 				if (this.hitDirection == MDSkill.HIT_DIRECTION.hitPoint || (this.hitDirection == MDSkill.HIT_DIRECTION.faceDirection && this.attachActor.IsBigMode()))
 				{
 					if (this._attackTarget == null)
 					{
-						normalized = this._posEnd - vector;
-						normalized.Normalize();
-						vector2 = this._posEnd;
+						dir = this._posEnd - startPos;
+						dir.Normalize();
+						endPos = this._posEnd;
 					}
 					else
 					{
-						normalized = vector2 - vector;
-						normalized.Normalize();
+						dir = endPos - startPos;
+						dir.Normalize();
 					}
 				}
 				else if (this.hitDirection == MDSkill.HIT_DIRECTION.drop)
 				{
 					// A drop aims straight down to y = 0. If the bone is already at y = 0 the
 					// direction is a zero vector, and Normalize leaves it at zero.
-					vector2 = vector;
-					vector2.y = 0f;
-					normalized = vector2 - vector;
-					normalized.Normalize();
+					endPos = startPos;
+					endPos.y = 0f;
+					dir = endPos - startPos;
+					dir.Normalize();
 				}
 				else
 				{
-					normalized = this.attachActor.actorState._moveDirection;
-					normalized.Normalize();
-					vector2 = vector + normalized * this.attackDistance;
+					dir = this.attachActor.actorState._moveDirection;
+					dir.Normalize();
+					endPos = startPos + dir * this.attackDistance;
 				}
 				// A value of -1 turns this off. Otherwise the aim is bent so that the point
 				// attackDistance ahead lands at height hitGroundHigh, and the end point is moved
 				// back onto that bent ray at full attackDistance.
 				if (this.hitGroundHigh != -1f)
 				{
-					Vector3 vector3 = vector + normalized * this.attackDistance;
-					vector3.y = this.hitGroundHigh;
-					normalized = vector3 - vector;
-					normalized.Normalize();
-					vector2 = vector + normalized * this.attackDistance;
+					Vector3 groundPoint = startPos + dir * this.attackDistance;
+					groundPoint.y = this.hitGroundHigh;
+					dir = groundPoint - startPos;
+					dir.Normalize();
+					endPos = startPos + dir * this.attackDistance;
 				}
 			}
 			else
 			{
-				vector = this._posStart;
-				normalized = this._posEnd - this._posStart;
-				normalized.Normalize();
-				vector2 = this._posEnd;
+				startPos = this._posStart;
+				dir = this._posEnd - this._posStart;
+				dir.Normalize();
+				endPos = this._posEnd;
 			}
 			if (this.missleInfo != null && this.missleInfo.Length > 0)
 			{
-				MDSkill.MissleInfo missleInfo = null;
+				MDSkill.MissleInfo info = null;
 				// Once every entry has been used, further events fall back to entry 0 instead of
 				// wrapping round or stopping; PlaySkill resets the index to 0.
 				if (this._missleIndex < this.missleInfo.Length)
 				{
-					missleInfo = this.missleInfo[this._missleIndex];
+					info = this.missleInfo[this._missleIndex];
 				}
 				else
 				{
-					missleInfo = this.missleInfo[0];
+					info = this.missleInfo[0];
 				}
-				if (!string.IsNullOrEmpty(missleInfo.prefabMissleName))
+				if (!string.IsNullOrEmpty(info.prefabMissleName))
 				{
-					MDMissle mDMissle = this.CreateMissle(missleInfo.prefabMissleName, vector, vector2, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
-					mDMissle.SetInputType(this.inputType);
-					mDMissle.distance = this.attackDistance;
+					MDMissle missle = this.CreateMissle(info.prefabMissleName, startPos, endPos, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
+					missle.SetInputType(this.inputType);
+					missle.distance = this.attackDistance;
 					this.damageObject.target = this._attackTarget;
-					if (missleInfo.damageObject != null)
+					if (info.damageObject != null)
 					{
-						missleInfo.damageObject.target = this._attackTarget;
-						mDMissle.SetDamageObject(missleInfo.damageObject);
+						info.damageObject.target = this._attackTarget;
+						missle.SetDamageObject(info.damageObject);
 					}
 				}
-				if (missleInfo.missleFX != MDFX.FX_TYPE.None)
+				if (info.missleFX != MDFX.FX_TYPE.None)
 				{
-					int direction = 0;
+					int fxDirection = 0;
 					if (this.attachActor.actorState._moveDirection.x > 0f)
 					{
-						direction = 1;
+						fxDirection = 1;
 					}
-					MDHelper.GetFXManager().ActiveFX(missleInfo.missleFX, vector, direction, string.Empty, this.attachActor.gameObject.layer);
+					MDHelper.GetFXManager().ActiveFX(info.missleFX, startPos, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 				}
 				if (!string.IsNullOrEmpty(this.triggerSound))
 				{
@@ -326,45 +325,45 @@ public class MDSkill : MonoBehaviour
 		}
 		if (triggerEvent.tag == "Missle_Dir" && this.missleInfo.Length > 0)
 		{
-			Vector3 vector4 = this._posEnd;
-			Transform transform = this.attachActor.boneAnimation.GetBoneTransform("MisslePrivot");
-			if (transform == null)
+			Vector3 endPos = this._posEnd;
+			Transform privot = this.attachActor.boneAnimation.GetBoneTransform("MisslePrivot");
+			if (privot == null)
 			{
-				transform = triggerEvent.boneTransform;
+				privot = triggerEvent.boneTransform;
 			}
-			Vector3 position = transform.position;
-			position.z = 0f;
-			Vector3 vector5 = transform.TransformDirection(new Vector3(-1f, 0f, 0f));
-			vector5.Normalize();
-			vector4 = position + vector5 * this.attackDistance;
+			Vector3 startPos = privot.position;
+			startPos.z = 0f;
+			Vector3 dir = privot.TransformDirection(new Vector3(-1f, 0f, 0f));
+			dir.Normalize();
+			endPos = startPos + dir * this.attackDistance;
 			if (this.missleInfo != null && this.missleInfo.Length > 0)
 			{
-				MDSkill.MissleInfo missleInfo2 = null;
+				MDSkill.MissleInfo info = null;
 				if (this._missleIndex < this.missleInfo.Length)
 				{
-					missleInfo2 = this.missleInfo[this._missleIndex];
+					info = this.missleInfo[this._missleIndex];
 				}
 				else
 				{
-					missleInfo2 = this.missleInfo[0];
+					info = this.missleInfo[0];
 				}
-				MDMissle mDMissle2 = this.CreateMissle(missleInfo2.prefabMissleName, position, vector4, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
-				mDMissle2.SetInputType(this.inputType);
-				mDMissle2.distance = this.attackDistance;
+				MDMissle missle = this.CreateMissle(info.prefabMissleName, startPos, endPos, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
+				missle.SetInputType(this.inputType);
+				missle.distance = this.attackDistance;
 				this.damageObject.target = this._attackTarget;
-				if (missleInfo2.damageObject != null)
+				if (info.damageObject != null)
 				{
-					missleInfo2.damageObject.target = this._attackTarget;
-					mDMissle2.SetDamageObject(missleInfo2.damageObject);
+					info.damageObject.target = this._attackTarget;
+					missle.SetDamageObject(info.damageObject);
 				}
-				if (missleInfo2.missleFX != MDFX.FX_TYPE.None)
+				if (info.missleFX != MDFX.FX_TYPE.None)
 				{
-					int direction2 = 0;
+					int fxDirection = 0;
 					if (this.attachActor.actorState._moveDirection.x > 0f)
 					{
-						direction2 = 1;
+						fxDirection = 1;
 					}
-					MDHelper.GetFXManager().ActiveFX(missleInfo2.missleFX, position, direction2, string.Empty, this.attachActor.gameObject.layer);
+					MDHelper.GetFXManager().ActiveFX(info.missleFX, startPos, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 				}
 				if (!string.IsNullOrEmpty(this.triggerSound))
 				{
@@ -378,41 +377,41 @@ public class MDSkill : MonoBehaviour
 		{
 			if (this.missleInfo.Length > 0)
 			{
-				Vector3 vector6 = this._posEnd;
-				Transform boneTransform2 = triggerEvent.boneTransform;
-				Vector3 position2 = boneTransform2.position;
-				position2.z = 0f;
-				Vector3 vector7 = boneTransform2.TransformDirection(new Vector3(-1f, 0f, 0f));
-				vector7.Normalize();
-				vector6 = position2 + vector7 * this.attackDistance;
+				Vector3 endPos = this._posEnd;
+				Transform bone = triggerEvent.boneTransform;
+				Vector3 startPos = bone.position;
+				startPos.z = 0f;
+				Vector3 dir = bone.TransformDirection(new Vector3(-1f, 0f, 0f));
+				dir.Normalize();
+				endPos = startPos + dir * this.attackDistance;
 				if (this.missleInfo != null && this.missleInfo.Length > 0)
 				{
-					MDSkill.MissleInfo missleInfo3 = null;
+					MDSkill.MissleInfo info = null;
 					if (this._missleIndex < this.missleInfo.Length)
 					{
-						missleInfo3 = this.missleInfo[this._missleIndex];
+						info = this.missleInfo[this._missleIndex];
 					}
 					else
 					{
-						missleInfo3 = this.missleInfo[0];
+						info = this.missleInfo[0];
 					}
-					MDMissle mDMissle3 = this.CreateMissle(missleInfo3.prefabMissleName, position2, vector6, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
-					mDMissle3.SetInputType(this.inputType);
-					mDMissle3.distance = this.attackDistance;
+					MDMissle missle = this.CreateMissle(info.prefabMissleName, startPos, endPos, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
+					missle.SetInputType(this.inputType);
+					missle.distance = this.attackDistance;
 					this.damageObject.target = this._attackTarget;
-					if (missleInfo3.damageObject != null)
+					if (info.damageObject != null)
 					{
-						missleInfo3.damageObject.target = this._attackTarget;
-						mDMissle3.SetDamageObject(missleInfo3.damageObject);
+						info.damageObject.target = this._attackTarget;
+						missle.SetDamageObject(info.damageObject);
 					}
-					if (missleInfo3.missleFX != MDFX.FX_TYPE.None)
+					if (info.missleFX != MDFX.FX_TYPE.None)
 					{
-						int direction3 = 0;
+						int fxDirection = 0;
 						if (this.attachActor.actorState._moveDirection.x > 0f)
 						{
-							direction3 = 1;
+							fxDirection = 1;
 						}
-						MDHelper.GetFXManager().ActiveFX(missleInfo3.missleFX, position2, direction3, string.Empty, this.attachActor.gameObject.layer);
+						MDHelper.GetFXManager().ActiveFX(info.missleFX, startPos, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 					}
 					if (!string.IsNullOrEmpty(this.triggerSound))
 					{
@@ -420,8 +419,8 @@ public class MDSkill : MonoBehaviour
 					}
 					// The beam is parented to the bone so it follows the animation until
 					// Missle_Line_End hides it. Only the last beam started is tracked.
-					mDMissle3.transform.parent = boneTransform2;
-					this._missleLine = mDMissle3;
+					missle.transform.parent = bone;
+					this._missleLine = missle;
 				}
 				this._missleIndex++;
 				return;
@@ -444,16 +443,16 @@ public class MDSkill : MonoBehaviour
 			{
 				if (triggerEvent.tag == "LineOne")
 				{
-					Vector3 direction4 = this.attachActor.direction;
-					Transform boneTransform3 = triggerEvent.boneTransform;
-					Vector3 position3 = boneTransform3.position;
-					position3.z = 0f;
-					direction4 = MDHelper.GetActorDirection(this.attachActor);
-					direction4.Normalize();
+					Vector3 dir = this.attachActor.direction;
+					Transform bone = triggerEvent.boneTransform;
+					Vector3 startPos = bone.position;
+					startPos.z = 0f;
+					dir = MDHelper.GetActorDirection(this.attachActor);
+					dir.Normalize();
 					if (this.autoDirection)
 					{
-						this.damageObject.posStart = position3;
-						this.damageObject.posEnd = position3 + direction4 * this.attackDistance;
+						this.damageObject.posStart = startPos;
+						this.damageObject.posEnd = startPos + dir * this.attackDistance;
 					}
 					else
 					{
@@ -462,12 +461,12 @@ public class MDSkill : MonoBehaviour
 					}
 					if (this.missleFX != MDFX.FX_TYPE.None)
 					{
-						int direction5 = 0;
+						int fxDirection = 0;
 						if (this.attachActor.actorState._moveDirection.x > 0f)
 						{
-							direction5 = 1;
+							fxDirection = 1;
 						}
-						MDHelper.GetFXManager().ActiveFX(this.missleFX, position3, direction5, string.Empty, this.attachActor.gameObject.layer);
+						MDHelper.GetFXManager().ActiveFX(this.missleFX, startPos, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 					}
 					this.damageObject.Reset();
 					this.damageObject.DoDamage();
@@ -496,13 +495,13 @@ public class MDSkill : MonoBehaviour
 					{
 						if (this.missleFX != MDFX.FX_TYPE.None)
 						{
-							Transform boneTransform5 = triggerEvent.boneTransform;
-							int direction6 = 0;
+							Transform bone = triggerEvent.boneTransform;
+							int fxDirection = 0;
 							if (this.attachActor.actorState._moveDirection.x > 0f)
 							{
-								direction6 = 1;
+								fxDirection = 1;
 							}
-							MDHelper.GetFXManager().ActiveFX(this.missleFX, boneTransform5.position, direction6, string.Empty, this.attachActor.gameObject.layer);
+							MDHelper.GetFXManager().ActiveFX(this.missleFX, bone.position, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 							return;
 						}
 					}
@@ -512,24 +511,24 @@ public class MDSkill : MonoBehaviour
 						{
 							if (this.missleFX != MDFX.FX_TYPE.None)
 							{
-								Transform boneTransform6 = triggerEvent.boneTransform;
-								int direction7 = 0;
+								Transform bone = triggerEvent.boneTransform;
+								int fxDirection = 0;
 								// The z offset places the attached effect in front of or behind
 								// the bone depending on facing. The direction argument stays 0
 								// here.
-								Vector3 vector8 = new Vector3(0f, 0f, -10f);
+								Vector3 offset = new Vector3(0f, 0f, -10f);
 								if (this.attachActor.actorState._moveDirection.x > 0f)
 								{
-									vector8.z = 10f;
+									offset.z = 10f;
 								}
-								MDFX mDFX = MDHelper.GetFXManager().CreateFX(this.missleFX, Vector3.zero, direction7, string.Empty, this.attachActor.gameObject.layer, true);
-								if (mDFX != null)
+								MDFX fx = MDHelper.GetFXManager().CreateFX(this.missleFX, Vector3.zero, fxDirection, string.Empty, this.attachActor.gameObject.layer, true);
+								if (fx != null)
 								{
-									mDFX.AttachToActor(this.attachActor);
-									mDFX.attachType = MDFX.ATTACH_TYPE.Attach_To_Bone;
-									mDFX.transform.parent = boneTransform6;
-									mDFX.transform.localRotation = Quaternion.identity;
-									mDFX.transform.localPosition = vector8;
+									fx.AttachToActor(this.attachActor);
+									fx.attachType = MDFX.ATTACH_TYPE.Attach_To_Bone;
+									fx.transform.parent = bone;
+									fx.transform.localRotation = Quaternion.identity;
+									fx.transform.localPosition = offset;
 									return;
 								}
 							}
@@ -550,56 +549,56 @@ public class MDSkill : MonoBehaviour
 		// condition failed also fall through to here.
 		if (triggerEvent.tag == "Missle_Sector" && this.missleInfo.Length > 0)
 		{
-			Vector3 vector9;
-			Vector3 vector10;
-			Vector3 vector11 = this._posEnd;
-			Transform transform2 = this.attachActor.boneAnimation.GetBoneTransform("MisslePrivot");
-			if (transform2 == null)
+			Vector3 startPos;
+			Vector3 dir;
+			Vector3 endPos = this._posEnd;
+			Transform privot = this.attachActor.boneAnimation.GetBoneTransform("MisslePrivot");
+			if (privot == null)
 			{
-				transform2 = triggerEvent.boneTransform;
+				privot = triggerEvent.boneTransform;
 			}
-			vector9 = transform2.position;
-			vector9.z = 0f;
-			vector10 = transform2.TransformDirection(new Vector3(-1f, 0f, 0f));
-			vector10.Normalize();
-			vector11 = vector9 + vector10 * this.attackDistance;
+			startPos = privot.position;
+			startPos.z = 0f;
+			dir = privot.TransformDirection(new Vector3(-1f, 0f, 0f));
+			dir.Normalize();
+			endPos = startPos + dir * this.attackDistance;
 			if (this.missleInfo != null && this.missleInfo.Length > 0)
 			{
 				for (int i = 0; i < 7; i++)
 				{
-					vector10 = transform2.TransformDirection(new Vector3(-1f, 0f, 0f));
+					dir = privot.TransformDirection(new Vector3(-1f, 0f, 0f));
 					// The fan is seven shots at -45, -30, -15, 0, 15, 30 and 45 degrees around the
 					// bone's -X axis; for example i = 0 gives 15 * (0 - 3) = -45.
 					Quaternion rotation = Quaternion.Euler(new Vector3(0f, 0f, (float)(15 * (i - 3))));
-					vector10 = rotation * vector10;
-					vector10.Normalize();
-					vector11 = vector9 + vector10 * this.attackDistance;
-					MDSkill.MissleInfo missleInfo4 = null;
+					dir = rotation * dir;
+					dir.Normalize();
+					endPos = startPos + dir * this.attackDistance;
+					MDSkill.MissleInfo info = null;
 					if (this._missleIndex < this.missleInfo.Length)
 					{
-						missleInfo4 = this.missleInfo[this._missleIndex];
+						info = this.missleInfo[this._missleIndex];
 					}
 					else
 					{
-						missleInfo4 = this.missleInfo[0];
+						info = this.missleInfo[0];
 					}
-					MDMissle mDMissle4 = this.CreateMissle(missleInfo4.prefabMissleName, vector9, vector11, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
-					mDMissle4.SetInputType(this.inputType);
-					mDMissle4.distance = this.attackDistance;
+					MDMissle missle = this.CreateMissle(info.prefabMissleName, startPos, endPos, this.attachActor.actorProperty.attackPower, 0f, this.attachActor.actorProperty.faction);
+					missle.SetInputType(this.inputType);
+					missle.distance = this.attackDistance;
 					this.damageObject.target = this._attackTarget;
-					if (missleInfo4.damageObject != null)
+					if (info.damageObject != null)
 					{
-						missleInfo4.damageObject.target = this._attackTarget;
-						mDMissle4.SetDamageObject(missleInfo4.damageObject);
+						info.damageObject.target = this._attackTarget;
+						missle.SetDamageObject(info.damageObject);
 					}
-					if (missleInfo4.missleFX != MDFX.FX_TYPE.None)
+					if (info.missleFX != MDFX.FX_TYPE.None)
 					{
-						int direction8 = 0;
+						int fxDirection = 0;
 						if (this.attachActor.actorState._moveDirection.x > 0f)
 						{
-							direction8 = 1;
+							fxDirection = 1;
 						}
-						MDHelper.GetFXManager().ActiveFX(missleInfo4.missleFX, vector9, direction8, string.Empty, this.attachActor.gameObject.layer);
+						MDHelper.GetFXManager().ActiveFX(info.missleFX, startPos, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 					}
 					if (!string.IsNullOrEmpty(this.triggerSound))
 					{
@@ -624,24 +623,24 @@ public class MDSkill : MonoBehaviour
 		{
 			if (triggerEvent.otherCollider.transform.gameObject.name == "CollisionObject")
 			{
-				MDActor component = triggerEvent.otherCollider.transform.parent.parent.GetComponent<MDActor>();
+				MDActor target = triggerEvent.otherCollider.transform.parent.parent.GetComponent<MDActor>();
 				// Actors of the same faction are ignored and do not use up this frame's hit.
-				if (this.attachActor.actorProperty.faction != component.GetFaction())
+				if (this.attachActor.actorProperty.faction != target.GetFaction())
 				{
 					Debug.Log("Sword Hit");
-					this.damageObject.MakePointDamage(component);
+					this.damageObject.MakePointDamage(target);
 					if (!string.IsNullOrEmpty(this.triggerSound))
 					{
 						MDHelper.GetSoundManager().PlaySound(this.triggerSound, false, false, false);
 					}
 					if (this.hitFX != MDFX.FX_TYPE.None)
 					{
-						int direction = 0;
+						int fxDirection = 0;
 						if (this.attachActor.actorState._moveDirection.x > 0f)
 						{
-							direction = 1;
+							fxDirection = 1;
 						}
-						MDHelper.GetFXManager().ActiveFX(this.hitFX, triggerEvent.otherColliderClosestPointToBone, direction, string.Empty, this.attachActor.gameObject.layer);
+						MDHelper.GetFXManager().ActiveFX(this.hitFX, triggerEvent.otherColliderClosestPointToBone, fxDirection, string.Empty, this.attachActor.gameObject.layer);
 					}
 					this._swordHitted = true;
 				}
@@ -672,28 +671,27 @@ public class MDSkill : MonoBehaviour
 	}
 	private void PrepareMisslePool()
 	{
-		MDSkill.MissleInfo[] array = this.missleInfo;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.missleInfo.Length; i++)
 		{
-			MDSkill.MissleInfo missleInfo = array[i];
-			if (!string.IsNullOrEmpty(missleInfo.prefabMissleName))
+			MDSkill.MissleInfo info = this.missleInfo[i];
+			if (!string.IsNullOrEmpty(info.prefabMissleName))
 			{
 				// Pre-instantiates missleCount inactive copies per prefab under this skill. A
 				// prefab that is not found is skipped silently.
-				GameObject gameObject = (GameObject)Resources.Load("Prefabs/" + missleInfo.prefabMissleName, typeof(GameObject));
-				if (gameObject != null)
+				GameObject prefab = (GameObject)Resources.Load("Prefabs/" + info.prefabMissleName, typeof(GameObject));
+				if (prefab != null)
 				{
-					for (int j = 0; j < missleInfo.missleCount; j++)
+					for (int j = 0; j < info.missleCount; j++)
 					{
-						GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
-						MDMissle component = gameObject2.GetComponent<MDMissle>();
-						component.missleName = missleInfo.prefabMissleName;
+						GameObject clone = (GameObject)UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+						MDMissle missle = clone.GetComponent<MDMissle>();
+						missle.missleName = info.prefabMissleName;
 						// Each pooled missile calls back here when it dies, so that it is
 						// deactivated and returned to the pool.
-						component.DeadEvent += new MDMissle.DeadDelegate(this.OnMissleDestory);
-						component.gameObject.SetActive(false);
-						component.transform.parent = base.transform;
-						this._misslePool.Add(component);
+						missle.DeadEvent += new MDMissle.DeadDelegate(this.OnMissleDestory);
+						missle.gameObject.SetActive(false);
+						missle.transform.parent = base.transform;
+						this._misslePool.Add(missle);
 					}
 				}
 			}
@@ -706,95 +704,95 @@ public class MDSkill : MonoBehaviour
 	/// </summary>
 	public MDMissle CreateMissle(string missleName, Vector3 position, Vector3 posEnd, float damagePower, float speed, FACTION faction)
 	{
-		MDMissle mDMissle = null;
+		MDMissle missle = null;
 		for (int i = 0; i < this._misslePool.Count; i++)
 		{
-			MDMissle mDMissle2 = this._misslePool[i];
-			if (mDMissle2.missleName == missleName)
+			MDMissle pooled = this._misslePool[i];
+			if (pooled.missleName == missleName)
 			{
-				mDMissle = mDMissle2;
+				missle = pooled;
 				// Removing it from the pool marks it as in use until OnMissleDestory adds it back.
-				mDMissle.ResetMissle();
+				missle.ResetMissle();
 				this._misslePool.RemoveAt(i);
 				break;
 			}
 		}
-		if (mDMissle == null)
+		if (missle == null)
 		{
 			GameObject original = (GameObject)Resources.Load("Prefabs/" + missleName, typeof(GameObject));
-			mDMissle = MDHelper.GetMissleManager().CreateMissle(original, position, posEnd, damagePower, speed, faction, this);
+			missle = MDHelper.GetMissleManager().CreateMissle(original, position, posEnd, damagePower, speed, faction, this);
 		}
 		else
 		{
 			Vector3 from = new Vector3(-1f, 0f, 0f);
-			Vector3 normalized = posEnd - position;
-			normalized.Normalize();
-			Quaternion rotation = Quaternion.FromToRotation(from, normalized);
-			mDMissle.transform.parent = base.gameObject.transform;
-			mDMissle.transform.position = position;
-			mDMissle.transform.rotation = rotation;
-			mDMissle.posEnd = posEnd;
+			Vector3 dir = posEnd - position;
+			dir.Normalize();
+			Quaternion rotation = Quaternion.FromToRotation(from, dir);
+			missle.transform.parent = base.gameObject.transform;
+			missle.transform.position = position;
+			missle.transform.rotation = rotation;
+			missle.posEnd = posEnd;
 			// A speed of 0 keeps the prefab's own speed; every caller in this class passes 0.
 			if (speed != 0f)
 			{
-				mDMissle.speed = speed;
+				missle.speed = speed;
 			}
-			mDMissle.SetFaction(faction);
-			mDMissle.parentSkill = this;
+			missle.SetFaction(faction);
+			missle.parentSkill = this;
 			// This sets the skill's damage object by default. Callers replace it with the
 			// MissleInfo damage object when one is set.
-			mDMissle.SetDamageObject(this.damageObject);
-			mDMissle.parentActor = this.attachActor;
-			mDMissle.gameObject.SetActive(true);
-			mDMissle.enabled = true;
+			missle.SetDamageObject(this.damageObject);
+			missle.parentActor = this.attachActor;
+			missle.gameObject.SetActive(true);
+			missle.enabled = true;
 			if (this.attachActor.isPreviewMode())
 			{
-				MDActorWallControl component = mDMissle.GetComponent<MDActorWallControl>();
-				if (component != null)
+				MDActorWallControl wallControl = missle.GetComponent<MDActorWallControl>();
+				if (wallControl != null)
 				{
-					component.enabled = false;
+					wallControl.enabled = false;
 				}
 			}
 			// A hitCountMax of 0 leaves the prefab's values. The rebound count is overridden only
 			// for missiles that rebound at all.
 			if (this.hitCountMax != 0)
 			{
-				mDMissle.hitCountMax = this.hitCountMax;
-				if (mDMissle.reboundCount != 0)
+				missle.hitCountMax = this.hitCountMax;
+				if (missle.reboundCount != 0)
 				{
-					mDMissle.reboundCount = this.hitCountMax;
+					missle.reboundCount = this.hitCountMax;
 				}
 			}
-			mDMissle.PrepareMissle();
+			missle.PrepareMissle();
 		}
 		// The scale is set on every path, including reused and newly built missiles, so a big-mode
 		// scale does not carry over to the next use.
 		if (this.attachActor.actorProperty.bigMode)
 		{
-			mDMissle.SetMissleScale(1.5f);
+			missle.SetMissleScale(1.5f);
 		}
 		else
 		{
-			mDMissle.SetMissleScale(1f);
+			missle.SetMissleScale(1f);
 		}
-		return mDMissle;
+		return missle;
 	}
 	private void OnMissleDestory(MDMissle missle)
 	{
 		// The check prevents duplicates, so a missile that reports its death twice is still only
 		// in the pool once.
-		bool flag = false;
+		bool inPool = false;
 		for (int i = 0; i < this._misslePool.Count; i++)
 		{
-			MDMissle mDMissle = this._misslePool[i];
-			if (mDMissle == missle)
+			MDMissle pooled = this._misslePool[i];
+			if (pooled == missle)
 			{
-				flag = true;
+				inPool = true;
 				break;
 			}
 		}
 		missle.gameObject.SetActive(false);
-		if (!flag)
+		if (!inPool)
 		{
 			this._misslePool.Add(missle);
 		}
