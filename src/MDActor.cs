@@ -657,7 +657,7 @@ public class MDActor: Photon.MonoBehaviour
 				Transform theChild = actorTransform.GetChild(i);
 				if( theChild.gameObject.name == "CollisionObject" )
 				{
-					theChild.gameObject.layer = 10;
+					theChild.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
 					// Collision objects are flattened to z 0 so that they share a plane with the
 					// other faction's colliders.
 					theChild.gameObject.transform.position = new Vector3(theChild.gameObject.transform.position.x,
@@ -666,8 +666,8 @@ public class MDActor: Photon.MonoBehaviour
 				}
 			}
 			actorTransform.gameObject.layer = 12;
-			this.gameObject.layer = 10;
-			hitLayer = 9;
+			this.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
+			hitLayer = (int)OBJECT_LAYER.Collider_Body_Red;
 		}
 		else
 		{
@@ -677,15 +677,15 @@ public class MDActor: Photon.MonoBehaviour
 				Transform theChild = actorTransform.GetChild(i);
 				if( theChild.gameObject.name == "CollisionObject" )
 				{
-					theChild.gameObject.layer = 9;
+					theChild.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
 					theChild.gameObject.transform.position = new Vector3(theChild.gameObject.transform.position.x,
 					                                                     theChild.gameObject.transform.position.y,
 					                                                     0.0f);
 				}
 			}
 			actorTransform.gameObject.layer = 12;
-			this.gameObject.layer = 9;
-			hitLayer = 10;
+			this.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
+			hitLayer = (int)OBJECT_LAYER.Collider_Body_Black;
 		}
 
 		if (FactionEvent != null)

@@ -102,14 +102,14 @@ public class MDActorBossEVAAI : MDActorBuildAI
         // side.
         if (_attachActor.GetFaction() == FACTION.BLACK)
         {
-            objCollisionHand.gameObject.layer = 10;
-            objCollisionEye.gameObject.layer = 10;
+            objCollisionHand.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
+            objCollisionEye.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
             
         }
         else
         {
-            objCollisionHand.gameObject.layer = 9;
-            objCollisionEye.gameObject.layer = 9;
+            objCollisionHand.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
+            objCollisionEye.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
             
         }
 		

@@ -97,13 +97,13 @@ public class MDActorBossHellAI : MDActorBuildAI {
         _attachActor.SetWalkAnimation("Stand");
         if (_attachActor.GetFaction() == FACTION.BLACK)
         {
-            objCollisionLight1.gameObject.layer = 10;
-            objCollisionLight2.gameObject.layer = 10;
+            objCollisionLight1.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
+            objCollisionLight2.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
         }
         else
         {
-            objCollisionLight1.gameObject.layer = 9;
-            objCollisionLight2.gameObject.layer = 9;
+            objCollisionLight1.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
+            objCollisionLight2.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
         }
 
         // With hell enabled each of the four pools holds a quarter; without it the tank holds 70%

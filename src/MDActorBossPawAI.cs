@@ -116,15 +116,15 @@ public class MDActorBossPawAI : MDActorBuildAI
         // by layer.
         if (this._attachActor.GetFaction() == FACTION.BLACK)
         {
-            this.objCollisionLeft.gameObject.layer = 10;
-            this.objCollisionRight.gameObject.layer = 10;
-            this.objCollisionMid.gameObject.layer = 10;
+            this.objCollisionLeft.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
+            this.objCollisionRight.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
+            this.objCollisionMid.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Black;
         }
         else
         {
-            this.objCollisionLeft.gameObject.layer = 9;
-            this.objCollisionRight.gameObject.layer = 9;
-            this.objCollisionMid.gameObject.layer = 9;
+            this.objCollisionLeft.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
+            this.objCollisionRight.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
+            this.objCollisionMid.gameObject.layer = (int)OBJECT_LAYER.Collider_Body_Red;
         }
 
         // Health is split 40/40/20 across left, right and mid. For example, maxHealth 1000 gives

@@ -338,11 +338,11 @@ public class MDHero : Photon.MonoBehaviour
                 if ((faction == FACTION.RED && _strategy.friend) ||
                     (faction == FACTION.BLACK && !_strategy.friend))
                 {
-                    layerMask = 1 << 9;
+                    layerMask = 1 << (int)OBJECT_LAYER.Collider_Body_Red;
                 }
                 else
                 {
-                    layerMask = 1 << 10;
+                    layerMask = 1 << (int)OBJECT_LAYER.Collider_Body_Black;
                 }
             }
             else if (_strategy.targetType == MDStrategy.Strategy_TargetType.Background)

@@ -533,11 +533,11 @@ public class MDMissle : UnityEngine.MonoBehaviour {
         // Each faction hits the other's body layer and moves its own objects onto layer 12 or 11.
         if (faction == FACTION.BLACK) {
             _hitLayer = OBJECT_LAYER.Collider_Body_Red;
-            MDHelper.ChangeLayersRecursively(gameObject.transform, 12);
+            MDHelper.ChangeLayersRecursively(gameObject.transform, (int)OBJECT_LAYER.Weapon_Black);
         }
         if (faction == FACTION.RED) {
             _hitLayer = OBJECT_LAYER.Collider_Body_Black;
-            MDHelper.ChangeLayersRecursively(gameObject.transform, 11);
+            MDHelper.ChangeLayersRecursively(gameObject.transform, (int)OBJECT_LAYER.Weapon_red);
         }
     }
 
