@@ -20,7 +20,7 @@ public class MDActorFaceIcon : MonoBehaviour
         Transform tBG = transform.FindChild("Icon");
         if (tBG != null && actorType != ACTOR_TYPE.None)
         {
-            UISprite sprite = tBG.GetComponent<UISprite>() as UISprite;
+            UISprite sprite = tBG.GetComponent<UISprite>();
             sprite.spriteName = MDHelper.GetActorInfoManager().GetActorInfo(actorType).spriteName;
         }
 
@@ -36,7 +36,7 @@ public class MDActorFaceIcon : MonoBehaviour
             if (tTune != null)
             {
                 Transform tProgress = tTune.transform.FindChild("Icon2");
-                UISprite sprite = tProgress.GetComponent<UISprite>() as UISprite;
+                UISprite sprite = tProgress.GetComponent<UISprite>();
                 sprite.spriteName = MDHelper.GetTuneManager().GetTuneInfo(tuneType).icon;
             }
         }

@@ -25,9 +25,9 @@ public class MDLevelBigSelect : MonoBehaviour {
 		}
 		
 		// Needs children named Caption, Locked and Texture; a missing one throws.
-		UILabel title = gameObject.transform.FindChild("Caption").GetComponent<UILabel>() as UILabel;
-		UISlicedSprite lockSprite = gameObject.transform.FindChild("Locked").GetComponent<UISlicedSprite>() as UISlicedSprite;
-		UITexture icon = gameObject.transform.FindChild("Texture").GetComponent<UITexture>() as UITexture;
+		UILabel title = gameObject.transform.FindChild("Caption").GetComponent<UILabel>();
+		UISlicedSprite lockSprite = gameObject.transform.FindChild("Locked").GetComponent<UISlicedSprite>();
+		UITexture icon = gameObject.transform.FindChild("Texture").GetComponent<UITexture>();
 		
 		if (levelBig.Locked) {
 			lockSprite.gameObject.SetActive(true);

@@ -21,15 +21,15 @@ public class MDLevelSelect : MonoBehaviour {
 		level = l;
 		
 		Transform stars = gameObject.transform.FindChild("Stars");
-		UILabel title = gameObject.transform.FindChild("Caption").GetComponent<UILabel>() as UILabel;
-		UISlicedSprite lockSprite = gameObject.transform.FindChild("Locked").GetComponent<UISlicedSprite>() as UISlicedSprite;
-		UILabel recordScore = gameObject.transform.FindChild("RecordScore").GetComponent<UILabel>() as UILabel;
-		UISlicedSprite background = gameObject.transform.FindChild("Background").GetComponent<UISlicedSprite>() as UISlicedSprite;
+		UILabel title = gameObject.transform.FindChild("Caption").GetComponent<UILabel>();
+		UISlicedSprite lockSprite = gameObject.transform.FindChild("Locked").GetComponent<UISlicedSprite>();
+		UILabel recordScore = gameObject.transform.FindChild("RecordScore").GetComponent<UILabel>();
+		UISlicedSprite background = gameObject.transform.FindChild("Background").GetComponent<UISlicedSprite>();
 		
 		UISlicedSprite starSprite = null;
 
 		if (stars != null) {
-			starSprite = stars.GetComponent<UISlicedSprite>() as UISlicedSprite;
+			starSprite = stars.GetComponent<UISlicedSprite>();
 		}
 
 		// Boss levels use a different background sprite.

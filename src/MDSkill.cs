@@ -569,7 +569,7 @@ public class MDSkill : MonoBehaviour
 					dir = privot.TransformDirection(new Vector3(-1f, 0f, 0f));
 					// The fan is seven shots at -45, -30, -15, 0, 15, 30 and 45 degrees around the
 					// bone's -X axis; for example i = 0 gives 15 * (0 - 3) = -45.
-					Quaternion rotation = Quaternion.Euler(new Vector3(0f, 0f, (float)(15 * (i - 3))));
+					Quaternion rotation = Quaternion.Euler(new Vector3(0f, 0f, 15 * (i - 3)));
 					dir = rotation * dir;
 					dir.Normalize();
 					endPos = startPos + dir * this.attackDistance;

@@ -197,7 +197,7 @@ public class MDUIButtonActorSelect : MonoBehaviour
 					}
 				} 
 				
-				UISprite bk = this.transform.Find("Background").GetComponent<UISprite>() as UISprite;
+				UISprite bk = this.transform.Find("Background").GetComponent<UISprite>();
 				if (selected) {
 					// Selected weapons get a white background; this overwrites the grey SetDisable
 					// set just above.
@@ -234,8 +234,8 @@ public class MDUIButtonActorSelect : MonoBehaviour
 
 				Transform bkTf = this.transform.FindChild("Background");
 				Transform icTf = this.transform.FindChild("Icon");
-				UISlicedSprite bk = bkTf.GetComponent<UISlicedSprite>() as UISlicedSprite;
-				UISprite ic = icTf.GetComponent<UISprite>() as UISprite;
+				UISlicedSprite bk = bkTf.GetComponent<UISlicedSprite>();
+				UISprite ic = icTf.GetComponent<UISprite>();
 				bk.color = g_unlockedBackgroundColor;
 				ic.color = color;
 				
@@ -300,8 +300,8 @@ public class MDUIButtonActorSelect : MonoBehaviour
 		
 		// Does nothing when either Background or Icon is missing.
 		if (bkTf != null && iconTf != null) {
-			UISlicedSprite bk = bkTf.GetComponent<UISlicedSprite>() as UISlicedSprite;
-			UISprite icon = iconTf.GetComponent<UISprite>() as UISprite;
+			UISlicedSprite bk = bkTf.GetComponent<UISlicedSprite>();
+			UISprite icon = iconTf.GetComponent<UISprite>();
 			
 			if (_disable) {
 				bk.color = g_lockedBackgroundColor;
@@ -317,7 +317,7 @@ public class MDUIButtonActorSelect : MonoBehaviour
 	{
 		Transform tf = transform.FindChild("Caption");
 		if (tf != null) {
-			UILabel l = tf.GetComponent<UILabel>() as UILabel;
+			UILabel l = tf.GetComponent<UILabel>();
 			l.text = str;
 
 			// Caption scale is set only on buttons that play tweens: 34 for the big font and 28

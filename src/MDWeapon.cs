@@ -433,7 +433,7 @@ public class MDWeapon : MonoBehaviour
                 // Outside a Photon room the shot stays local and no VS tip is shown.
                 if (MDHelper.IsInPhotonRoom())
                 {
-                    PhotonNetwork.RPC(_attachActor.photonView, "OnNetworkHeroSkill", PhotonTargets.Others, (object[])parameters);
+                    PhotonNetwork.RPC(_attachActor.photonView, "OnNetworkHeroSkill", PhotonTargets.Others, parameters);
 
                     MDHelper.GetNetworkManager().ShowVSPlayShootTip();
                 }
