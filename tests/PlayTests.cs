@@ -141,7 +141,7 @@ public class PlayTests
     {
         // Knift's attack is a line: both enemies, one behind the other, are on it and take one hit each;
         // each hit gives Knift energy, 8 for the first and half as much for each next
-        MDGameManager gm = Play.ToGame(null, () =>
+        Play.ToGame(null, () =>
         {
             Play.Content(new[] { 1f, 1.3f });
             MDActor knift = Scenes.Prefab(ACTOR_TYPE.Knift.ToString()).GetComponent<MDActor>();
@@ -163,7 +163,7 @@ public class PlayTests
     {
         // one group of one BroadSword a batch; the base interval is 10 s, and a batch of one makes the next come in 2 s
         MDLevelRandom infinity = null;
-        MDGameManager gm = Play.ToGame(() => infinity, () =>
+        Play.ToGame(() => infinity, () =>
         {
             Play.Content(new float[0], heroHealth: 100000f);
             infinity = (MDLevelRandom)Scenes.AddLevel(Scenes.AddChapter("Challenge"), "Infinity", 0, typeof(MDLevelRandom));
