@@ -565,7 +565,7 @@ public class MDActorAI : Photon.MonoBehaviour
 					{
 						foreach (MDSkill skill in _attachActor.skills) 
 						{
-							if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.blueTrigger)
+							if (skill != null && skill.skillTriggerType == MDSkill.SKILL_TRIGGER.blueTrigger)
 							{
 								StartSkill(skill);
 								_attachActor.ResetEnergy();
@@ -581,7 +581,7 @@ public class MDActorAI : Photon.MonoBehaviour
 						{
 							// A normal attack needs both the attack cooldown since the last skill
 							// and the stand-to-attack delay since the unit stood.
-							if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger
+							if (skill != null && skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger
 								&& (MDGameManager.timeGame >= _attachActor.actorProperty.attackRate + _attackTime 
 								&& MDGameManager.timeGame >= standToAttackTime + _standTime))
 							{

@@ -227,7 +227,7 @@ public class MDActorAirCraftAI : MDActorBuildAI
 						// Normal attacks wait for both the attack rate and the stand-to-attack
 						// delay, and must match whether the target is in the air.
 						foreach (MDSkill skill in _attachActor.skills) {
-							if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger) {
+							if (skill != null && skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger) {
 								if (MDGameManager.timeGame >= _attachActor.actorProperty.attackRate + _attackTime && MDGameManager.timeGame >= standToAttackTime + _standTime) {						
 									bool onAir = GetTargetActor ().onAir;
 									if ((skill.attackType == MDSkill.ATTACK_TYPE.Air && onAir) ||

@@ -583,7 +583,7 @@ public class MDActorBossPawAI : MDActorBuildAI
                     {
                         foreach (MDSkill skill in _attachActor.skills)
                         {
-                            if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.blueTrigger)
+                            if (skill != null && skill.skillTriggerType == MDSkill.SKILL_TRIGGER.blueTrigger)
                             {
                                 StartSkill(skill);
                                 ClearEnergy();
@@ -600,7 +600,7 @@ public class MDActorBossPawAI : MDActorBuildAI
                     {
                         foreach (MDSkill skill in _attachActor.skills)
                         {
-                            if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger)
+                            if (skill != null && skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger)
                             {
                                 if (MDGameManager.timeGame >= _attachActor.actorProperty.attackRate + _attackTime && MDGameManager.timeGame >= standToAttackTime + _standTime)
                                 {

@@ -72,7 +72,7 @@ public class MDActorCheerAI : MDActorAI
                 {
                     foreach (MDSkill skill in _attachActor.skills)
                     {
-                        if (skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger)
+                        if (skill != null && skill.skillTriggerType == MDSkill.SKILL_TRIGGER.timeTrigger)
                         {
                             StartSkill(skill);
                             _attackTime = MDGameManager.timeGame;

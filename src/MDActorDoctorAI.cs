@@ -256,7 +256,7 @@ public class MDActorDoctorAI : MDActorAI
                             {
                                 // Only the first skill with its attack rate ready is started, and
                                 // it marks the unit as attacking.
-                                if (MDGameManager.timeGame > _attachActor.actorProperty.attackRate + _attackTime)
+                                if (skill != null && MDGameManager.timeGame > _attachActor.actorProperty.attackRate + _attackTime)
                                 {
                                     StartSkill(skill);
                                     _attachActor.CurrentSkill = skill; // 标记当前技能
