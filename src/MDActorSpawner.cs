@@ -152,34 +152,34 @@ public class MDActorSpawner : Photon.MonoBehaviour
                 if(actor.transform.position.x < _vecLeft.x || _actorLeft == heroActor){
                     _actorLeft = actor;
                     _vecLeft = actor.transform.position;
-                    // left air.
-                    if(actor.onAir){
-                        if(_actorLeftAir == heroActor || actor.transform.position.x < _actorLeftAir.transform.position.x){
-                            _actorLeftAir = actor;
-                        }
+                }
+                // left air.
+                if(actor.onAir){
+                    if(_actorLeftAir == heroActor || actor.transform.position.x < _actorLeftAir.transform.position.x){
+                        _actorLeftAir = actor;
                     }
-                    // left land.
-                    if(!actor.onAir){
-                        if(_actorLeftLand == heroActor || actor.transform.position.x < _actorLeftLand.transform.position.x){
-                            _actorLeftLand = actor;
-                        }
+                }
+                // left land.
+                if(!actor.onAir){
+                    if(_actorLeftLand == heroActor || actor.transform.position.x < _actorLeftLand.transform.position.x){
+                        _actorLeftLand = actor;
                     }
                 }
                 // right.
                 if(actor.transform.position.x > _vecRight.x || _actorRight == heroActor){
                     _actorRight = actor;
                     _vecRight = actor.transform.position;
-                    // right air
-                    if(actor.onAir){
-                        if(_actorRightAir == heroActor || actor.transform.position.x > _actorRightAir.transform.position.x){
-                            _actorRightAir = actor;
-                        }
+                }
+                // right air
+                if(actor.onAir){
+                    if(_actorRightAir == heroActor || actor.transform.position.x > _actorRightAir.transform.position.x){
+                        _actorRightAir = actor;
                     }
-                    // right land
-                    if(!actor.onAir){
-                        if(_actorRightLand == heroActor || actor.transform.position.x > _actorRightLand.transform.position.x){
-                            _actorRightLand = actor;
-                        }
+                }
+                // right land
+                if(!actor.onAir){
+                    if(_actorRightLand == heroActor || actor.transform.position.x > _actorRightLand.transform.position.x){
+                        _actorRightLand = actor;
                     }
                 }
             }

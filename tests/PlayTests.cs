@@ -159,6 +159,47 @@ public class PlayTests
     }
 
     [Fact]
+    public void AUnitWhoseSkillsHaveAnEmptySlotFightsWithTheOthers()
+    {
+        // Knift's first skill slot is empty: its attack is the second
+        Play.ToGame(null, () =>
+        {
+            Play.Content(new[] { 1f });
+            MDActor knift = Scenes.Prefab(ACTOR_TYPE.Knift.ToString()).GetComponent<MDActor>();
+            knift.skills = new MDSkill[] { null }.Concat(knift.skills).ToArray();
+        });
+        Assert.True(Scenes.RunUntil(() => Play.level1.GetSpawnCount() == 1, 120));
+        Assert.True(Scenes.Click("UI Root/uiControlScene/Slot 0"));
+        MDActor enemy = Play.Units(FACTION.BLACK)[0];
+        Assert.True(Scenes.RunUntil(() => enemy.actorState._healthLeft < 30f, 600), string.Join("\n", GameStart.Errors));
+        Assert.Empty(GameStart.Errors);
+    }
+
+    [Fact]
+    public void TheFrontAirAndLandUnitsAreTheFurthestOfTheirKindEvenBehindTheFrontUnit()
+    {
+        // black's front is its left: an air unit at 0, a land unit at -5, then an air unit at -2
+        Play.ToGame(null, () => Play.Content(new float[0]));
+        MDActorSpawner black = MDHelper.GetMyActorSpawner(FACTION.BLACK);
+        MDActor[] units = new[] { (0f, true), (-5f, false), (-2f, true) }.Select(u =>
+        {
+            MDActor a = MDHelper.GetActorInfoManager().CreateActor(ACTOR_TYPE.BroadSword, Vector3.zero, new Vector3(-1f, 0f, 0f), FACTION.BLACK);
+            a.onAir = u.Item2;
+            a.transform.position = new Vector3(u.Item1, 0f, 0f);
+            return a;
+        }).ToArray();
+        black.UpdateActor();
+        Assert.Same(units[1], black.GetFrontActor());
+        Assert.Same(units[1], black.GetFrontLandActor());
+        Assert.Same(units[2], black.GetFrontAirActor());
+        // red's front is its right: 0 is right of -2, and its air unit is the front air unit
+        black.faction = FACTION.RED;
+        Assert.Same(units[0], black.GetFrontActor());
+        Assert.Same(units[0], black.GetFrontAirActor());
+        Assert.Same(units[1], black.GetFrontLandActor());
+    }
+
+    [Fact]
     public void TheInfinityLevelSpawnsFromItsTablesSoonerAfterASmallBatchAtAGradeItRollsEveryTenSeconds()
     {
         // one group of one BroadSword a batch; the base interval is 10 s, and a batch of one makes the next come in 2 s
